@@ -1,0 +1,51 @@
+using System;
+using Cysharp.Threading.Tasks;
+using UniRx;
+using UnityEngine.AddressableAssets;
+using UnityEngine.ResourceManagement.ResourceLocations;
+
+namespace Services
+{
+    public abstract class AssetGroupData<T> : IAssetGroupData
+    {
+        private readonly string _groupId;
+
+        /// <summary>
+        /// Each step carries (asset, count loaded so far, total), e.g. the third of five sprites
+        /// gives (sprite, 3, 5).
+        /// </summary>
+        protected readonly ReactiveCommand<(T asset, int, int)> internalLoadProgressStep = new();
+        protected readonly CompositeDisposable compositeDisposable = new();
+
+        public AssetGroupData(string groupId) =>
+            _groupId = groupId;
+
+        public async UniTask Load()
+        {
+            var assetType = typeof(T);
+            var resourceLocation = await Addressables.LoadResourceLocationsAsync(_groupId, assetType);
+
+            int currentLoadCountProgress = 0;
+            // The total counts only locations in the group matching type T.
+            int totalAssetsCount = resourceLocation.Count;
+
+            await Addressables.LoadAssetsAsync<T>(resourceLocation, LoadCallback).Task;
+
+            // Subscriptions added by subclasses end here, so progress is forwarded only during the
+            // first Load.
+            Dispose();
+
+            void LoadCallback(T asset)
+            {
+                var cortegeData = (asset, ++currentLoadCountProgress, totalAssetsCount);
+                internalLoadProgressStep.Execute(cortegeData);
+            }
+        }
+
+        protected virtual void Dispose()
+        {
+            compositeDisposable.Clear();
+            compositeDisposable.Dispose();
+        }
+    }
+}

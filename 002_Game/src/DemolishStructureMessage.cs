@@ -1,0 +1,10 @@
+namespace Game
+{
+  /// <summary>
+  /// Requests demolition of the entity.
+  /// </summary>
+  public struct DemolishStructureMessage
+  {
+    public StructureEntity StructureEntity;
+  }
+}

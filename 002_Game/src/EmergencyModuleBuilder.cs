@@ -1,0 +1,24 @@
+using ModelService;
+
+namespace Game
+{
+    public class EmergencyModuleBuilder
+    {
+        private readonly IItemModelStorage<StructureModel> _structureModel;
+
+        public EmergencyModuleBuilder(IModelStorage modelStorage)
+        { 
+            _structureModel  = modelStorage.GetStorage<StructureModel>();
+        }
+
+        /// <summary>
+        /// Reads the repair time from the structure model with the same id as the structure.
+        /// </summary>
+        public EmergencyModule Build(ModularStructure structure)
+        {
+            StructureModel structureModel = _structureModel.Get(structure.ModelId);
+            EmergencyModule emergencyModule = new EmergencyModule(structureModel.RepairTime, structure);
+            return emergencyModule;
+        }
+    }
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
+using EntityService;
+using Game.Models;
+using ModelService;
+using StateMachineService;
+using UniRx;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using Zenject;
+
+namespace Game
+{
+	[Obsolete]
+	public class StructureLoadState : State
+	{
+		private readonly IInstantiator _instantiator;
+		private readonly EntityStorage _entityStorage;
+		private readonly IModelStorage _modelStorage;
+		private readonly StructureView.Factory _viewFactory;
+		private SceneLocationEntity _locationEntity;
+		private readonly SceneStructureEntity _structureEntity;
+
+		public StructureLoadState(
+			IInstantiator instantiator,
+			EntityStorage entityStorage,
+			IModelStorage modelStorage,
+			StructureView.Factory factory,
+			SceneStructureEntity structureEntity)
+		{
+			_instantiator = instantiator;
+			_entityStorage = entityStorage;
+			_modelStorage = modelStorage;
+			_viewFactory = factory;
+			_structureEntity = structureEntity;
+		}
+
+		/// <summary>
+		/// async void: exceptions are not returned to the caller, and Enter returns before loading
+		/// finishes.
+		/// </summary>
+		public override async void Enter(params object[] args)
+		{
+			var mat = Addressables.LoadAssetAsync<Material>("BlueMat");
+			await mat;
+					
+			// Requires exactly one SceneLocationEntity to be registered.
+			_locationEntity = _entityStorage.GetSingleByType<SceneLocationEntity>();
+			
+			var model = _modelStorage.GetItem<StructureSettingsModel>(_structureEntity.ModelId);
+			
+			_structureEntity.EntityStats.Set("ProcessingTime", model.ProcessingTime);
+			_structureEntity.EntityStats.Set("ProcessingTime_current", 0f);
+			
+			var cells = _structureEntity.OccupiedCells;
+
+			// Height uses CellSize.x. Example: a 2x3 model on 1x1 cells gives scale (2, 1, 3).
+			var scale = new Vector3(model.Size.x * _locationEntity.CellSize.x,
+									_locationEntity.CellSize.x,
+									model.Size.y * _locationEntity.CellSize.y);
+			var viewProtocol = new StructureViewProtocol()
+			{
+				Parent = _locationEntity.Container,
+				Position = Vector3.Lerp(cells[0].WorldPos, cells[cells.Length - 1].WorldPos, 0.5f),
+				Scale = scale,
+				OnClickCommand = new ReactiveCommand(),
+				OnPointerEnterCommand = new ReactiveCommand(),
+				OnPointerExitCommand = new ReactiveCommand(),
+				DespawnCommand = _structureEntity.OnDestroyCommand,
+				Material = mat.Result
+			};
+			_viewFactory.Create(viewProtocol);
+			_structureEntity.ViewProtocol = viewProtocol;
+			
+			// On destroy, connectors are removed, the save is cleared and the entity is
+			// unregistered.
+			_structureEntity.OnDestroyCommand.Subscribe(x =>
+			{
+				// DestroyConnector removes from Connectors while this foreach walks the same list.
+				foreach(var connector in _structureEntity.Connectors)
+				{
+					DestroyConnector(connector);
+				}
+				SceneStructureEntity.ClearSavedData(_structureEntity.SavedGuid);
+				_entityStorage.UnRegisterEntityWithType(_structureEntity, typeof(SceneStructureEntity));
+			}).AddTo(_structureEntity.Disposable);
+			
+			_entityStorage.RegisterEntityWithType(_structureEntity, typeof(SceneStructureEntity));
+
+			var connectorEntities = new List<ConnectorEntity>();
+			var connectorModels = model.ConnectorModels;
+			foreach(var connectorModel in connectorModels)
+			{
+				CreateConnector(connectorModel);
+			}
+			
+			// Fired only after registration and connectors exist, so the loop state sees a
+			// complete structure.
+			SMTriggerBroker.TriggerFire(new SMTrigger(SceneStructureEntity.LoopTriggerKey));
+			
+		}
+
+		private void CreateConnector(ConnectorModel model)
+		{
+			// The cell index is x + y, not a row-major index; e.g. (1,0) and (0,1) both pick cell
+			// 1.
+			var structureCell = _structureEntity.OccupiedCells[model.PositionOnBuilding.x + model.PositionOnBuilding.y];
+			
+			var direction = structureCell.GridPos + model.Direction;
+			
+			// Connectors whose target cell lies outside the field are skipped silently.
+			if(direction.x < 0 || direction.x >= SceneLocationEntity.FieldSize.x || direction.y < 0 || direction.y >= SceneLocationEntity.FieldSize.y)
+				return;
+
+			var nextCell = _locationEntity.GetCellData(direction, true);
+			var cells = new KeyValuePair<CellData, CellData>(structureCell, nextCell);
+			var connectionEntity = _instantiator.Instantiate<ConnectorEntity>(new object[] { cells, model.ConnectorInOutType });
+			_entityStorage.RegisterEntity(connectionEntity);
+			
+			_structureEntity.Connectors.Add(connectionEntity);
+		}
+
+		private void DestroyConnector(ConnectorEntity connectorEntity)
+		{
+			_entityStorage.UnRegisterEntity(connectorEntity);
+			_structureEntity.Connectors.Remove(connectorEntity);
+		}
+		
+		public override void Exit()
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Core.WorkSchedule;
+using Game.Units;
+
+namespace Game.Systems
+{
+  /// <summary>
+  /// Structures that need the unit urgently.
+  /// </summary>
+  public struct UrgentWorkData
+  {
+    public List<StructureEntity> Structures;
+    public UnitEntity CurrentUnit;
+  }
+}

@@ -1,0 +1,12 @@
+namespace Game.Units
+{
+  /// <summary>
+  /// The kind of job a unit performs.
+  /// </summary>
+  public enum WorkType
+  {
+    Work,
+    Construction,
+    Repair
+  }
+}

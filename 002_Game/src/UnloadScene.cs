@@ -1,0 +1,10 @@
+namespace Game
+{
+  /// <summary>
+  /// Message requesting a scene unload.
+  /// </summary>
+  public struct UnloadScene
+  {
+    public string SceneName;
+  }
+}
