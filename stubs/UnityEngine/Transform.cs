@@ -1,0 +1,98 @@
+// Stand-in for UnityEngine.Transform: a parent/child hierarchy whose world position, rotation and scale follow the parents.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> Children = new List<Transform>();
+        private Transform _parent;
+
+        public Vector3 localPosition { get; set; }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Transform parent
+        {
+            get => _parent;
+            set => SetParent(value);
+        }
+
+        public Transform root => _parent == null ? this : _parent.root;
+        public int childCount => Children.Count;
+
+        public Transform GetChild(int index) => Children[index];
+
+        public Vector3 position
+        {
+            get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
+            set => localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
+        }
+
+        public Quaternion rotation
+        {
+            get => _parent == null ? localRotation : _parent.rotation * localRotation;
+            set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
+        }
+
+        public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
+
+        public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
+
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            var local = Quaternion.Inverse(rotation) * (point - position);
+            var scale = lossyScale;
+            return new Vector3(local.x / scale.x, local.y / scale.y, local.z / scale.z);
+        }
+
+        public void SetParent(Transform newParent) => SetParent(newParent, true);
+
+        public void SetParent(Transform newParent, bool worldPositionStays)
+        {
+            if (_parent == newParent)
+                return;
+            var worldPosition = position;
+            var worldRotation = rotation;
+            var worldScale = lossyScale;
+            var wasActive = gameObject.activeInHierarchy;
+
+            _parent?.Children.Remove(this);
+            _parent = newParent;
+            _parent?.Children.Add(this);
+
+            if (worldPositionStays)
+            {
+                position = worldPosition;
+                rotation = worldRotation;
+                var parentScale = _parent == null ? Vector3.one : _parent.lossyScale;
+                localScale = new Vector3(worldScale.x / parentScale.x, worldScale.y / parentScale.y, worldScale.z / parentScale.z);
+            }
+            if (wasActive != gameObject.activeInHierarchy)
+                gameObject.RefreshActivation();
+        }
+
+        public void SetAsLastSibling()
+        {
+            _parent?.Children.Remove(this);
+            _parent?.Children.Add(this);
+        }
+
+        public void SetAsFirstSibling()
+        {
+            _parent?.Children.Remove(this);
+            _parent?.Children.Insert(0, this);
+        }
+
+        public IEnumerator GetEnumerator() => Children.ToArray().GetEnumerator();
+
+        internal void CopyLocal(Transform source)
+        {
+            localPosition = source.localPosition;
+            localRotation = source.localRotation;
+            localScale = source.localScale;
+        }
+    }
+}

@@ -1,0 +1,71 @@
+// Replacement for Zenject's installers and ProjectContext: a context installs its MonoInstallers into its container.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Zenject
+{
+    public abstract class MonoInstaller : MonoBehaviour
+    {
+        protected DiContainer Container { get; private set; }
+
+        internal void Install(DiContainer container)
+        {
+            Container = container;
+            container.Inject(this);
+            InstallBindings();
+        }
+
+        public virtual void InstallBindings()
+        {
+        }
+    }
+
+    public abstract class MonoInstaller<TDerived> : MonoInstaller where TDerived : MonoInstaller<TDerived>
+    {
+    }
+
+    public abstract class Context : MonoBehaviour
+    {
+        private List<MonoInstaller> _installers;
+
+        public DiContainer Container { get; protected set; }
+
+        /// <summary>The installers to run; by default the MonoInstallers on the context's own object.</summary>
+        public IEnumerable<MonoInstaller> Installers
+        {
+            get => _installers ?? (IEnumerable<MonoInstaller>)GetComponents<MonoInstaller>();
+            set => _installers = value.ToList();
+        }
+
+        protected void InstallInstallers()
+        {
+            Container.IsInstalling = true;
+            foreach (var installer in Installers.ToArray())
+                installer.Install(Container);
+            Container.ResolveNonLazy();
+        }
+    }
+
+    public class ProjectContext : Context
+    {
+        private static ProjectContext _instance;
+
+        /// <summary>The scene's ProjectContext (or a new one), installed on first use.</summary>
+        public static ProjectContext Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = FindObjectOfType<ProjectContext>() ?? new GameObject("ProjectContext").AddComponent<ProjectContext>();
+                    _instance.Container = new DiContainer();
+                    _instance.InstallInstallers();
+                }
+                return _instance;
+            }
+        }
+
+        public static bool HasInstance => _instance != null;
+    }
+}
