@@ -79,6 +79,7 @@ namespace UnityEngine
             _scheduled.Clear();
             QuitRequested = false;
             Time.Reset();
+            Start();
         }
 
         private static void Run(PlayerLoopSystem system)

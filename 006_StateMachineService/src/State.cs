@@ -1,0 +1,45 @@
+using InteractorService;
+
+namespace StateMachineService
+{
+    /// <summary>
+    /// A machine state that owns interactors and subscriptions like any Interactor. Exit releases
+    /// nothing by itself; a state calls Clear for that.
+    /// </summary>
+    public abstract class State : Interactor, IState
+    {
+        private SMTrigger _trigger;
+
+        protected SMTriggerBroker SMTriggerBroker { get; private set; }
+
+        SMTrigger IState.Trigger => _trigger;
+
+        void IState.SetTriggerBroker(SMTriggerBroker broker)
+        {
+            SMTriggerBroker = broker;
+        }
+
+        public abstract void Enter(params object[] args);
+
+        public abstract void Exit();
+
+        public virtual void Update()
+        {
+        }
+
+        public IState AddTrigger(SMTrigger trigger)
+        {
+            _trigger = trigger;
+            return this;
+        }
+
+        /// <summary>
+        /// Ends the subscriptions and disposes the interactors, leaving the state ready for its
+        /// next Enter: Interactor's Dispose only clears, it does not close the composite.
+        /// </summary>
+        protected void Clear()
+        {
+            Dispose();
+        }
+    }
+}

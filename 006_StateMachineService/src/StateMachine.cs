@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Linq;
+using Zenject;
+
+namespace StateMachineService
+{
+    /// <summary>
+    /// Switches between its states on Change or on a trigger fired through its broker, and updates
+    /// the current state every frame.
+    /// </summary>
+    public class StateMachine : IStateMachine, ITickable
+    {
+        private readonly TickableManager _tickableManager;
+        private readonly SMTriggerBroker _smTriggerBroker;
+        private readonly List<IState> _states = new List<IState>();
+
+        protected IState Current { get; private set; }
+
+        /// <summary>
+        /// The instantiator is taken for subclasses' constructors to pass on; the machine itself
+        /// creates nothing.
+        /// </summary>
+        public StateMachine(IInstantiator instantiator, TickableManager tickableManager, SMTriggerBroker smTriggerBroker)
+        {
+            _tickableManager = tickableManager;
+            _smTriggerBroker = smTriggerBroker;
+            _smTriggerBroker.TriggerFired += OnTriggerFired;
+            _tickableManager.Add(this);
+        }
+
+        public void Add<T>(T state) where T : IState
+        {
+            state.SetTriggerBroker(_smTriggerBroker);
+            _states.Add(state);
+        }
+
+        /// <summary>
+        /// Exits the current state and enters the first added state of type T at once. The new
+        /// state is current before its Enter runs, so a trigger fired from Enter changes again
+        /// from it.
+        /// </summary>
+        public void Change<T>() where T : IState
+        {
+            ChangeTo(_states.OfType<T>().First());
+        }
+
+        /// <summary>
+        /// Disposes every state without calling Exit, and stops the updates and the triggers.
+        /// </summary>
+        public void Clear()
+        {
+            foreach (var state in _states)
+            {
+                state.Dispose();
+            }
+            _states.Clear();
+            Current = null;
+            _smTriggerBroker.TriggerFired -= OnTriggerFired;
+            _tickableManager.Remove(this);
+        }
+
+        public void Tick()
+        {
+            Current?.Update();
+        }
+
+        /// <summary>
+        /// A key that no state was added with is ignored.
+        /// </summary>
+        private void OnTriggerFired(SMTrigger trigger)
+        {
+            var state = _states.FirstOrDefault(item => item.Trigger != null && item.Trigger.Key == trigger.Key);
+            if (state != null)
+            {
+                ChangeTo(state);
+            }
+        }
+
+        private void ChangeTo(IState state)
+        {
+            Current?.Exit();
+            Current = state;
+            state.Enter();
+        }
+    }
+}

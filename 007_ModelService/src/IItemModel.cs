@@ -1,0 +1,7 @@
+namespace ModelService
+{
+    public interface IItemModel
+    {
+        string Id { get; }
+    }
+}

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using InteractorService;
+using StateMachineService;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    public class StateMachineServiceTests
+    {
+        public class Log : List<string>
+        {
+        }
+
+        public abstract class LoggedState : State
+        {
+            protected readonly Log Log;
+            protected LoggedState(Log log) => Log = log;
+            public override void Enter(params object[] args) => Log.Add(GetType().Name + ".Enter");
+            public override void Exit() => Log.Add(GetType().Name + ".Exit");
+        }
+
+        public class IdleState : LoggedState
+        {
+            public IdleState(Log log) : base(log)
+            {
+            }
+        }
+
+        public class MoveState : LoggedState
+        {
+            public MoveState(Log log) : base(log)
+            {
+            }
+
+            public override void Update() => Log.Add("MoveState.Update");
+        }
+
+        /// <summary>
+        /// Leaves as soon as it is entered, as the game's LoadState does.
+        /// </summary>
+        public class LoadState : LoggedState
+        {
+            public LoadState(Log log) : base(log)
+            {
+            }
+
+            public override void Enter(params object[] args)
+            {
+                base.Enter(args);
+                SMTriggerBroker.TriggerFire(new SMTrigger("move"));
+            }
+        }
+
+        public class HudInteractor : Interactor
+        {
+            public bool IsDisposed;
+            public override void Dispose() => IsDisposed = true;
+        }
+
+        public class HudState : LoggedState
+        {
+            public HudInteractor Hud;
+
+            public HudState(Log log) : base(log)
+            {
+            }
+
+            public override void Enter(params object[] args) => Hud = AddInteractor<HudInteractor>();
+            public override void Exit() => Clear();
+        }
+
+        private readonly DiContainer _container;
+        private readonly Log _log;
+        private readonly SMTriggerBroker _broker = new SMTriggerBroker();
+        private readonly StateMachine _machine;
+
+        public StateMachineServiceTests()
+        {
+            EngineLoop.Reset();
+            _container = new DiContainer();
+            _container.Bind<Log>().AsSingle();
+            _log = _container.Resolve<Log>();
+            _machine = _container.Instantiate<StateMachine>(new object[] { _broker });
+            _machine.Add(_container.Instantiate<IdleState>().AddTrigger(new SMTrigger("idle")));
+            _machine.Add(_container.Instantiate<MoveState>().AddTrigger(new SMTrigger("move")));
+        }
+
+        [Fact]
+        public void AFiredTriggerSwitchesToTheStateAddedWithItsKey()
+        {
+            _machine.Change<IdleState>();
+            _broker.TriggerFire(new SMTrigger("move"));
+
+            Assert.Equal(new[] { "IdleState.Enter", "IdleState.Exit", "MoveState.Enter" }, _log);
+        }
+
+        [Fact]
+        public void AnUnknownTriggerIsIgnored()
+        {
+            _machine.Change<IdleState>();
+            _broker.TriggerFire(new SMTrigger("disable"));
+
+            Assert.Equal(new[] { "IdleState.Enter" }, _log);
+        }
+
+        [Fact]
+        public void ATriggerFiredFromEnterLeavesTheStateAtOnceAndTheNewStateIsUpdated()
+        {
+            _machine.Add(_container.Instantiate<LoadState>());
+
+            _machine.Change<LoadState>();
+            EngineLoop.Step();
+
+            Assert.Equal(new[] { "LoadState.Enter", "LoadState.Exit", "MoveState.Enter", "MoveState.Update" }, _log);
+        }
+
+        [Fact]
+        public void ClearDisposesTheStatesInteractors()
+        {
+            var hudState = _container.Instantiate<HudState>();
+            _machine.Add(hudState);
+            _machine.Change<HudState>();
+
+            _machine.Change<IdleState>();
+
+            Assert.True(hudState.Hud.IsDisposed);
+        }
+    }
+}
