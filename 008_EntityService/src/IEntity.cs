@@ -1,0 +1,7 @@
+namespace EntityService
+{
+    public interface IEntity
+    {
+        string Guid { get; }
+    }
+}
