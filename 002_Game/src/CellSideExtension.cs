@@ -38,7 +38,7 @@ namespace Game
         /// <summary>
         /// Negative deltas are brought into 0..3 first; example: Rotate by -5 becomes -1, then 3.
         /// </summary>
-        public static CellSide Rotate(this CellSide side, int delta)
+        public static CellSide Rotate(this CellSide side, int delta = 1)
         {
             int result = (int) side;
             

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using CommandService;
 using Cysharp.Threading.Tasks;
-using DamageSystem;
 using DG.Tweening;
-using DTree;
 using EntityService;
-using Game.Messages;
-using Models;
 using ModelService;
 using UniRx;
 using UnityEngine;
@@ -147,7 +143,7 @@ namespace Game
                     // Inputs are written first, so an output on a cell already holding an input is
                     // marked Both. Its config and orientation then replace the input's.
                     var connectionType = _cachedConnectorsMap.ContainsKey(outputPort.WorldGridPos)
-                        ? PortConnectionType.Both
+                        ? PortConnectionType.InOut
                         : PortConnectionType.Out;
 
                     var connector = new ConnectorInfo

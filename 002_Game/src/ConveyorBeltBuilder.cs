@@ -1,5 +1,4 @@
 using CommandService;
-using Core.EntityService;
 using EntityService;
 using UniRx;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using CommandService;
 using Cysharp.Threading.Tasks;
-using Game.Services;
+using Services;
 using ModelService;
 using UniRx;
 using UnityEngine;

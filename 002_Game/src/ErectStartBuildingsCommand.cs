@@ -1,7 +1,7 @@
 using CommandService;
 using Cysharp.Threading.Tasks;
 using EntityService;
-using Game.Services;
+using Services;
 using ModelService;
 
 namespace Game

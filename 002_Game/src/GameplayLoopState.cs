@@ -58,6 +58,8 @@ namespace Game
             AddSessionEntity<GameTimeEntity>();
             AddSessionEntity<UrgentWorkEntity>();
             AddSessionEntity<NpcEntity>();
+            // The progress's units are built before the work shift splits them into shifts.
+            _commandStorage.Get<SaveLoadModule.SetLoadedProgressCommand>().Execute();
             AddSessionEntity<WorkShiftEntity>();
             LaunchSystem<WorkShiftSystem>();
             // Systems that are entities are also put into storage so Exit can find ScheduleSystem

@@ -3,7 +3,7 @@ using CommandService;
 using Cysharp.Threading.Tasks;
 using EntityService;
 using Game;
-using Game.Services;
+using Services;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;

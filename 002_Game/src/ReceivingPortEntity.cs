@@ -1,5 +1,4 @@
 using System;
-using Protox;
 using UnityEngine;
 
 namespace Game

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using EntityService;
 using ModelService;
+using UniRx;
 
 namespace Game
 {

@@ -151,7 +151,7 @@ namespace Game
                 if (portConfig.ConnectionType == PortConnectionType.InOut) continue;
                 var isInputPort = portConfig.ConnectionType == PortConnectionType.In;
                 var portGridPosition = portConfig.Position.GridPos;
-                GameObject prefab = portConfig.TransportationConfig.PortType == PortType.Conveyor
+                GameObject prefab = portConfig.TransportationConfig.PortType == PortType.Default
                     ? GetPrefabWithRotation("conveyor_belt", ConveyorRotation.NoRotation)
                     : GetPrefabWithRotation("liquid_pipe", ConveyorRotation.NoRotation);
                 // A missing prefab stops the whole loop, so ports after it get no markers.

@@ -90,7 +90,7 @@ namespace Game
             var categoryIndexStat = gameEntity.Stats.Get<int>("gameplay_build_mode_category_index");
 
             AddInteractor<EntityService.StatInteractor>()
-                .Init(categoryIndexStat, (stat, data) => { OnCategoryChange(stat.Value); });
+                .Init(categoryIndexStat, (stat, data) => { OnCategoryChange(stat.Value); }, true);
 
             // The close button clears the chosen structure and sets the index to -1, which empties
             // the grid and turns build mode off.

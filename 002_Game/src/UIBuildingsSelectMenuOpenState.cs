@@ -17,10 +17,11 @@ namespace Game
         private Guid _buildingInfoBlockerFlag;
         private bool _isInited;
 
-        public UIBuildingsSelectMenuOpenState(InputSystem inputSystem, IFlagsManager flags)
+        public UIBuildingsSelectMenuOpenState(InputSystem inputSystem, IFlagsManager flags, EntityService.EntityStorage entityStorage)
         {
             _inputSystem = inputSystem;
             _flags = flags;
+            _gameplayEntity = entityStorage.GetSingleByType<GameplayEntity>();
         }
 
         public override void Enter(params object[] args)
@@ -46,6 +47,8 @@ namespace Game
 
             _buildModeAction.performed -= OnBuildModeTap;
 
+            RemoveInteractor<UIBuildTabItemsInteractor>();
+
             _flags.RemoveFlag<BuildingUIInfoMenuBlockerFlag>(_buildingInfoBlockerFlag);
             
             _isInited = false;
@@ -53,7 +56,6 @@ namespace Game
         
         private void OnBuildModeTap(UnityEngine.InputSystem.InputAction.CallbackContext context)
         {
-            // _gameplayEntity is never assigned in this class.
             _gameplayEntity.TrySetBuildModeOffCommand.Execute();
         }
     }

@@ -3,7 +3,6 @@ using LocalizationService;
 using Services;
 using UIService;
 using UniRx;
-using Utils;
 
 namespace Game
 {

@@ -4,7 +4,6 @@ using LocalizationService;
 using Services;
 using UIService;
 using UnityEngine;
-using Utils;
 using CommandService;
 using EntityService;
 using ModelService;

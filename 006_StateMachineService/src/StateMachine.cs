@@ -17,13 +17,13 @@ namespace StateMachineService
         protected IState Current { get; private set; }
 
         /// <summary>
-        /// The instantiator is taken for subclasses' constructors to pass on; the machine itself
-        /// creates nothing.
+        /// The instantiator is taken for subclasses' constructors to pass on. Without a broker (as
+        /// the scene binds the machine) it has its own.
         /// </summary>
-        public StateMachine(IInstantiator instantiator, TickableManager tickableManager, SMTriggerBroker smTriggerBroker)
+        public StateMachine(IInstantiator instantiator, TickableManager tickableManager, SMTriggerBroker smTriggerBroker = null)
         {
             _tickableManager = tickableManager;
-            _smTriggerBroker = smTriggerBroker;
+            _smTriggerBroker = smTriggerBroker ?? new SMTriggerBroker();
             _smTriggerBroker.TriggerFired += OnTriggerFired;
             _tickableManager.Add(this);
         }

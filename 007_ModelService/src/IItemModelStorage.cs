@@ -6,7 +6,8 @@ namespace ModelService
     public interface IItemModelStorage<T> where T : IItemModel
     {
         /// <summary>
-        /// A missing id throws.
+        /// A missing id gives the default model: the game asks every modular structure for its
+        /// production row, and only producers have one.
         /// </summary>
         T Get(string id);
         bool HasKey(string id);

@@ -9,7 +9,7 @@ namespace ModelService
 
         public T Get(string id)
         {
-            return _modelsById[id];
+            return _modelsById.TryGetValue(id, out var model) ? model : default;
         }
 
         public bool HasKey(string id)

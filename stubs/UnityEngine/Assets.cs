@@ -47,3 +47,10 @@ namespace UnityEngine
         public override bool keepWaiting => false;
     }
 }
+
+namespace UnityEngine.U2D
+{
+    public class SpriteAtlas : Object
+    {
+    }
+}

@@ -79,6 +79,7 @@ namespace UnityEngine
             _scheduled.Clear();
             QuitRequested = false;
             Time.Reset();
+            InputSystem.InputAction.ResetAll();
             Start();
         }
 
@@ -126,6 +127,10 @@ namespace UnityEngine
                     .FirstOrDefault(type => type.Name == name && baseType.IsAssignableFrom(type));
             return found;
         }
+
+        internal static Type FindConcreteType(Type abstractType) =>
+            AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes)
+                .FirstOrDefault(type => !type.IsAbstract && abstractType.IsAssignableFrom(type));
 
         internal static void RunFixedUpdate() => SendToRunning("FixedUpdate");
 

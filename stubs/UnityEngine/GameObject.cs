@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.GameObject: components, activation with OnEnable/OnDisable, tags, layers and hierarchy cloning.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -18,6 +19,9 @@ namespace UnityEngine
 
         /// <summary>A loaded asset (a prefab) is outside the scene: never active in the hierarchy, found by no search.</summary>
         internal bool IsAsset;
+
+        /// <summary>The keys that a placeholder prefab's serialized dictionaries hold, as its inspector would list them.</summary>
+        internal string[] PlaceholderKeys = new string[0];
 
         public GameObject() : this("New Game Object")
         {
@@ -60,11 +64,14 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+                if (!Components.Any(required.m_Type0.IsInstanceOfType))
+                    AddComponent(required.m_Type0);
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.name = name;
             component.Owner = this;
             if (component is Transform && Components.Count > 0)
-                Components[0] = component;
+                Components[0] = ((Transform)component).TakeOver(transform);
             else
                 Components.Add(component);
             if (IsPlaceholder)
@@ -79,8 +86,8 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             var found = Components.FirstOrDefault(type.IsInstanceOfType);
-            if (found == null && IsPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-                found = AddComponent(type);
+            if (found == null && IsPlaceholder && typeof(Component).IsAssignableFrom(type))
+                found = AddComponent(type.IsAbstract ? EngineLoop.FindConcreteType(type) : type);
             return found;
         }
 
@@ -92,11 +99,25 @@ namespace UnityEngine
             return component != null;
         }
 
-        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+        public T GetComponentInChildren<T>()
+        {
+            var found = GetComponentsInChildren<T>().FirstOrDefault();
+            return found == null && IsPlaceholder ? GetComponent<T>() : found;
+        }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             SelfAndDescendants().Where(go => includeInactive || go.activeInHierarchy)
                 .SelectMany(go => go.Components).OfType<T>().ToArray();
+
+        /// <summary>A cube gets a box collider as in Unity; the quad and sphere only a renderer.</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var primitive = new GameObject(type.ToString());
+            primitive.AddComponent<MeshRenderer>();
+            if (type == PrimitiveType.Cube)
+                primitive.AddComponent<BoxCollider>();
+            return primitive;
+        }
 
         public static GameObject FindGameObjectWithTag(string tag) =>
             EngineLoop.GameObjects.FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
@@ -107,22 +128,86 @@ namespace UnityEngine
             new[] { this }.Concat(transform.Children.SelectMany(child => child.gameObject.SelfAndDescendants()));
 
         /// <summary>
-        /// Null serialized Component and GameObject fields of a placeholder's component get a blank child of that type.
+        /// Null serialized Component and GameObject fields of a placeholder's component get the descendant named like
+        /// the field (as a scene or prefab would wire it); else a component that is neither a transform nor a UI part
+        /// sits on the object itself, and the rest on a new blank child of that name. An abstract field type gets its
+        /// first concrete subclass. Arrays and lists start empty, and a serializable class gets an instance filled
+        /// the same way.
         /// </summary>
-        private void FillPlaceholderFields(Component component)
+        private void FillPlaceholderFields(object component)
         {
-            for (var type = component.GetType(); type != typeof(Component); type = type.BaseType)
+            for (var type = component.GetType(); type != typeof(Component) && type != typeof(object); type = type.BaseType)
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.GetValue(component) != null)
+                    if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
                         continue;
-                    if (field.FieldType != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType.IsAbstract))
+                    if (typeof(IDictionary).IsAssignableFrom(field.FieldType) && field.FieldType.GetGenericArguments()[0] == typeof(string))
+                    {
+                        var dictionary = (IDictionary)(field.GetValue(component) ?? Activator.CreateInstance(field.FieldType));
+                        FillPlaceholderEntries(dictionary, field.FieldType.GetGenericArguments()[1]);
+                        field.SetValue(component, dictionary);
                         continue;
-                    var child = new GameObject(field.Name) { IsPlaceholder = true };
-                    child.transform.SetParent(transform, false);
-                    field.SetValue(component, field.FieldType == typeof(GameObject) ? child : child.GetComponent(field.FieldType));
+                    }
+                    if (field.GetValue(component) != null)
+                        continue;
+                    if (field.FieldType.IsArray || (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                    {
+                        field.SetValue(component, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
+                        continue;
+                    }
+                    if (field.FieldType.IsClass && field.FieldType.IsSerializable && field.FieldType != typeof(string) && !typeof(Delegate).IsAssignableFrom(field.FieldType))
+                    {
+                        var value = Activator.CreateInstance(field.FieldType, true);
+                        FillPlaceholderFields(value);
+                        field.SetValue(component, value);
+                        continue;
+                    }
+                    var fieldType = field.FieldType.IsAbstract ? EngineLoop.FindConcreteType(field.FieldType) : field.FieldType;
+                    if (fieldType == null || (fieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(fieldType)))
+                        continue;
+                    var name = field.Name.TrimStart('_');
+                    if (typeof(Component).IsAssignableFrom(fieldType) && !typeof(Transform).IsAssignableFrom(fieldType) && !typeof(EventSystems.UIBehaviour).IsAssignableFrom(fieldType)
+                        && !SelfAndDescendants().Skip(1).Any(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        field.SetValue(component, GetComponent(fieldType));
+                        continue;
+                    }
+                    var child = SelfAndDescendants().Skip(1).FirstOrDefault(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase));
+                    if (child == null)
+                    {
+                        child = new GameObject(name) { IsPlaceholder = true };
+                        child.transform.SetParent(transform, false);
+                    }
+                    field.SetValue(component, fieldType == typeof(GameObject) ? child : child.GetComponent(fieldType) ?? child.AddComponent(fieldType));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Each key of the prefab gets an entry, and each entry's null component fields get a blank child named by the
+        /// key that carries them (a button with its label and images).
+        /// </summary>
+        private void FillPlaceholderEntries(IDictionary dictionary, Type valueType)
+        {
+            foreach (var key in PlaceholderKeys.Concat(dictionary.Keys.Cast<string>()).Distinct().ToArray())
+            {
+                var child = SelfAndDescendants().Skip(1).FirstOrDefault(go => go.name == key);
+                if (child == null)
+                {
+                    child = new GameObject(key) { IsPlaceholder = true };
+                    child.transform.SetParent(transform, false);
+                }
+                if (typeof(Component).IsAssignableFrom(valueType))
+                {
+                    dictionary[key] = dictionary.Contains(key) && dictionary[key] != null ? dictionary[key] : child.GetComponent(valueType);
+                    continue;
+                }
+                var entry = dictionary.Contains(key) && dictionary[key] != null ? dictionary[key] : Activator.CreateInstance(valueType);
+                foreach (var entryField in valueType.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                    if (typeof(Component).IsAssignableFrom(entryField.FieldType) && entryField.GetValue(entry) == null)
+                        entryField.SetValue(entry, child.GetComponent(entryField.FieldType));
+                dictionary[key] = entry;
             }
         }
 
@@ -141,7 +226,7 @@ namespace UnityEngine
 
         private GameObject CloneHierarchy(Dictionary<Object, Object> map)
         {
-            var clone = new GameObject(name) { layer = layer, tag = tag, IsPlaceholder = IsPlaceholder, _activeSelf = false };
+            var clone = new GameObject(name) { layer = layer, tag = tag, IsPlaceholder = IsPlaceholder, PlaceholderKeys = PlaceholderKeys, _activeSelf = false };
             map[this] = clone;
             var sourceTransform = transform;
             if (sourceTransform.GetType() != typeof(Transform))

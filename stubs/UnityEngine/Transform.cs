@@ -39,7 +39,15 @@ namespace UnityEngine
 
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
+        public Vector3 up => rotation * Vector3.up;
+        public Vector3 forward => rotation * Vector3.forward;
+
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
+        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp) => rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
@@ -87,6 +95,19 @@ namespace UnityEngine
         }
 
         public IEnumerator GetEnumerator() => Children.ToArray().GetEnumerator();
+
+        /// <summary>Takes the replaced transform's place: its parent, sibling index, children and local values.</summary>
+        internal Transform TakeOver(Transform old)
+        {
+            CopyLocal(old);
+            _parent = old._parent;
+            if (_parent != null)
+                _parent.Children[_parent.Children.IndexOf(old)] = this;
+            Children.AddRange(old.Children);
+            foreach (var child in Children)
+                child._parent = this;
+            return this;
+        }
 
         internal void CopyLocal(Transform source)
         {

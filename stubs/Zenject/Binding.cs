@@ -1,5 +1,6 @@
-// Replacement for Zenject's fluent binders: To, FromInstance, AsSingle, AsTransient, NonLazy.
+// Replacement for Zenject's fluent binders: To, FromInstance, FromNewComponentOnNewGameObject, AsSingle, AsTransient, NonLazy.
 using System;
+using UnityEngine;
 
 namespace Zenject
 {
@@ -10,6 +11,7 @@ namespace Zenject
         public object Instance;
         public bool HasInstance;
         public bool IsSingle;
+        public bool OnNewGameObject;
 
         public Binding(DiContainer container, Type concreteType)
         {
@@ -22,8 +24,17 @@ namespace Zenject
             if (HasInstance)
                 return Instance;
             if (IsSingle)
-                return _container.GetSingleton(ConcreteType, () => _container.Instantiate(ConcreteType));
-            return _container.Instantiate(ConcreteType);
+                return _container.GetSingleton(ConcreteType, Create);
+            return Create();
+        }
+
+        private object Create()
+        {
+            if (!OnNewGameObject)
+                return _container.Instantiate(ConcreteType);
+            var component = new GameObject(ConcreteType.Name).AddComponent(ConcreteType);
+            _container.Inject(component);
+            return component;
         }
 
         public void NonLazy() => _container.AddNonLazy(this);
@@ -61,6 +72,12 @@ namespace Zenject
     {
         internal FromBinderNonGeneric(Binding binding) : base(binding)
         {
+        }
+
+        public ScopeConcreteIdArgConditionCopyNonLazyBinder FromNewComponentOnNewGameObject()
+        {
+            Binding.OnNewGameObject = true;
+            return this;
         }
 
         public ScopeConcreteIdArgConditionCopyNonLazyBinder FromInstance(object instance)

@@ -1,4 +1,4 @@
-// Replacement for Zenject's installers and ProjectContext: a context installs its MonoInstallers into its container.
+// Replacement for Zenject's installers, ProjectContext and SceneContext: a context installs its MonoInstallers into its container.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -67,5 +67,15 @@ namespace Zenject
         }
 
         public static bool HasInstance => _instance != null;
+    }
+
+    /// <summary>Installs its installers into a container under the project's when it wakes, as a scene starts.</summary>
+    public class SceneContext : Context
+    {
+        private void Awake()
+        {
+            Container = new DiContainer(ProjectContext.Instance.Container);
+            InstallInstallers();
+        }
     }
 }

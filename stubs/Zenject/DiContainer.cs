@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Zenject
 {
@@ -32,6 +34,7 @@ namespace Zenject
         private readonly Dictionary<Type, List<Binding>> _bindings = new Dictionary<Type, List<Binding>>();
         private readonly Dictionary<Type, object> _singletons = new Dictionary<Type, object>();
         private readonly List<Binding> _nonLazy = new List<Binding>();
+        private readonly Dictionary<string, Transform> _groups = new Dictionary<string, Transform>();
         private TickableManager _tickableManager;
 
         public DiContainer()
@@ -46,6 +49,39 @@ namespace Zenject
         internal bool IsInstalling;
 
         public ConcreteIdBinderGeneric<TContract> Bind<TContract>() => new ConcreteIdBinderGeneric<TContract>(AddBinding(typeof(TContract)));
+
+        /// <summary>Binds the type under itself and every interface it implements.</summary>
+        public FromBinderNonGeneric BindInterfacesAndSelfTo<T>() =>
+            new FromBinderNonGeneric(AddBinding(new[] { typeof(T) }.Concat(typeof(T).GetInterfaces()).ToArray()));
+
+        public FactoryToChoiceIdBinder<TContract, TFactory> BindFactory<TContract, TFactory>()
+            where TFactory : PlaceholderFactory<TContract>, new() => new FactoryToChoiceIdBinder<TContract, TFactory>(this);
+
+        public FactoryToChoiceIdBinder<TParam1, TContract, TFactory> BindFactory<TParam1, TContract, TFactory>()
+            where TFactory : PlaceholderFactory<TParam1, TContract>, new() => new FactoryToChoiceIdBinder<TParam1, TContract, TFactory>(this);
+
+        /// <summary>
+        /// Copies the prefab under the parent and calls the [Inject] methods of every component of the copy before
+        /// any of them wakes up.
+        /// </summary>
+        public GameObject InstantiatePrefab(GameObject prefab, Transform parentTransform)
+        {
+            var wasActive = prefab.activeSelf;
+            prefab.SetActive(false);
+            var instance = Object.Instantiate(prefab, parentTransform);
+            prefab.SetActive(wasActive);
+            foreach (var component in instance.GetComponentsInChildren<MonoBehaviour>(true))
+                Inject(component);
+            instance.SetActive(wasActive);
+            return instance;
+        }
+
+        internal Transform TransformGroup(string name)
+        {
+            if (!_groups.TryGetValue(name, out var group) || group == null)
+                _groups[name] = group = new GameObject(name).transform;
+            return group;
+        }
 
         internal Binding AddBinding(params Type[] contracts)
         {

@@ -1,6 +1,5 @@
 using CommandService;
 using EntityService;
-using EntityService.Custom;
 using Game.Systems;
 using Game.UserData;
 using UniRx;

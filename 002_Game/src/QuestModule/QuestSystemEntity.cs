@@ -93,9 +93,9 @@ namespace Game.QuestModule
             // Every known type currently creates a ResourcesQuest.
             switch (questModel.QuestType)
             {
-                case QuestType.Resource:
-                case QuestType.Event:
-                case QuestType.None:
+                case QuestType.Production:
+                case QuestType.Ecology:
+                case QuestType.Improvement:
                    return _instantiator.Instantiate<ResourcesQuest>(new object[]{questModel.Id});
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -33,6 +33,7 @@ namespace Game.SaveLoadModule
             var progress = new PlayerProgress();
             InitGameTime(progress);
             InitSchedule(progress);
+            InitUnits(progress);
             InitQuests(progress);
 
             _progressService.Progress = progress;
@@ -44,29 +45,30 @@ namespace Game.SaveLoadModule
         /// </summary>
         private static void InitGameTime(PlayerProgress progress) => progress.TimeData = new TimeSpan(1, 8, 0, 0);
 
-        /// <summary>
-        /// InitUnits is not called from InitProgress, so new progress leaves UnitsData null.
-        /// </summary>
         private static void InitUnits(PlayerProgress progress) => 
             progress.UnitsData = new List<UnitProgressData>
             {
                 new()
                 {
+                    Id = Guid.NewGuid().ToString(),
                     ModelId = "bear_1",
                     Position = new Vector3Data(1, 0, 0)
                 },
                 new()
                 {
+                    Id = Guid.NewGuid().ToString(),
                     ModelId = "bear_2",
                     Position = new Vector3Data(2, 0, 0)
                 },
                 new()
                 {
+                    Id = Guid.NewGuid().ToString(),
                     ModelId = "bear_3",
                     Position = new Vector3Data(3, 0, 0)
                 },
                 new()
                 {
+                    Id = Guid.NewGuid().ToString(),
                     ModelId = "bear_4",
                     Position = new Vector3Data(4, 0, 0)
                 }

@@ -1,5 +1,4 @@
 using CommandService;
-using Game.GameplayModule;
 using Game.Units;
 using Game.Utils;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.GameplayModule;
 using Game.QuestModule;
 using Game.Systems;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EntityService;
-using Game.Structures.View;
-using Game.Structures.Configs;
 using UnityEngine;
 using UniRx;
 using Zenject;
@@ -160,7 +158,7 @@ namespace Game.Systems
             conveyor.ConveyorRotation = rotation;
             // The old view is disposed before the new one is built for the same structure.
             conveyor.Structure.StructureView.Dispose();
-            IStructureView newConveyorView = conveyor.TransportationConfig.PortType == EPortType.Material 
+            IStructureView newConveyorView = conveyor.TransportationConfig.PortType == PortType.Default 
                 ? _viewBuilder.BuildConveyorView(conveyor.Structure, rotation) 
                 : _viewBuilder.BuildPipeView(conveyor.Structure, rotation);
             conveyor.Structure.StructureView = newConveyorView;

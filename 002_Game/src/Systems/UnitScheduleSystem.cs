@@ -1,6 +1,5 @@
 using System;
 using EntityService;
-using Game.Structures.Modules;
 using Game.TimeManagement;
 using Game.Units;
 using Game.WorkShift;

@@ -7,8 +7,8 @@ using Zenject;
 using Services;
 using UniRx;
 using Game.Units.States;
-using Game.Structures.View;
 using Game.TimeManagement;
+using EntityService;
 
 namespace Game.Systems
 {

@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Game.Structures.Configs;
 using Game.Units;
 using UnityEngine;
 using Zenject;
 using Services;
 using Game.Units.States;
-using Game.Structures.View;
 using Game.TimeManagement;
+using EntityService;
 
 namespace Game.Systems
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Core.WorkSchedule;
 using Game.Units;
 
 namespace Game.Systems

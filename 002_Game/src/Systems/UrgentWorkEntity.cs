@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.Structures.View;
 using Game.Units;
 using EntityService;
 using UniRx;

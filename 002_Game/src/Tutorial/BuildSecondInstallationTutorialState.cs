@@ -1,5 +1,3 @@
-using Game.GlobalMapFeatures;
-using Game.Unit;
 using UniRx;
 using UnityEngine;
 using Zenject;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Cysharp.Threading.Tasks;
-using Game.Gameplay;
 using Game.UI;
 using UIService;
 using UniRx;

@@ -1,6 +1,4 @@
 using System;
-using Game.GlobalMapFeatures;
-using Game.UserFacingStreamFeatureModule.World.Models;
 using UniRx;
 using UnityEngine;
 using Zenject;

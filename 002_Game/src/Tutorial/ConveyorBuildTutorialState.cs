@@ -4,6 +4,7 @@ using Game.UI;
 using UniRx;
 using UnityEngine;
 using Zenject;
+using DisplayProtocol = Game.Tutorial.TutorialStepInteractor.DisplayProtocol;
 
 namespace Game.Tutorial
 {

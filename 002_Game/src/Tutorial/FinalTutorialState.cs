@@ -1,13 +1,12 @@
 using Game;
 using Game.Tutorial;
+using DisplayProtocol = Game.Tutorial.TutorialStepInteractor.DisplayProtocol;
 
 namespace Game.Tutorial
 {
     using UnityEngine;
     using Game.UI;
     using UniRx;
-    using TutorialService;
-    using UISystem;
 
     /// <summary>
     /// Last tutorial step: sends the player to the quest window, waits for the reward to be

@@ -1,5 +1,6 @@
 using Game;
 using Game.Tutorial;
+using DisplayProtocol = Game.Tutorial.TutorialStepInteractor.DisplayProtocol;
 
 namespace Game.Tutorial
 {
@@ -7,8 +8,6 @@ namespace Game.Tutorial
     using UnityEngine;
     using Game.UI;
     using UniRx;
-    using TutorialService;
-    using UISystem;
     using UI;
 
     /// <summary>

@@ -1,11 +1,9 @@
 using System;
 using System.Threading;
-using Core.Properties;
 using Cysharp.Threading.Tasks;
 using Game.Systems;
 using Game.UI;
 using Game.Units;
-using Game.Utilities;
 using UniRx;
 using UnityEngine;
 using Object = UnityEngine.Object;

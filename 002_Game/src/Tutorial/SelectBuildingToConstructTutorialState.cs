@@ -1,4 +1,3 @@
-using Core.Properties;
 using Cysharp.Threading.Tasks;
 using Game.UI;
 using Services;

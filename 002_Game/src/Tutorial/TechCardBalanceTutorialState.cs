@@ -46,7 +46,7 @@ namespace Game.Tutorial
 			var token = _cancellationTokenSource.Token;
 			
 			var productionModule = ConstructedBuilding.Modules[StructureModuleType.Production] as ProductionModule;
-			var situationParameters = productionModule.CurrentSituationParameters;
+			var situationParameters = productionModule.SituationParameters;
 
 			// The rect is read before the wait, so the highlight uses the window layout from that
 			// moment.

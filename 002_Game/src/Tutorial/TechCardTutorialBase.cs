@@ -84,7 +84,7 @@ namespace Game.Tutorial
 			{
 				var clickPos = _camera.WorldToScreenPoint(_constructedBuildingPos);
 			
-				ShowClickAtPoint(clickPos, placeInClickCenter: false);
+				ShowClickAtPoint(clickPos, stopAdviceInteractor: false);
 			
 				keyFound = EntityStorage.HasByGuid(fullKey);
 				

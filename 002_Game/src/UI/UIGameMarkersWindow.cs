@@ -1,6 +1,6 @@
 using Cysharp.Threading.Tasks;
 using UnityEngine;
-using Game.Services;
+using Services;
 using UIService;
 using Zenject;
 using UnityEngine.UI;

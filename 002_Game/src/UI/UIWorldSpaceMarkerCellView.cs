@@ -1,5 +1,5 @@
 using System;
-using Game.Services;
+using Services;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -89,7 +89,7 @@ public class SettingsData
         }).AddTo(_compositeDisposable);
     }
 
-    public void PlaySFX(AudioSource source, string sfxId, bool loop)
+    public void PlaySFX(AudioSource source, string sfxId, bool loop = false)
     {
         if (source == null)
             return;

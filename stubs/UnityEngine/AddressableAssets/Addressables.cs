@@ -1,5 +1,5 @@
 // Stand-in for Unity's Addressables: the catalog is Data/AssetCatalog.csv in the game's data folder (address, type,
-// space-separated labels). Every asset is a blank placeholder named by its address; an unknown key fails. Nothing is
+// space-separated labels, and for a prefab the space-separated keys of its serialized dictionaries). Every asset is a blank placeholder named by its address; an unknown key fails. Nothing is
 // remote, so the download size is 0.
 using System;
 using System.Collections;
@@ -29,8 +29,11 @@ namespace UnityEngine.AddressableAssets
             .Skip(1)
             .Where(line => line.Trim().Length > 0)
             .Select(line => line.Split(','))
-            .Select(cells => new Location(cells[0].Trim(), cells[1].Trim(), cells.Length > 2 ? cells[2].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0]))
+            .Select(cells => new Location(cells[0].Trim(), cells[1].Trim(), Words(cells, 2), Words(cells, 3)))
             .ToList();
+
+        private static string[] Words(string[] cells, int index) =>
+            cells.Length > index ? cells[index].Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[0];
 
         public static AsyncOperationHandle<IResourceLocator> InitializeAsync() =>
             Start<IResourceLocator>(() => new Locator(Catalog.Select(location => (object)location.PrimaryKey)
@@ -70,7 +73,7 @@ namespace UnityEngine.AddressableAssets
                 ?? throw new InvalidKeyException(key, type);
             if (!_assets.TryGetValue(location.PrimaryKey, out var asset) || asset == null)
                 _assets[location.PrimaryKey] = asset = location.CreatePlaceholder();
-            return asset;
+            return asset is GameObject prefab && typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : asset;
         }
 
         private static AsyncOperationHandle<T> Start<T>(Func<T> work)
@@ -91,12 +94,14 @@ namespace UnityEngine.AddressableAssets
         {
             private readonly string _typeName;
             public readonly string[] Labels;
+            private readonly string[] _keys;
 
-            public Location(string address, string typeName, string[] labels)
+            public Location(string address, string typeName, string[] labels, string[] keys)
             {
                 PrimaryKey = address;
                 _typeName = typeName;
                 Labels = labels;
+                _keys = keys;
             }
 
             public string PrimaryKey { get; }
@@ -107,8 +112,8 @@ namespace UnityEngine.AddressableAssets
 
             public Object CreatePlaceholder()
             {
-                if (ResourceType == typeof(GameObject))
-                    return new GameObject(PrimaryKey) { IsPlaceholder = true, IsAsset = true };
+                if (ResourceType == typeof(GameObject) || typeof(Component).IsAssignableFrom(ResourceType))
+                    return new GameObject(PrimaryKey) { IsPlaceholder = true, IsAsset = true, PlaceholderKeys = _keys };
                 var asset = (Object)Activator.CreateInstance(ResourceType, true);
                 asset.name = PrimaryKey;
                 return asset;

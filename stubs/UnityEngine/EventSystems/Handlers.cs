@@ -11,6 +11,10 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
+        public PointerEventData(EventSystem eventSystem)
+        {
+        }
+
         public Vector2 position { get; set; }
     }
 

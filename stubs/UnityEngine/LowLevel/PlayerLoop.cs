@@ -35,7 +35,8 @@ namespace UnityEngine.LowLevel
                     System(typeof(UnityEngine.PlayerLoop.EarlyUpdate.UpdatePreloading), EngineLoop.RunScheduled)),
                 System(typeof(UnityEngine.PlayerLoop.FixedUpdate),
                     System(typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate), EngineLoop.RunFixedUpdate)),
-                System(typeof(UnityEngine.PlayerLoop.PreUpdate)),
+                System(typeof(UnityEngine.PlayerLoop.PreUpdate),
+                    System(typeof(UnityEngine.PlayerLoop.PreUpdate.NewInputUpdate), InputSystem.InputAction.UpdateAll)),
                 System(typeof(UnityEngine.PlayerLoop.Update),
                     System(typeof(UnityEngine.PlayerLoop.Update.ScriptRunBehaviourUpdate), EngineLoop.RunUpdate),
                     System(typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedDynamicFrameRate), EngineLoop.RunCoroutines),
@@ -81,6 +82,9 @@ namespace UnityEngine.PlayerLoop
 
     public struct PreUpdate
     {
+        public struct NewInputUpdate
+        {
+        }
     }
 
     public struct Update

@@ -4,6 +4,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
+    [RequireComponent(typeof(RectTransform))]
     public class UIBehaviour : MonoBehaviour
     {
     }
@@ -18,6 +19,10 @@ namespace UnityEngine.UI
         private event UnityAction DirtyVertices;
 
         public virtual Color color { get; set; } = new Color(1, 1, 1);
+        public virtual Material material { get; set; }
+
+        /// <summary>A graphic requires a RectTransform in Unity; a plain Transform is replaced on first ask.</summary>
+        public RectTransform rectTransform => transform as RectTransform ?? gameObject.AddComponent<RectTransform>();
 
         public void RegisterDirtyLayoutCallback(UnityAction action) => DirtyLayout += action;
         public void UnregisterDirtyLayoutCallback(UnityAction action) => DirtyLayout -= action;

@@ -4,6 +4,8 @@ using UniRx;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
+using Game.Units;
+using Game.Systems;
 
 
 namespace Game.Structures.UI

@@ -1,6 +1,5 @@
 using Game.Utils.MonoState.Core;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace Game.Utils.MonoState.Elements {
     /// <summary>

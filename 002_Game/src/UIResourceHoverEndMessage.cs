@@ -1,0 +1,9 @@
+namespace Game
+{
+    /// <summary>
+    /// The pointer left the hovered resource.
+    /// </summary>
+    public struct UIResourceHoverEndMessage
+    {
+    }
+}

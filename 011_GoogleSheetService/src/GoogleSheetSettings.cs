@@ -1,0 +1,14 @@
+using System.IO;
+using UnityEngine;
+
+namespace GoogleSheetService
+{
+    /// <summary>
+    /// Where the sheets are read from: a folder holding one "&lt;sheet name&gt;.csv" file per
+    /// sheet. The sheets were once downloaded from Google; they now ship with the game.
+    /// </summary>
+    public class GoogleSheetSettings
+    {
+        public string SheetsFolder = Path.Combine(Application.dataPath, "Data");
+    }
+}

@@ -1,0 +1,167 @@
+using System.IO;
+using System.Linq;
+using EntityService;
+using LocalizationService;
+using Services;
+using TMPro;
+using UIService;
+using UniRx;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Job 8 in a started game: the HUD's category tabs open the building grid, and a building
+    /// picked there starts its placement.
+    /// </summary>
+    public class BuildMenuTests
+    {
+        private const string Crusher = "limestone_crusher";
+
+        // Remove once a started game reaches the HUD (see the report of issue 10).
+        private const string WaitsForTheStart =
+            "waits for the issue-9 start: AppInstaller's pools fill before their dependencies exist, and the " +
+            "ButtonsProvider placeholders have no buttons for their keys";
+
+        private DiContainer _container;
+        private GameplayEntity _gameplay;
+        private IConstructionSelectionEntity _selection;
+
+        public BuildMenuTests()
+        {
+            EngineLoop.Reset();
+        }
+
+        [Fact(Skip = WaitsForTheStart)]
+        public void ChoosingACategoryAndABuildingPutsItsIdInTheSelectionAndEntersPlacement()
+        {
+            StartGame();
+            Click(CategoryTab("category_production"));
+            Assert.True(Window<UIBuildTabItemsWindow>().gameObject.activeSelf);
+
+            Click(BuildingCell(Crusher));
+
+            Assert.Equal(Crusher, _selection.SelectedStructureIdProperty.Value);
+            Assert.Equal(-1, CategoryIndex);
+            Assert.False(Window<UIBuildTabItemsWindow>().gameObject.activeSelf);
+            // BuildingModeBuildSelectionState shows the placement help for the chosen building.
+            Assert.True(Window<BuildingModeHelpWindow>().gameObject.activeSelf);
+        }
+
+        [Fact(Skip = WaitsForTheStart)]
+        public void CancellingPlacementReopensTheLastCategory()
+        {
+            StartGame();
+            Click(CategoryTab("category_production"));
+            Click(BuildingCell(Crusher));
+
+            Mouse.current.rightButton = true;
+            EngineLoop.Step();
+            Mouse.current.rightButton = false;
+            EngineLoop.Step();
+
+            Assert.Equal("undefined", _selection.SelectedStructureIdProperty.Value);
+            Assert.Equal(0, CategoryIndex);
+            Assert.True(Window<UIBuildTabItemsWindow>().gameObject.activeSelf);
+            Assert.False(Window<BuildingModeHelpWindow>().gameObject.activeSelf);
+            Assert.Single(Cells(Crusher));
+        }
+
+        /// <summary>
+        /// The menu locks a tab by its localized name, which no English name matches, so the
+        /// locked tab comes straight from the game's pool.
+        /// </summary>
+        [Fact]
+        public void ALockedCategoryIgnoresTheClick()
+        {
+            var container = new DiContainer();
+            Frames.Await(UICategoryButton.InitPool(container, new GameObject("AssetProvider").AddComponent<AssetProvider>()));
+            var clicks = 0;
+            var protocol = new UICategoryButtonProtocol
+            {
+                CategoryId = "category_storage",
+                CategoryName = "Хранение",
+                IsLocked = true,
+                Parent = new GameObject("CategoryContainer").transform,
+                SelectedCommand = new ReactiveCommand<bool>(),
+                ClickCommand = new ReactiveCommand<string>(),
+                DespawnCommand = new ReactiveCommand(),
+                CompositeDisposable = new CompositeDisposable()
+            };
+            protocol.ClickCommand.Subscribe(_ => clicks++);
+
+            Click(container.Resolve<UICategoryButton.Factory>().Create(protocol));
+
+            Assert.Equal(0, clicks);
+        }
+
+        private int CategoryIndex => _gameplay.Stats.Get<int>(GameplayEntity.BuildModeCategoryIndex).Value;
+
+        private T Window<T>() where T : UISimpleWindow => _container.Resolve<IUIService>().Get<T>();
+
+        /// <summary>
+        /// The tabs are spawned under the tab window in the order of BuildCategories.
+        /// </summary>
+        private Component CategoryTab(string categoryId) =>
+            Window<UIBuildTabMenuWindow>().CategoryContainer.GetChild(_gameplay.BuildCategories.IndexOf(categoryId));
+
+        private Component BuildingCell(string modelId) => Cells(modelId).Single();
+
+        private UIBuildingCellView[] Cells(string modelId)
+        {
+            var name = _container.Resolve<ILocalization>().Get(LocalizationKeys.ToBuildingName(modelId));
+            return Window<UIBuildTabItemsWindow>().CellsContainer.GetComponentsInChildren<UIBuildingCellView>()
+                .Where(cell => cell.GetComponentsInChildren<TextMeshProUGUI>().Any(label => label.text == name))
+                .ToArray();
+        }
+
+        private static void Click(Component view)
+        {
+            view.GetComponentInChildren<Button>().onClick.Invoke();
+            EngineLoop.Step();
+        }
+
+        /// <summary>
+        /// The scene as example/GameScene builds it, then the player's way in: Play on the main
+        /// screen, with the tutorial skipped (as Dev_DevelopFlagsSetter does), until the build
+        /// tabs are on the HUD.
+        /// </summary>
+        private void StartGame()
+        {
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            EngineLoop.Start();
+
+            var cameraView = Object.Instantiate(Resources.Load<GameObject>("CameraView"));
+            var cameraContainer = new GameObject("cameraContainer");
+            cameraContainer.transform.SetParent(cameraView.transform, false);
+            var camera = new GameObject("targetCamera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
+            camera.transform.SetParent(cameraContainer.transform, false);
+            Object.Instantiate(Resources.Load<GameObject>("UILoaderWindow")).tag = "UILoaderWindow";
+            Object.Instantiate(Resources.Load<GameObject>("IdleRoom")).tag = "IdleRoom";
+
+            var project = new GameObject("ProjectContext");
+            project.AddComponent<ProjectInstaller>();
+            project.AddComponent<ProjectContext>();
+            var scene = new GameObject("SceneContext");
+            scene.AddComponent<AppInstaller>();
+            var container = scene.AddComponent<SceneContext>().Container;
+
+            Frames.Until(() => Object.FindObjectOfType<UIMainScreenWindow>() != null, 2000);
+            container.Resolve<IFlagsManager>().AddFlag<SkipTutorialFlag>();
+            var mainScreen = container.Resolve<IUIService>().Get<UIMainScreenWindow>();
+            mainScreen.GetComponentsInChildren<Button>().First(button => button.gameObject.name == "playButton")
+                .onClick.Invoke();
+
+            Frames.Until(() => Object.FindObjectOfType<UIBuildTabMenuWindow>() != null, 2000);
+            _container = container;
+            var entityStorage = container.Resolve<EntityStorage>();
+            _gameplay = entityStorage.GetSingleByType<GameplayEntity>();
+            _selection = entityStorage.GetSingleByType<IConstructionSelectionEntity>();
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using System.Linq;
+using CommandService;
+using EntityService;
+using GoogleSheetService;
+using LocalizationService;
+using ModelService;
+using Services;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>The startup steps that read the shipped tables: models, localization and the command registry.</summary>
+    public class DataTests
+    {
+        private readonly DiContainer _container;
+
+        public DataTests()
+        {
+            EngineLoop.Reset();
+            EngineLoop.Start();
+            _container = new DiContainer();
+            // As AppInstaller binds them.
+            _container.Bind<IModelStorage>().To<ModelStorage>().AsSingle();
+            _container.Bind<ICommandStorage>().To<CommandStorage>().AsSingle();
+            _container.Bind<IFlagsManager>().To<FlagsManager>().AsSingle();
+            _container.Bind<EntityStorage>().AsSingle();
+            GoogleSheetServiceInstaller.Install(_container);
+            LocalizationInstaller.Install(_container);
+        }
+
+        private void Run(CommandQueue queue)
+        {
+            var done = false;
+            queue.AllCommandsDone += (_, _) => done = true;
+            queue.StartExecute();
+            Frames.Until(() => done);
+        }
+
+        [Fact]
+        public void ModelStepFillsTheModelStorageFromTheShippedTables()
+        {
+            var queue = _container.Instantiate<CommandQueue>();
+            ModelsLoader.LoadModels(queue);
+            Run(queue);
+
+            var models = _container.Resolve<IModelStorage>();
+            var crusher = models.GetItem<StructureModel>(StructureKeys.LimestoneCrusher);
+            Assert.Equal(new Vector2Int(3, 3), crusher.Size);
+            Assert.Equal(BuildingCategoryKeys.Production, crusher.Category);
+
+            var calcination = models.GetItem<RecipeModel>(RecipeKeys.CalcinationRecipeKey);
+            Assert.Equal(("crushed_limestone", 2), (calcination.InputResources.Single().Type, calcination.InputResources.Single().Volume));
+            Assert.Equal("quicklime", calcination.OutputResources.Single().Type);
+            Assert.Equal(new[] { ProcessParameter.Temperature, ProcessParameter.Pressure }, calcination.Conditions.Select(condition => condition.Parameter));
+
+            var storageSlot = models.GetItem<StructureLockMapModel>(StructureKeys.LimestoneStorage).FixedPositions.Single();
+            Assert.Equal((new Vector2Int(10, 5), CellSide.Forward, true), (storageSlot.GridPos, storageSlot.Orientation, storageSlot.IsPrebuilded));
+
+            Assert.Equal(1000, models.GetSingle<SessionCurrencyModel>().EnergyHoney);
+        }
+
+        [Fact]
+        public void LocalizationGivesTheEnglishTextAndAMissingKeyItself()
+        {
+            var localization = _container.Resolve<ILocalization>();
+            localization.SetLanguage(Language.English);
+
+            Assert.Equal("Conveyor belt", localization.Get(LocalizationKeys.ToBuildingName(StructureKeys.ConveyorBelt)));
+            Assert.Equal("no_such_key", localization.Get("no_such_key"));
+        }
+
+        // LaunchCommand and ErectStartBuildingsCommand do not compile yet, so the registry is checked through commands
+        // that do: one that keeps a model storage from its constructor, and one run by its Id.
+        [Fact]
+        public void RegistryRunsBeforeTheModelsAndItsCommandsStillSeeThem()
+        {
+            // Services that the other commands only keep from their constructors; these two commands never touch them.
+            _container.Bind<ISpriteAssetManager>().FromInstance(null);
+            _container.Bind<UIService.IUIService>().FromInstance(null);
+            _container.Bind<Game.SaveLoadModule.IProgressService>().FromInstance(null);
+            _container.Bind<Game.UserData.SettingsData>().FromInstance(null);
+            _container.Bind<Game.UI.UIWorldSpaceMarkerCellView.Factory>().FromInstance(null);
+            var queue = _container.Instantiate<CommandQueue>();
+            queue.AddCommand<GetAllCommandsCommand>();
+            ModelsLoader.LoadModels(queue);
+            Run(queue);
+
+            var commands = _container.Resolve<ICommandStorage>();
+            var buildable = commands.Get<FormBuildableStructuresListCommand>().Execute();
+            Assert.Contains(buildable, info => info.ModelId == StructureKeys.LimestoneBurner && info.CategoryId == BuildingCategoryKeys.Production);
+
+            Frames.Await(commands.Execute("InitSessionDataCommand"));
+            var session = _container.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>();
+            Assert.Equal(1000f, session.Currency.Get<float>(SessionDataKeys.EnergyHoney).Value);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System.IO;
+using System.Linq;
+using Example;
+using Game;
+using UIService;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The game booted exactly as the start boots it (example/GameScene), run to its main screen; Play then goes on
+    /// into gameplay as a click on the Play button would.
+    /// </summary>
+    public class StartedGame
+    {
+        public DiContainer Container { get; private set; }
+
+        public static StartedGame Boot()
+        {
+            EngineLoop.Reset();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            GameScene.Create();
+            var game = new StartedGame { Container = Object.FindObjectOfType<SceneContext>().Container };
+            Frames.Until(() => Object.FindObjectOfType<UIMainScreenWindow>() != null, 2000);
+            return game;
+        }
+
+        public T Resolve<T>() => Container.Resolve<T>();
+
+        /// <summary>Clicks Play and runs frames until the HUD of the gameplay is up.</summary>
+        public void Play()
+        {
+            var mainScreen = Resolve<IUIService>().Get<UIMainScreenWindow>();
+            mainScreen.GetComponentsInChildren<Button>().First(button => button.name == "playButton").onClick.Invoke();
+            Frames.Until(() => Object.FindObjectOfType<UIGameHudWindow>() != null, 2000);
+        }
+    }
+}

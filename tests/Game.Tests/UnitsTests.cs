@@ -1,0 +1,152 @@
+using System.IO;
+using System.Linq;
+using CommandService;
+using EntityService;
+using Game.Structures.UI;
+using Game.Units;
+using Game.WorkShift;
+using Services;
+using TMPro;
+using UIService;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Zenject;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs 13 and 19 and the workers of a started game: units come from the new progress, walk
+    /// into the idle room, build on the urgent marker and service their scheduled structures.
+    /// </summary>
+    public class UnitsTests
+    {
+        private const string Crusher = "limestone_crusher";
+
+        private readonly DiContainer _container;
+        private readonly EntityStorage _entities;
+        private readonly WorkShiftEntity _workShift;
+
+        public UnitsTests()
+        {
+            EngineLoop.Reset();
+            _container = StartGame();
+            _entities = _container.Resolve<EntityStorage>();
+            _workShift = _entities.GetSingleByType<WorkShiftEntity>();
+        }
+
+        [Fact]
+        public void AStartedGameHasItsUnitsStandingInTheIdleRoom()
+        {
+            var room = GameObject.FindWithTag("IdleRoom").GetComponent<Game.IdleRoom.IdleRoomView>();
+            var onShift = _workShift.GetCurrentUnits().ToArray();
+            var offShift = _workShift.UnitSchedules.Keys.Except(onShift).ToArray();
+
+            Assert.Equal(4, _workShift.UnitSchedules.Count);
+            Assert.NotEmpty(onShift);
+            Frames.Until(() => onShift.All(unit => unit.Stats.Get<bool>(UnitEntity.IsIdle).Value
+                && Vector3.Distance(Agent(unit).position, room.Center.position) < 1f), 6000);
+            // The other shift walks out through the exit and is hidden.
+            Frames.Until(() => offShift.All(unit => !unit.Transform.gameObject.activeSelf), 6000);
+        }
+
+        [Fact]
+        public void TheUrgentMarkerSendsAUnitThatConstructsTheBuilding()
+        {
+            var structure = PlaceCrusher(instantConstruction: false);
+            Assert.Equal(ModularStructureStateId.Constructing, State(structure));
+
+            Click(Object.FindObjectsOfType<UIUrgentView>().Single(), "button");
+            var unitButton = Object.FindObjectsOfType<UIUnitButton>().First();
+            Click(unitButton, "button");
+
+            var worker = _entities.GetSingleByType<Systems.UrgentWorkEntity>().WorkingUnits[structure];
+            Assert.Contains(worker, _workShift.GetCurrentUnits());
+            // Walking there, then one game minute a tick for ConstructionTime (10) minutes.
+            Frames.Until(() => State(structure) == ModularStructureStateId.Active, 20000);
+            Assert.True(structure.IsConstructed);
+        }
+
+        [Fact]
+        public void AStructureAddedToAWorkersScheduleIsServicedByThatWorkerInItsHours()
+        {
+            var structure = PlaceCrusher(instantConstruction: true);
+            var busy = (BusyModule)structure.Modules[StructureModuleType.Busy];
+            var worker = _workShift.GetCurrentSchedule().Keys.First();
+
+            var ui = _container.Resolve<IUIService>();
+            Click(ui.Get<UIWorkShiftButtonWindow>(), "button");
+            var workerName = worker.Stats.Get<string>(UnitEntity.NameKey).Value;
+            var row = Object.FindObjectsOfType<UIScheduleUnitInfo>()
+                .Single(view => view.GetComponentsInChildren<TextMeshProUGUI>().Any(text => text.text == workerName));
+            Click(row, "addButton");
+            Click(Object.FindObjectsOfType<UIScheduleStructureInfo>().Single(), "button");
+
+            // The shift starts at 8 and the game at 9, so the crusher's 5 service hours run now.
+            var work = _workShift.UnitSchedules[worker].Works.Single();
+            Assert.Equal((8, 5), (work.StartTime, work.Duration));
+            Frames.Until(() => worker.Stats.Get<bool>(UnitEntity.IsBusy).Value, 6000);
+            Assert.Same(worker, busy.AssignedUnitEntity);
+        }
+
+        private ModularStructure PlaceCrusher(bool instantConstruction)
+        {
+            var commands = _container.Resolve<ICommandStorage>();
+            return (ModularStructure)commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = Crusher,
+                InitialCellPos = new Vector2Int(9, 11),
+                Orientation = CellSide.Forward,
+                InstantConstruction = instantConstruction,
+            });
+        }
+
+        private static ModularStructureStateId State(ModularStructure structure) =>
+            ((StatesModule)structure.Modules[StructureModuleType.Controller]).StateProperty.Value;
+
+        /// <summary>
+        /// The unit's agent is what walks; on the unit's prefab it is the view's own object.
+        /// </summary>
+        private static Transform Agent(UnitEntity unit) => unit.Stats.Get<UnitView>(UnitEntity.ViewKey).Value.AIPath.transform;
+
+        private static void Click(Component parent, string name) =>
+            parent.GetComponentsInChildren<Button>().First(button => button.gameObject.name == name).onClick.Invoke();
+
+        /// <summary>
+        /// The start as a new user has it: the scene's root objects, the installers, Play on the
+        /// main screen, without the tutorial. Until the lead's boot helper lands this repeats the
+        /// one in BuildMenuTests.
+        /// </summary>
+        private static DiContainer StartGame()
+        {
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            EngineLoop.Start();
+
+            var cameraView = Object.Instantiate(Resources.Load<GameObject>("CameraView"));
+            var cameraContainer = new GameObject("cameraContainer");
+            cameraContainer.transform.SetParent(cameraView.transform, false);
+            var camera = new GameObject("targetCamera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
+            camera.transform.SetParent(cameraContainer.transform, false);
+            Object.Instantiate(Resources.Load<GameObject>("UILoaderWindow")).tag = "UILoaderWindow";
+            Object.Instantiate(Resources.Load<GameObject>("IdleRoom")).tag = "IdleRoom";
+
+            var project = new GameObject("ProjectContext");
+            project.AddComponent<ProjectInstaller>();
+            project.AddComponent<ProjectContext>();
+            var scene = new GameObject("SceneContext");
+            scene.AddComponent<AppInstaller>();
+            var container = scene.AddComponent<SceneContext>().Container;
+
+            Frames.Until(() => Object.FindObjectOfType<UIMainScreenWindow>() != null, 2000);
+            container.Resolve<IFlagsManager>().AddFlag<SkipTutorialFlag>();
+            var mainScreen = container.Resolve<IUIService>().Get<UIMainScreenWindow>();
+            mainScreen.GetComponentsInChildren<Button>().First(button => button.gameObject.name == "playButton")
+                .onClick.Invoke();
+
+            Frames.Until(() => container.Resolve<EntityStorage>().HasByType<WorkShiftEntity>()
+                && Object.FindObjectOfType<UIWorkShiftButtonWindow>() != null, 2000);
+            return container;
+        }
+    }
+}
