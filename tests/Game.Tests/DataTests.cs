@@ -71,28 +71,18 @@ namespace Game.Tests
             Assert.Equal("no_such_key", localization.Get("no_such_key"));
         }
 
-        // LaunchCommand and ErectStartBuildingsCommand do not compile yet, so the registry is checked through commands
-        // that do: one that keeps a model storage from its constructor, and one run by its Id.
         [Fact]
         public void RegistryRunsBeforeTheModelsAndItsCommandsStillSeeThem()
         {
-            // Services that the other commands only keep from their constructors; these two commands never touch them.
-            _container.Bind<ISpriteAssetManager>().FromInstance(null);
-            _container.Bind<UIService.IUIService>().FromInstance(null);
-            _container.Bind<Game.SaveLoadModule.IProgressService>().FromInstance(null);
-            _container.Bind<Game.UserData.SettingsData>().FromInstance(null);
-            _container.Bind<Game.UI.UIWorldSpaceMarkerCellView.Factory>().FromInstance(null);
-            var queue = _container.Instantiate<CommandQueue>();
-            queue.AddCommand<GetAllCommandsCommand>();
-            ModelsLoader.LoadModels(queue);
-            Run(queue);
+            var game = StartedGame.Boot();
 
-            var commands = _container.Resolve<ICommandStorage>();
+            var commands = game.Resolve<ICommandStorage>();
+            Assert.NotNull(commands.Get<LaunchCommand>());
             var buildable = commands.Get<FormBuildableStructuresListCommand>().Execute();
             Assert.Contains(buildable, info => info.ModelId == StructureKeys.LimestoneBurner && info.CategoryId == BuildingCategoryKeys.Production);
 
             Frames.Await(commands.Execute("InitSessionDataCommand"));
-            var session = _container.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>();
+            var session = game.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>();
             Assert.Equal(1000f, session.Currency.Get<float>(SessionDataKeys.EnergyHoney).Value);
         }
     }

@@ -1,0 +1,102 @@
+using System.Linq;
+using CommandService;
+using EntityService;
+using Game.SaveLoadModule;
+using Services;
+using UniRx;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The grid, the pools, placement, storages and saving, in a game past its Play button.</summary>
+    public class GameplayTests
+    {
+        private readonly StartedGame _game;
+        private readonly ICommandStorage _commands;
+        private readonly SceneLocationEntity _location;
+
+        public GameplayTests()
+        {
+            _game = StartedGame.Boot();
+            _game.Resolve<IFlagsManager>().AddFlag<SkipTutorialFlag>();
+            _game.Play();
+            _commands = _game.Resolve<ICommandStorage>();
+            _location = _game.Resolve<EntityStorage>().GetSingleByType<SceneLocationEntity>();
+        }
+
+        [Fact]
+        public void ScreenPointTurnsIntoTheGridCellUnderIt()
+        {
+            var cell = new Vector2Int(12, 7);
+            var world = _commands.Get<DefineGridCoordinatesCommand>().GridToWorldPosition(_location, cell, true);
+            var screen = Camera.main.WorldToScreenPoint(world);
+
+            Assert.True(_commands.Get<CastClickRayCommand>().ScreenPointToGridPos(screen, out var gridPos));
+            Assert.Equal(cell, gridPos);
+        }
+
+        [Fact]
+        public void PooledViewSpawnsWithItsProtocolAndReturnsToItsGroup()
+        {
+            var parent = new GameObject("parent").transform;
+            var despawn = new ReactiveCommand();
+            var protocol = new StructureViewProtocol
+            {
+                Parent = parent, Position = new Vector3(4, 0, 6), Scale = Vector3.one, DespawnCommand = despawn
+            };
+
+            var view = _game.Resolve<StructureView.Factory>().Create(protocol);
+            Assert.True(view.gameObject.activeInHierarchy);
+            Assert.Same(parent, view.transform.parent);
+            Assert.Equal(new Vector3(4, 0, 6), view.transform.position);
+
+            despawn.Execute();
+            Assert.False(view.gameObject.activeSelf);
+            Assert.Equal("StructureView", view.transform.parent.name);
+            Assert.Same(view, _game.Resolve<StructureView.Factory>().Create(protocol));
+        }
+
+        [Fact]
+        public void PlacedStructureTakesItsCellsAndASecondPlacementThereIsRefused()
+        {
+            var check = _commands.Get<CheckBuildingConstructionConditionsCommand>();
+            var cell = new Vector2Int(9, 11);
+            Assert.True(check.IsConstructionAvailable(StructureKeys.LimestoneCrusher, _location, cell, CellSide.Forward));
+
+            _commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = StructureKeys.LimestoneCrusher, InitialCellPos = cell, Orientation = CellSide.Forward
+            });
+
+            Assert.Equal(StructureKeys.LimestoneCrusher, _location.OccupatedCells[cell].ModelId);
+            Assert.False(check.IsConstructionAvailable(StructureKeys.LimestoneCrusher, _location, cell, CellSide.Forward));
+        }
+
+        [Fact]
+        public void ProducerStoragesHoldItsRecipesResources()
+        {
+            var config = _game.Resolve<StorageConfigsManager>().GetStorageConfig(StructureKeys.LimestoneBurner);
+
+            Assert.True(config.HaveInputStorage && config.HaveOutputStorage);
+            Assert.Equal(new[] { "crushed_limestone" }, config.InputStorageCapacity.Keys);
+            Assert.Equal(new[] { "quicklime" }, config.OutputStorageCapacity.Keys);
+            Assert.False(_game.Resolve<StorageConfigsManager>().GetStorageConfig(StructureKeys.LimestoneStorage).HaveInputStorage);
+        }
+
+        [Fact]
+        public void SavedProgressLoadsBack()
+        {
+            var progress = _game.Resolve<IProgressService>();
+            _commands.Get<SaveProgressCommand>().SaveProgress();
+            var saved = progress.Progress;
+            progress.Progress = null;
+
+            Assert.True(_commands.Get<LoadProgressCommand>().LoadProgress());
+            Assert.Equal(saved.TimeData, progress.Progress.TimeData);
+            Assert.Equal(saved.UnitsData.Select(unit => (unit.Id, unit.ModelId, unit.Position.x, unit.Position.z)),
+                progress.Progress.UnitsData.Select(unit => (unit.Id, unit.ModelId, unit.Position.x, unit.Position.z)));
+            Assert.Equal(saved.QuestProgressData.Count, progress.Progress.QuestProgressData.Count);
+        }
+    }
+}
