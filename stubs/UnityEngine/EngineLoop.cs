@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's main loop. Not a Unity API: the host (the example or a test) calls Step() for each
 // frame. A frame advances Time by 1/60 s (scaled by Time.timeScale) and runs the PlayerLoop systems in order:
-// FixedUpdate, Start and Update, coroutines, LateUpdate, end-of-frame coroutines, then deferred Destroy.
+// FixedUpdate, the input update, Start and Update, coroutines, LateUpdate, end-of-frame coroutines, then deferred Destroy.
 using System;
 using System.Collections.Generic;
 using System.Linq;

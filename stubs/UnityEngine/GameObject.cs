@@ -129,8 +129,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Null serialized Component and GameObject fields of a placeholder's component get the descendant named like
-        /// the field (as a scene or prefab would wire it); else a component that is neither a transform nor a UI part
-        /// sits on the object itself, and the rest on a new blank child of that name. An abstract field type gets its
+        /// the field (as a scene or prefab would wire it); else a field named "...Prefab" gets a blank prefab asset of its
+        /// own, a component that is neither a transform nor a UI part sits on the object itself, and the rest on a new
+        /// blank child of that name. An abstract field type gets its
         /// first concrete subclass. Arrays and lists start empty, and a serializable class gets an instance filled
         /// the same way.
         /// </summary>
@@ -167,6 +168,12 @@ namespace UnityEngine
                     if (fieldType == null || (fieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(fieldType)))
                         continue;
                     var name = field.Name.TrimStart('_');
+                    if (name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase) && !SelfAndDescendants().Skip(1).Any(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        var prefab = new GameObject(name) { IsPlaceholder = true, IsAsset = true };
+                        field.SetValue(component, fieldType == typeof(GameObject) ? prefab : prefab.GetComponent(fieldType));
+                        continue;
+                    }
                     if (typeof(Component).IsAssignableFrom(fieldType) && !typeof(Transform).IsAssignableFrom(fieldType) && !typeof(EventSystems.UIBehaviour).IsAssignableFrom(fieldType)
                         && !SelfAndDescendants().Skip(1).Any(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase)))
                     {

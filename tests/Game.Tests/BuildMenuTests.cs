@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using EntityService;
 using LocalizationService;
@@ -22,11 +21,6 @@ namespace Game.Tests
     {
         private const string Crusher = "limestone_crusher";
 
-        // Remove once a started game reaches the HUD (see the report of issue 10).
-        private const string WaitsForTheStart =
-            "waits for the issue-9 start: AppInstaller's pools fill before their dependencies exist, and the " +
-            "ButtonsProvider placeholders have no buttons for their keys";
-
         private DiContainer _container;
         private GameplayEntity _gameplay;
         private IConstructionSelectionEntity _selection;
@@ -36,7 +30,7 @@ namespace Game.Tests
             EngineLoop.Reset();
         }
 
-        [Fact(Skip = WaitsForTheStart)]
+        [Fact]
         public void ChoosingACategoryAndABuildingPutsItsIdInTheSelectionAndEntersPlacement()
         {
             StartGame();
@@ -52,7 +46,7 @@ namespace Game.Tests
             Assert.True(Window<BuildingModeHelpWindow>().gameObject.activeSelf);
         }
 
-        [Fact(Skip = WaitsForTheStart)]
+        [Fact]
         public void CancellingPlacementReopensTheLastCategory()
         {
             StartGame();
@@ -69,6 +63,20 @@ namespace Game.Tests
             Assert.True(Window<UIBuildTabItemsWindow>().gameObject.activeSelf);
             Assert.False(Window<BuildingModeHelpWindow>().gameObject.activeSelf);
             Assert.Single(Cells(Crusher));
+        }
+
+        [Fact]
+        public void ClosingTheGridEndsBuildModeWithNothingChosen()
+        {
+            StartGame();
+            Click(CategoryTab("category_production"));
+
+            Click(Window<UIBuildTabItemsWindow>().ButtonsProvider.GetButtonRect("close"));
+
+            Assert.Equal(string.Empty, _selection.SelectedStructureIdProperty.Value);
+            Assert.Equal(-1, CategoryIndex);
+            Assert.False(_gameplay.Stats.Get<bool>(GameplayEntity.BuildModeKey).Value);
+            Assert.False(Window<UIBuildTabItemsWindow>().gameObject.activeSelf);
         }
 
         /// <summary>
@@ -126,40 +134,18 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The scene as example/GameScene builds it, then the player's way in: Play on the main
-        /// screen, with the tutorial skipped (as Dev_DevelopFlagsSetter does), until the build
-        /// tabs are on the HUD.
+        /// The player's way in: Play on the main screen, with the tutorial skipped (as
+        /// Dev_DevelopFlagsSetter does), until the build tabs are on the HUD.
         /// </summary>
         private void StartGame()
         {
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            EngineLoop.Start();
-
-            var cameraView = Object.Instantiate(Resources.Load<GameObject>("CameraView"));
-            var cameraContainer = new GameObject("cameraContainer");
-            cameraContainer.transform.SetParent(cameraView.transform, false);
-            var camera = new GameObject("targetCamera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>();
-            camera.transform.SetParent(cameraContainer.transform, false);
-            Object.Instantiate(Resources.Load<GameObject>("UILoaderWindow")).tag = "UILoaderWindow";
-            Object.Instantiate(Resources.Load<GameObject>("IdleRoom")).tag = "IdleRoom";
-
-            var project = new GameObject("ProjectContext");
-            project.AddComponent<ProjectInstaller>();
-            project.AddComponent<ProjectContext>();
-            var scene = new GameObject("SceneContext");
-            scene.AddComponent<AppInstaller>();
-            var container = scene.AddComponent<SceneContext>().Container;
-
-            Frames.Until(() => Object.FindObjectOfType<UIMainScreenWindow>() != null, 2000);
-            container.Resolve<IFlagsManager>().AddFlag<SkipTutorialFlag>();
-            var mainScreen = container.Resolve<IUIService>().Get<UIMainScreenWindow>();
-            mainScreen.GetComponentsInChildren<Button>().First(button => button.gameObject.name == "playButton")
-                .onClick.Invoke();
-
+            var game = StartedGame.Boot();
+            game.Resolve<IFlagsManager>().AddFlag<SkipTutorialFlag>();
+            game.Play();
             Frames.Until(() => Object.FindObjectOfType<UIBuildTabMenuWindow>() != null, 2000);
-            _container = container;
-            var entityStorage = container.Resolve<EntityStorage>();
+
+            _container = game.Container;
+            var entityStorage = game.Resolve<EntityStorage>();
             _gameplay = entityStorage.GetSingleByType<GameplayEntity>();
             _selection = entityStorage.GetSingleByType<IConstructionSelectionEntity>();
         }

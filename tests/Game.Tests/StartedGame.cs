@@ -1,9 +1,14 @@
+using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
 using Example;
 using Game;
 using UIService;
+using UniRx;
 using UnityEngine;
+using UnityEngine.LowLevel;
 using UnityEngine.UI;
 using Zenject;
 
@@ -19,7 +24,7 @@ namespace Game.Tests
 
         public static StartedGame Boot()
         {
-            EngineLoop.Reset();
+            NewProcess();
             Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
             GameScene.Create();
             var game = new StartedGame { Container = Object.FindObjectOfType<SceneContext>().Container };
@@ -28,6 +33,19 @@ namespace Game.Tests
         }
 
         public T Resolve<T>() => Container.Resolve<T>();
+
+        /// <summary>
+        /// What a new run of the game starts without: the engine's objects, the awaits still pending in UniTask's
+        /// runners, and the subscribers of the static MessageBroker.
+        /// </summary>
+        private static void NewProcess()
+        {
+            EngineLoop.Reset();
+            var playerLoop = PlayerLoop.GetCurrentPlayerLoop();
+            PlayerLoopHelper.Initialize(ref playerLoop);
+            var notifiers = typeof(MessageBroker).GetField("notifiers", BindingFlags.Instance | BindingFlags.NonPublic);
+            ((IDictionary)notifiers.GetValue(MessageBroker.Default)).Clear();
+        }
 
         /// <summary>Clicks Play and runs frames until the HUD of the gameplay is up.</summary>
         public void Play()

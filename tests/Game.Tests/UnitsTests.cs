@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using CommandService;
 using EntityService;
@@ -29,8 +28,10 @@ namespace Game.Tests
 
         public UnitsTests()
         {
-            EngineLoop.Reset();
-            _container = StartGame();
+            var game = StartedGame.Boot();
+            game.Resolve<IFlagsManager>().AddFlag<SkipTutorialFlag>();
+            game.Play();
+            _container = game.Container;
             _entities = _container.Resolve<EntityStorage>();
             _workShift = _entities.GetSingleByType<WorkShiftEntity>();
         }
@@ -56,7 +57,8 @@ namespace Game.Tests
             var structure = PlaceCrusher(instantConstruction: false);
             Assert.Equal(ModularStructureStateId.Constructing, State(structure));
 
-            Click(Object.FindObjectsOfType<UIUrgentView>().Single(), "button");
+            var urgentWindow = _container.Resolve<IUIService>().Get<UIUrgentWorkWindow>();
+            Click(urgentWindow.GetComponentsInChildren<UIUrgentView>().Single(), "button");
             var unitButton = Object.FindObjectsOfType<UIUnitButton>().First();
             Click(unitButton, "button");
 
@@ -111,42 +113,5 @@ namespace Game.Tests
 
         private static void Click(Component parent, string name) =>
             parent.GetComponentsInChildren<Button>().First(button => button.gameObject.name == name).onClick.Invoke();
-
-        /// <summary>
-        /// The start as a new user has it: the scene's root objects, the installers, Play on the
-        /// main screen, without the tutorial. Until the lead's boot helper lands this repeats the
-        /// one in BuildMenuTests.
-        /// </summary>
-        private static DiContainer StartGame()
-        {
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            EngineLoop.Start();
-
-            var cameraView = Object.Instantiate(Resources.Load<GameObject>("CameraView"));
-            var cameraContainer = new GameObject("cameraContainer");
-            cameraContainer.transform.SetParent(cameraView.transform, false);
-            var camera = new GameObject("targetCamera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>();
-            camera.transform.SetParent(cameraContainer.transform, false);
-            Object.Instantiate(Resources.Load<GameObject>("UILoaderWindow")).tag = "UILoaderWindow";
-            Object.Instantiate(Resources.Load<GameObject>("IdleRoom")).tag = "IdleRoom";
-
-            var project = new GameObject("ProjectContext");
-            project.AddComponent<ProjectInstaller>();
-            project.AddComponent<ProjectContext>();
-            var scene = new GameObject("SceneContext");
-            scene.AddComponent<AppInstaller>();
-            var container = scene.AddComponent<SceneContext>().Container;
-
-            Frames.Until(() => Object.FindObjectOfType<UIMainScreenWindow>() != null, 2000);
-            container.Resolve<IFlagsManager>().AddFlag<SkipTutorialFlag>();
-            var mainScreen = container.Resolve<IUIService>().Get<UIMainScreenWindow>();
-            mainScreen.GetComponentsInChildren<Button>().First(button => button.gameObject.name == "playButton")
-                .onClick.Invoke();
-
-            Frames.Until(() => container.Resolve<EntityStorage>().HasByType<WorkShiftEntity>()
-                && Object.FindObjectOfType<UIWorkShiftButtonWindow>() != null, 2000);
-            return container;
-        }
     }
 }

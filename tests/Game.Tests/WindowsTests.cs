@@ -1,122 +1,83 @@
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using CommandService;
 using EntityService;
-using Game.UI;
-using GoogleSheetService;
-using LocalizationService;
-using ModelService;
 using Services;
 using TMPro;
 using UIService;
-using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using Xunit;
-using Zenject;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The tech card, demolish and resource pop-up windows, run through the game's own interactors on a container with
-    /// the bindings they need (the whole start comes with issue 9).
+    /// The tech card, demolish and resource pop-up windows in a started game (tutorial skipped), through the HUD and
+    /// the demolish interactor that GameplayLoopState adds.
     /// </summary>
     public class WindowsTests
     {
-        private readonly DiContainer _container;
+        private readonly StartedGame _game;
+        private readonly SceneLocationEntity _scene;
+        private readonly ICommandStorage _commands;
         private readonly IUIService _uiService;
 
         public WindowsTests()
         {
-            EngineLoop.Reset();
-            EngineLoop.Start();
-            var uiService = new UIService.UIService(new GameObject("AssetProvider").AddComponent<AssetProvider>());
-            Frames.Await(uiService.InitAsync());
-            _uiService = uiService;
-
-            _container = new DiContainer();
-            // As AppInstaller binds them.
-            _container.Bind<IModelStorage>().To<ModelStorage>().AsSingle();
-            _container.Bind<ICommandStorage>().To<CommandStorage>().AsSingle();
-            _container.Bind<IFlagsManager>().To<FlagsManager>().AsSingle();
-            _container.Bind<EntityStorage>().AsSingle();
-            _container.Bind<IUIService>().FromInstance(_uiService);
-            _container.Bind<ISpriteAssetManager>().To<SpriteAssetManager>().AsSingle();
-            GoogleSheetServiceInstaller.Install(_container);
-            LocalizationInstaller.Install(_container);
-            _container.Resolve<ILocalization>().SetLanguage(Language.English);
-
-            var queue = _container.Instantiate<CommandQueue>();
-            ModelsLoader.LoadModels(queue);
-            var loaded = false;
-            queue.AllCommandsDone += (_, _) => loaded = true;
-            queue.StartExecute();
-            Frames.Until(() => loaded);
-
-            _container.Resolve<EntityStorage>().RegisterEntity(new GameResourcesStorageEntity());
-            ((CommandStorage)_container.Resolve<ICommandStorage>()).Register(_container.Instantiate<GetUiElementProviderCommand>());
+            _game = StartedGame.Boot();
+            _game.Resolve<IFlagsManager>().AddFlag<SkipTutorialFlag>();
+            _game.Play();
+            _scene = _game.Resolve<EntityStorage>().GetSingleByType<SceneLocationEntity>();
+            _commands = _game.Resolve<ICommandStorage>();
+            _uiService = _game.Resolve<IUIService>();
         }
 
-        /// <summary>A burner with its production module, as ModularStructureBuilder gives it.</summary>
-        private ModularStructure Burner()
+        /// <summary>A finished burner on its plot of the lock map.</summary>
+        private ModularStructure BuildBurner()
         {
-            var burner = new ModularStructure("burner") { ModelId = StructureKeys.LimestoneBurner };
-            burner.Modules[StructureModuleType.Production] = _container.Instantiate<ProductionModuleBuilder>().Build(burner);
-            return burner;
-        }
-
-        /// <summary>
-        /// There are no prefab files: the buttons that a window's prefab would list in its ButtonsProvider are given here,
-        /// as its inspector would.
-        /// </summary>
-        private static Dictionary<string, Button> GiveButtons(IButtonsProvider provider, params string[] ids)
-        {
-            var buttonsInfo = (Dictionary<string, ButtonInfo>)typeof(ButtonsProvider)
-                .GetField("buttonsInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(provider);
-            var buttons = new Dictionary<string, Button>();
-            foreach (var id in ids.Prepend("close"))
+            return (ModularStructure)_commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
             {
-                var button = new GameObject(id).AddComponent<Button>();
-                button.transform.SetParent(((ButtonsProvider)provider).transform, false);
-                buttonsInfo[id] = new ButtonInfo { button = button, label = button.gameObject.AddComponent<TextMeshProUGUI>() };
-                buttons[id] = button;
-            }
-            return buttons;
+                ModelId = StructureKeys.LimestoneBurner,
+                InitialCellPos = new Vector2Int(9, 18),
+                Orientation = CellSide.Forward,
+                InstantConstruction = true
+            });
         }
 
-        private static List<string> HoveredResources(IEnumerable<UIResourceItemCellView> cells)
+        /// <summary>A left click at the screen point of a world position, one frame down and one up.</summary>
+        private static void Click(Vector3 world)
         {
-            var hovered = new List<string>();
-            using (MessageBroker.Default.Receive<UIResourceHoverStartMessage>().Subscribe(message => hovered.Add(message.ResourceId)))
-            {
-                foreach (var cell in cells)
-                    cell.OnPointerEnter(new PointerEventData(EventSystem.current));
-            }
-            return hovered.Where(id => id != null).ToList();
+            Mouse.current.position = Camera.main.WorldToScreenPoint(world);
+            Mouse.current.leftButton = true;
+            EngineLoop.Step();
+            Mouse.current.leftButton = false;
+            EngineLoop.Step();
         }
+
+        private UITechCardWindow OpenTechCard(ModularStructure burner)
+        {
+            Click(burner.StructureView.Transform.position);
+            return _uiService.Get<UITechCardWindow>();
+        }
+
+        private static string[] Labels(Component view) =>
+            view.GetComponentsInChildren<TMP_Text>().Select(label => label.text).ToArray();
 
         [Fact]
-        public void TechCardShowsTheRecipeAndItsSliderSetsTheProcess()
+        public void ClickingABurnerOpensItsTechCardWithTheRecipeAndItsSliderSetsTheProcess()
         {
-            var burner = Burner();
+            var burner = BuildBurner();
             var module = (ProductionModule)burner.Modules[StructureModuleType.Production];
 
-            var window = _uiService.Get<UITechCardWindow>();
-            var close = GiveButtons(window.ButtonsProvider)["close"];
-
-            // What UIGameHudInteractor.Tick does for a clicked building that is not a storage or tank.
-            _container.Instantiate<UITechCardInteractor>(new object[] { burner, burner.ModelId }).Init();
+            var window = OpenTechCard(burner);
 
             Assert.True(window.gameObject.activeSelf);
-            Assert.Contains(window.GetComponentsInChildren<TMP_Text>(), label => label.text == "Limestone burner");
-            var outputCells = window.OutputResourceContainer.GetComponentsInChildren<UITechCardOutputResourceCellView>();
-            var inputCells = window.GetComponentsInChildren<UITechCardInputResourceCellView>()
-                .Where(cell => cell.transform.parent != window.transform);
-            Assert.Equal(new[] { "crushed_limestone" }, HoveredResources(inputCells.Select(cell => cell.GetComponentInChildren<UIResourceItemCellView>())));
-            Assert.Equal(new[] { "quicklime" }, HoveredResources(outputCells.Select(cell => cell.GetComponentInChildren<UIResourceItemCellView>())));
-            Assert.Contains(inputCells.Single().GetComponentsInChildren<TMP_Text>(), label => label.text == "x2");
+            Assert.Contains("Limestone burner", Labels(window));
+            var input = window.GetComponentsInChildren<UITechCardInputResourceCellView>().Single();
+            var output = window.OutputResourceContainer.GetComponentsInChildren<UITechCardOutputResourceCellView>().Single();
+            Assert.Contains("x2", Labels(input));
+            Assert.Contains("x1", Labels(output));
 
             var sliders = window.ParametersZone.GetComponentsInChildren<UITechCardSettingParamCellView>();
             Assert.Equal(2, sliders.Length);
@@ -125,64 +86,42 @@ namespace Game.Tests
             sliders[0].GetSettedValueSlider().value = 0.5f;
             Assert.Equal(600f, module.ProcessSettings[ProcessParameter.Temperature]);
 
-            close.onClick.Invoke();
+            window.ButtonsProvider.GetButtonRect("close").GetComponent<Button>().onClick.Invoke();
             Assert.False(window.gameObject.activeSelf);
         }
 
         [Fact]
         public void HoveringAResourceIconShowsItsPopUpAndLeavingHidesIt()
         {
-            var burner = Burner();
-            GiveButtons(_uiService.Get<UITechCardWindow>().ButtonsProvider);
-            _container.Instantiate<UITechCardInteractor>(new object[] { burner, burner.ModelId }).Init();
-            var icon = _uiService.Get<UITechCardWindow>().OutputResourceContainer.GetComponentInChildren<UIResourceItemCellView>();
-            // UIGameHudInteractor's two hover subscriptions; the HUD itself needs the started game of issue 9.
-            UIResourcePopUpInteractor popUp = null;
-            using var hoverStart = MessageBroker.Default.Receive<UIResourceHoverStartMessage>().Subscribe(message =>
-            {
-                popUp = _container.Instantiate<UIResourcePopUpInteractor>(new object[] { message.ResourceId });
-                popUp.Init();
-            });
-            using var hoverEnd = MessageBroker.Default.Receive<UIResourceHoverEndMessage>().Subscribe(_ => popUp.Dispose());
+            var window = OpenTechCard(BuildBurner());
+            var icon = window.OutputResourceContainer.GetComponentsInChildren<UIResourceItemCellView>().Single();
 
             icon.OnPointerEnter(new PointerEventData(EventSystem.current));
             EngineLoop.Step();
 
-            var window = _uiService.Get<UIResourcePopUpWindow>();
-            Assert.True(window.gameObject.activeSelf);
-            Assert.Contains(window.GetComponentsInChildren<TMP_Text>(), label => label.text == "Quicklime");
+            var popUp = _uiService.Get<UIResourcePopUpWindow>();
+            Assert.True(popUp.gameObject.activeSelf);
+            Assert.Contains("Quicklime", Labels(popUp));
+            Assert.Contains("Burnt limestone made in the burner from crushed limestone.", Labels(popUp));
 
             icon.OnPointerExit(new PointerEventData(EventSystem.current));
-            Assert.False(window.gameObject.activeSelf);
+            Assert.False(popUp.gameObject.activeSelf);
         }
 
-#if WAITS_FOR_ISSUE_9
-        // Waits for DemolishInteractor to compile (it reads GameplayEntity, which comes into the build with the
-        // GameplayLoopState chain) and for the lead's boot of a started game in tests (issue 9): StartedGame below
-        // stands for that helper and is renamed to it. Then drop the #if.
         [Fact]
         public void DemolishButtonSwitchesTheModeOnAndAClickClearsAConveyorCell()
         {
-            var game = StartedGame.Boot();
-            var scene = game.Container.Resolve<EntityStorage>().GetSingleByType<SceneLocationEntity>();
-            var commands = game.Container.Resolve<ICommandStorage>();
             var cell = new Vector2Int(25, 25);
-            commands.Get<ConstructTransporterCommand>().BuildOneCellTransporter(StructureKeys.ConveyorBelt, cell, CellSide.Forward);
-            Assert.True(scene.OccupatedCells.ContainsKey(cell));
+            _commands.Get<ConstructTransporterCommand>().BuildOneCellTransporter(StructureKeys.ConveyorBelt, cell, CellSide.Forward);
+            Assert.True(_scene.OccupatedCells.ContainsKey(cell));
 
-            var demolish = GiveButtons(game.Container.Resolve<IUIService>().Get<UIDemolishWindow>().ButtonsProvider, "demolish")["demolish"];
-            demolish.onClick.Invoke();
-            Assert.True(game.Container.Resolve<IFlagsManager>().HasFlag<UiClicksDisableFlag>());
+            var window = _uiService.Get<UIDemolishWindow>();
+            window.ButtonsProvider.GetButtonRect("demolish").GetComponent<Button>().onClick.Invoke();
+            Assert.True(_game.Resolve<IFlagsManager>().HasFlag<UiClicksDisableFlag>());
 
-            var world = commands.Get<DefineGridCoordinatesCommand>().GridToWorldPosition(scene, cell);
-            UnityEngine.InputSystem.Mouse.current.position = Camera.main.WorldToScreenPoint(world);
-            UnityEngine.InputSystem.Mouse.current.leftButton = true;
-            EngineLoop.Step();
-            UnityEngine.InputSystem.Mouse.current.leftButton = false;
-            EngineLoop.Step();
+            Click(_commands.Get<DefineGridCoordinatesCommand>().GridToWorldPosition(_scene, cell, true));
 
-            Assert.False(scene.OccupatedCells.ContainsKey(cell));
+            Assert.False(_scene.OccupatedCells.ContainsKey(cell));
         }
-#endif
     }
 }
