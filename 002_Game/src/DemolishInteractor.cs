@@ -79,6 +79,8 @@ namespace Game
             _mousePosition = _inputSystem.PlayerInput.MousePosition;
             _leftMouseRelease = _inputSystem.PlayerInput.LeftMouseRelease;
             _demolishKey = _inputSystem.PlayerInput.DemolishKey;
+            _demolishKey.performed += SwitchActivity;
+            _demolishKey.Enable();
 
             // Subscribing pushes the current value at once, so the removal of the zero-valued UI
             // flag guid runs here before any flag is added.
