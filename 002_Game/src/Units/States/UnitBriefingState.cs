@@ -9,15 +9,19 @@ namespace Game.Units.States
         private readonly UnitEntity _entity;
         private readonly ISpriteAssetManager _spriteAssetManager;
         private readonly EntityService.EntityStorage _entityStorage;
+        private readonly IFlagsManager _flags;
         private Transform _target;
+        private System.IDisposable _briefingFlag;
 
         public UnitBriefingState(UnitEntity entity,
             ISpriteAssetManager spriteAssetManager,
-            EntityService.EntityStorage entityStorage)
+            EntityService.EntityStorage entityStorage,
+            IFlagsManager flags)
         {
             _entity = entity;
             _spriteAssetManager = spriteAssetManager;
             _entityStorage = entityStorage;
+            _flags = flags;
         }
 
         public override void Enter(params object[] args)
@@ -28,6 +32,7 @@ namespace Game.Units.States
             _entity.ShowCurrentActionSprite(true);
             // The chief transform is looked up once on entry and then followed every frame.
             _target = _entityStorage.GetSingleByType<IdleRoom.IdleRoomEntity>().GetChiefPosition();
+            _briefingFlag = _flags.AddTemporalFlag<BriefingInProcessFlag>();
         }
 
         public override void Update()
@@ -42,6 +47,7 @@ namespace Game.Units.States
             // Clearing HasBriefing means the next UnitStartShiftState arrival goes to idle instead
             // of briefing.
             _entity.Stats.Set(UnitEntity.HasBriefing, false);
+            _briefingFlag.Dispose();
         }
     }
 }
