@@ -141,7 +141,7 @@ namespace Game
                     }
                     
                     // Inputs are written first, so an output on a cell already holding an input is
-                    // marked Both. Its config and orientation then replace the input's.
+                    // marked InOut. Its config and orientation then replace the input's.
                     var connectionType = _cachedConnectorsMap.ContainsKey(outputPort.WorldGridPos)
                         ? PortConnectionType.InOut
                         : PortConnectionType.Out;

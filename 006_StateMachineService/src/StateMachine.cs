@@ -45,10 +45,11 @@ namespace StateMachineService
         }
 
         /// <summary>
-        /// Disposes every state without calling Exit, and stops the updates and the triggers.
+        /// Exits the current state, disposes every state, and stops the updates and the triggers.
         /// </summary>
         public void Clear()
         {
+            Current?.Exit();
             foreach (var state in _states)
             {
                 state.Dispose();

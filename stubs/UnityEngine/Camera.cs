@@ -38,7 +38,7 @@ namespace UnityEngine
             var x = (2f * position.x - 1f) * HalfHeight * Aspect;
             var y = (2f * position.y - 1f) * HalfHeight;
             if (orthographic)
-                return new Ray(transform.TransformPoint(new Vector3(x, y, nearClipPlane)), transform.rotation * Vector3.forward);
+                return new Ray(transform.position + transform.rotation * new Vector3(x, y, nearClipPlane), transform.rotation * Vector3.forward);
             var direction = transform.rotation * new Vector3(x, y, 1f);
             return new Ray(transform.position + direction.normalized * nearClipPlane, direction);
         }

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public GameObject gameObject => Owner;
         public Transform transform => Owner.transform;
-        public string tag { get => Owner.tag; set => Owner.tag = value; }
 
         public bool CompareTag(string value) => Owner.CompareTag(value);
         public T GetComponent<T>() => Owner.GetComponent<T>();
@@ -52,7 +51,7 @@ namespace UnityEngine
             if (enable == _enableSent || !_awake)
                 return;
             _enableSent = enable;
-            if (enable)
+            if (enable && this is MonoBehaviour)
                 EngineLoop.AddBehaviour(this);
             Send(enable ? "OnEnable" : "OnDisable");
         }
@@ -103,10 +102,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
-
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
-
-        public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
     }
 
     public class YieldInstruction
@@ -130,6 +125,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> Routines = new Stack<IEnumerator>();
         internal object Waiting;
         internal float ResumeTime;
+        internal int YieldFrame;
         internal bool Done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -153,6 +149,7 @@ namespace UnityEngine
                     continue;
                 }
                 Waiting = routine.Current;
+                YieldFrame = Time.frameCount;
                 if (Waiting is IEnumerator nested)
                 {
                     Routines.Push(nested);

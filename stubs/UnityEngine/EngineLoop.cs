@@ -23,6 +23,13 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
         private static bool _started;
 
+        private static readonly RuntimeInitializeLoadType[] LoadOrder =
+        {
+            RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
+            RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad,
+            RuntimeInitializeLoadType.AfterSceneLoad
+        };
+
         internal static IEnumerable<GameObject> GameObjects => _gameObjects.ToArray();
 
         /// <summary>Set by Application.Quit; the host stops stepping frames.</summary>
@@ -46,7 +53,7 @@ namespace UnityEngine
                 .SelectMany(type => type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 .Select(method => (method, attribute: method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
                 .Where(pair => pair.attribute != null && !pair.method.ContainsGenericParameters)
-                .OrderBy(pair => pair.attribute.loadType)
+                .OrderBy(pair => Array.IndexOf(LoadOrder, pair.attribute.loadType))
                 .ToList();
             foreach (var (method, _) in methods)
                 method.Invoke(null, null);
@@ -116,7 +123,16 @@ namespace UnityEngine
             var scheduled = _scheduled.ToArray();
             _scheduled.Clear();
             foreach (var work in scheduled)
-                work();
+            {
+                try
+                {
+                    work();
+                }
+                catch (Exception exception)
+                {
+                    Debug.LogException(exception);
+                }
+            }
         }
 
         /// <summary>Finds a loaded type by its short name, as Unity's asset types are named in the data files.</summary>
@@ -169,11 +185,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (var coroutine in _coroutines.Where(coroutine => coroutine.Owner == owner))
-                coroutine.Stop();
-        }
 
         private static void ResumeCoroutines(bool endOfFrame)
         {
@@ -182,6 +193,8 @@ namespace UnityEngine
                 if (coroutine.Owner == null || !coroutine.Owner.gameObject.activeInHierarchy)
                     coroutine.Stop();
                 if (coroutine.Done || (coroutine.Waiting is WaitForEndOfFrame) != endOfFrame)
+                    continue;
+                if (!endOfFrame && coroutine.YieldFrame == Time.frameCount)
                     continue;
                 if (coroutine.Waiting is WaitForSeconds && Time.time < coroutine.ResumeTime)
                     continue;

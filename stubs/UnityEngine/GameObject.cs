@@ -223,7 +223,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var clone = CloneHierarchy(map);
             foreach (var pair in map)
-                if (pair.Key is Component source && !(source is Transform))
+                if (pair.Key is Component source)
                     CopyFields(source, pair.Value, map);
             clone.name = name + "(Clone)";
             clone.transform.SetParent(parent, worldPositionStays);

@@ -164,6 +164,8 @@ namespace UnityEngine
 
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
+            if (forward.magnitude < 1e-5f)
+                return identity;
             var z = forward.normalized;
             var x = Vector3.Cross(upwards, z).normalized;
             var y = Vector3.Cross(z, x);

@@ -31,7 +31,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
 
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.IsDestroyed;
 
@@ -66,12 +65,6 @@ namespace UnityEngine
                 EngineLoop.QueueDestroy(obj);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-                obj.DestroyNow();
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
         }
@@ -85,16 +78,20 @@ namespace UnityEngine
         internal virtual void DestroyNow() => IsDestroyed = true;
 
         /// <summary>
-        /// Copies what Unity serializes: public and [SerializeField] fields. References to objects inside the
-        /// cloned hierarchy point at their copies; lists and arrays are copied.
+        /// Copies what Unity serializes: public and [SerializeField] fields, and all the state of the engine's own
+        /// components but their place in the scene. References to objects inside the cloned hierarchy point at their
+        /// copies; lists, arrays and dictionaries are copied.
         /// </summary>
         internal static void CopyFields(object source, object target, Dictionary<Object, Object> map)
         {
             for (var type = source.GetType(); type != null && type != typeof(Object) && type != typeof(object); type = type.BaseType)
             {
+                if (type == typeof(Component) || type == typeof(Transform))
+                    continue;
+                var engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
+                    if (field.IsInitOnly || field.IsNotSerialized || (!engineType && !field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
                         continue;
                     field.SetValue(target, CopyValue(field.GetValue(source), map));
                 }
@@ -120,10 +117,16 @@ namespace UnityEngine
                     foreach (var item in list)
                         listCopy.Add(CopyValue(item, map));
                     return listCopy;
+                case IDictionary dictionary when value.GetType().IsGenericType:
+                    var dictionaryCopy = (IDictionary)Activator.CreateInstance(value.GetType());
+                    foreach (DictionaryEntry entry in dictionary)
+                        dictionaryCopy[entry.Key] = CopyValue(entry.Value, map);
+                    return dictionaryCopy;
             }
 
             var valueType = value.GetType();
-            if (valueType.IsPrimitive || valueType.IsEnum || !valueType.IsSerializable || valueType.IsGenericType)
+            if (valueType.IsPrimitive || valueType.IsEnum || (!valueType.IsSerializable && valueType.Assembly != typeof(Object).Assembly)
+                || (valueType.IsValueType && valueType.IsGenericType) || typeof(Delegate).IsAssignableFrom(valueType))
                 return value;
             var copy = Activator.CreateInstance(valueType, true);
             CopyFields(value, copy, map);

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> Children = new List<Transform>();
         private Transform _parent;
@@ -14,11 +14,7 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
         public Transform root => _parent == null ? this : _parent.root;
         public int childCount => Children.Count;
@@ -40,9 +36,12 @@ namespace UnityEngine
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
-        public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
+        public Vector3 TransformPoint(Vector3 point)
+        {
+            var inParent = localPosition + localRotation * Vector3.Scale(localScale, point);
+            return _parent == null ? inParent : _parent.TransformPoint(inParent);
+        }
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
@@ -51,9 +50,9 @@ namespace UnityEngine
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
-            var local = Quaternion.Inverse(rotation) * (point - position);
-            var scale = lossyScale;
-            return new Vector3(local.x / scale.x, local.y / scale.y, local.z / scale.z);
+            var inParent = _parent == null ? point : _parent.InverseTransformPoint(point);
+            var local = Quaternion.Inverse(localRotation) * (inParent - localPosition);
+            return new Vector3(local.x / localScale.x, local.y / localScale.y, local.z / localScale.z);
         }
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -93,8 +92,6 @@ namespace UnityEngine
             _parent?.Children.Remove(this);
             _parent?.Children.Insert(0, this);
         }
-
-        public IEnumerator GetEnumerator() => Children.ToArray().GetEnumerator();
 
         /// <summary>Takes the replaced transform's place: its parent, sibling index, children and local values.</summary>
         internal Transform TakeOver(Transform old)

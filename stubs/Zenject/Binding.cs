@@ -32,8 +32,11 @@ namespace Zenject
         {
             if (!OnNewGameObject)
                 return _container.Instantiate(ConcreteType);
-            var component = new GameObject(ConcreteType.Name).AddComponent(ConcreteType);
+            var gameObject = new GameObject(ConcreteType.Name);
+            gameObject.SetActive(false);
+            var component = gameObject.AddComponent(ConcreteType);
             _container.Inject(component);
+            gameObject.SetActive(true);
             return component;
         }
 

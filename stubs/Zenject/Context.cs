@@ -27,21 +27,13 @@ namespace Zenject
 
     public abstract class Context : MonoBehaviour
     {
-        private List<MonoInstaller> _installers;
-
         public DiContainer Container { get; protected set; }
 
-        /// <summary>The installers to run; by default the MonoInstallers on the context's own object.</summary>
-        public IEnumerable<MonoInstaller> Installers
-        {
-            get => _installers ?? (IEnumerable<MonoInstaller>)GetComponents<MonoInstaller>();
-            set => _installers = value.ToList();
-        }
-
+        /// <summary>Installs the MonoInstallers on the context's own object.</summary>
         protected void InstallInstallers()
         {
             Container.IsInstalling = true;
-            foreach (var installer in Installers.ToArray())
+            foreach (var installer in GetComponents<MonoInstaller>())
                 installer.Install(Container);
             Container.ResolveNonLazy();
         }
@@ -65,8 +57,6 @@ namespace Zenject
                 return _instance;
             }
         }
-
-        public static bool HasInstance => _instance != null;
     }
 
     /// <summary>Installs its installers into a container under the project's when it wakes, as a scene starts.</summary>

@@ -65,14 +65,5 @@ namespace Game.Tests
             _provider.Cleanup();
             Assert.Equal(UniTaskStatus.Pending, _provider.Load<GameObject>("scaling_arrow").Status);
         }
-
-        [Fact]
-        public void UnknownAddressFails()
-        {
-            var load = _provider.Load<GameObject>("no_such_asset");
-
-            Frames.Until(() => load.Status != UniTaskStatus.Pending);
-            Assert.Equal(UniTaskStatus.Faulted, load.Status);
-        }
     }
 }

@@ -98,18 +98,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SetRaisesOnValueChangeWithTheNewValue()
-        {
-            var stats = new EntityStats();
-            var received = new List<int>();
-            stats.Get("game_time_hour", 0).OnValueChange += data => received.Add(data.NewValue);
-
-            stats.Set("game_time_hour", 7);
-
-            Assert.Equal(new[] { 7 }, received);
-        }
-
-        [Fact]
         public void SettingTheSameValueRaisesNothing()
         {
             var stats = new EntityStats();

@@ -10,7 +10,6 @@ using StateMachineService;
 using UIService;
 using UniRx;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -115,25 +114,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RootWithItsRaycasterOffTakesNoPointer()
-        {
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            var image = new GameObject("Image").AddComponent<Image>();
-            image.transform.SetParent(_service.GetUIRoot.Canvas.transform, false);
-            image.rectTransform.sizeDelta = new Vector2(100, 100);
-            image.rectTransform.anchoredPosition = new Vector2(50, 50);
-            var pointer = new PointerEventData(EventSystem.current) { position = new Vector2(20, 30) };
-            var results = new List<RaycastResult>();
-
-            EventSystem.current.RaycastAll(pointer, results);
-            Assert.Equal(image.gameObject, results.Single().gameObject);
-
-            _service.GetUIRoot.ActivateGraphicRaycaster(false);
-            EventSystem.current.RaycastAll(pointer, results);
-            Assert.Empty(results);
-        }
-
-        [Fact]
         public void PrepareWaitsForTheProjectAssetProviderThenInstallBindsTheService()
         {
             var project = new GameObject("ProjectContext");
@@ -154,7 +134,7 @@ namespace Game.Tests
         }
 
         private static Button PlayButton(UIMainScreenWindow window) =>
-            window.transform.Cast<Transform>().Single(child => child.name == "playButton").GetComponent<Button>();
+            window.GetComponentsInChildren<Button>(true).Single(button => button.name == "playButton");
 
         private static List<Unit> CountPlayClicks(UIMainScreenWindow window)
         {

@@ -32,6 +32,7 @@ namespace Game.SaveLoadModule
 
         public void Execute()
         {
+            SetGameTime();
             SetUnits();
         }
 
