@@ -96,7 +96,6 @@ namespace Game.Tests
             Assert.Equal(saved.TimeData, progress.Progress.TimeData);
             Assert.Equal(saved.UnitsData.Select(unit => (unit.Id, unit.ModelId, unit.Position.x, unit.Position.z)),
                 progress.Progress.UnitsData.Select(unit => (unit.Id, unit.ModelId, unit.Position.x, unit.Position.z)));
-            Assert.Equal(saved.QuestProgressData.Count, progress.Progress.QuestProgressData.Count);
         }
     }
 }

@@ -47,6 +47,7 @@ namespace Game.Tests
         public void OnlyTheTypeAndCallbackClosableOverloadsInitTheChild()
         {
             _parent.AddInteractor<Child>();
+            _parent.AddClosableInteractor<Child>();
             Assert.Empty(Log);
 
             _parent.AddClosableInteractor<Child>(typeof(Child));

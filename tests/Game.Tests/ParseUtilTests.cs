@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Core;
 using UnityEngine;
 using Xunit;
@@ -8,54 +9,24 @@ namespace Game.Tests
 {
     public class ParseUtilTests
     {
-        private enum CellSide
-        {
-            Forward,
-            Right,
-            Backward,
-            Left,
-        }
-
-        /// <summary>
-        /// Built from a table row the way the game's models are.
-        /// </summary>
-        private readonly struct LockMapModel
-        {
-            public readonly string Id;
-            public readonly Vector2Int[] Positions;
-            public readonly Vector2Int Size;
-            public readonly CellSide Orientation;
-            public readonly int ConstructionCost;
-
-            public LockMapModel(IDictionary ht)
-            {
-                ht.TryGetValue("Id", out Id);
-                ht.TryGetArray("PositionsList", out Positions);
-                ParseUtil.TryGetValue(ht, "Size", out Size);
-                Orientation = default;
-                ParseUtil.TryGetEnumValue(ht, "Orientation", ref Orientation);
-                ParseUtil.TryGetValue(ht, "ConstructionCost", out ConstructionCost);
-            }
-        }
-
         [Fact]
         public void AModelRowIsParsedFromItsCells()
         {
-            var row = new Dictionary<string, object>
+            var lockMap = new StructureLockMapModel(new Hashtable
             {
                 ["Id"] = "limestone_crusher",
                 ["PositionsList"] = "3,4;-1,0",
-                ["Size"] = "2,3",
-                ["Orientation"] = "Left",
-            };
+                ["OrientationsList"] = "Left;Upward",
+                ["IsPrebuildedList"] = "false;true",
+            });
+            var structure = new StructureModel(new Hashtable { ["Id"] = "limestone_crusher", ["Size"] = "2,3" });
 
-            var model = new LockMapModel(row);
-
-            Assert.Equal("limestone_crusher", model.Id);
-            Assert.Equal(new[] { new Vector2Int(3, 4), new Vector2Int(-1, 0) }, model.Positions);
-            Assert.Equal(new Vector2Int(2, 3), model.Size);
-            Assert.Equal(CellSide.Left, model.Orientation);
-            Assert.Equal(0, model.ConstructionCost);
+            Assert.Equal(new[] { new Vector2Int(3, 4), new Vector2Int(-1, 0) }, lockMap.FixedPositions.Select(position => position.GridPos));
+            // An orientation that is no CellSide falls back to Forward.
+            Assert.Equal(new[] { CellSide.Left, CellSide.Forward }, lockMap.FixedPositions.Select(position => position.Orientation));
+            Assert.Equal(new[] { false, true }, lockMap.FixedPositions.Select(position => position.IsPrebuilded));
+            Assert.Equal(new Vector2Int(2, 3), structure.Size);
+            Assert.Equal(0, structure.ConstructionCost);
         }
 
         [Fact]
