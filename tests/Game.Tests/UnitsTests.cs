@@ -1,12 +1,16 @@
 using System.Linq;
 using CommandService;
 using EntityService;
+using Game.IdleRoom;
 using Game.Structures.UI;
+using Game.Systems;
+using Game.TimeManagement;
 using Game.Units;
 using Game.WorkShift;
 using Services;
 using TMPro;
 using UIService;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -49,6 +53,33 @@ namespace Game.Tests
                 && Vector3.Distance(Agent(unit).position, room.Center.position) < 1f), 6000);
             // The other shift walks out through the exit and is hidden.
             Frames.Until(() => offShift.All(unit => !unit.Transform.gameObject.activeSelf), 6000);
+        }
+
+        [Fact]
+        public void AtTheShiftsEndHourItsUnitsWalkOutAndTheOtherShiftComesIn()
+        {
+            var room = _entities.GetSingleByType<IdleRoomEntity>();
+            var leaving = _workShift.GetCurrentUnits().ToArray();
+            var arriving = _workShift.UnitSchedules.Keys.Except(leaving).ToArray();
+            var clock = _entities.GetSingleByType<GameTimeEntity>().Stats;
+            var changes = 0;
+            using var subscription = MessageBroker.Default.Receive<ShiftChangedMessage>().Subscribe(_ => changes++);
+
+            // GameTimeSystem runs the clock from its own total, so the game's time scale moves it:
+            // a game minute a frame from 09:00 to 19:59, then normal speed into 20:00.
+            var time = _container.Resolve<ITime>();
+            time.SetTimeScale(60);
+            Frames.Until(() => clock.Get<System.TimeSpan>(GameTimeEntity.GameTimeValue).Value == new System.TimeSpan(1, 19, 59, 0), 1000);
+            time.SetTimeScale(1);
+            Assert.Equal((0, 0), (changes, _workShift.CurrentShift));
+
+            Frames.Until(() => changes == 1, 120);
+            Assert.Equal((20, 1), (clock.Get<int>(GameTimeEntity.GameTimeHour).Value, _workShift.CurrentShift));
+            Assert.All(leaving, unit => Assert.Equal(room.GetExitPosition(), unit.Stats.Get<Vector3>(UnitEntity.MoveTarget).Value));
+            Frames.Until(() => leaving.All(unit => !unit.Transform.gameObject.activeSelf)
+                && arriving.All(unit => unit.Transform.gameObject.activeSelf && unit.Stats.Get<bool>(UnitEntity.IsIdle).Value
+                    && Vector3.Distance(Agent(unit).position, room.GetRoomPosition()) < 1f), 6000);
+            Assert.Equal(1, changes);
         }
 
         [Fact]
