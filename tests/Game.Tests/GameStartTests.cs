@@ -34,6 +34,7 @@ namespace Game.Tests
             Assert.NotEmpty(prebuilt);
             Assert.All(prebuilt, position => Assert.True(location.OccupatedCells.ContainsKey(position.GridPos)));
             Assert.NotNull(Object.FindObjectOfType<UIGameHudWindow>());
+            Assert.NotNull(Object.FindObjectOfType<Tutorial.UITutorialStepWindow>());
         }
     }
 }
