@@ -3,8 +3,8 @@ using InteractorService;
 namespace StateMachineService
 {
     /// <summary>
-    /// A machine state that owns interactors and subscriptions like any Interactor. Exit releases
-    /// nothing by itself; a state calls Clear for that.
+    /// A machine state that owns interactors and subscriptions like any Interactor. The machine
+    /// releases them when it leaves the state; a state may also call Clear for that.
     /// </summary>
     public abstract class State : Interactor, IState
     {

@@ -77,9 +77,14 @@ namespace StateMachineService
             }
         }
 
+        /// <summary>
+        /// The state left has its subscriptions ended and its interactors disposed, and stays ready
+        /// for its next Enter.
+        /// </summary>
         private void ChangeTo(IState state)
         {
             Current?.Exit();
+            Current?.Dispose();
             Current = state;
             state.Enter();
         }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using EntityService;
 using LocalizationService;
 using Services;
@@ -53,10 +54,7 @@ namespace Game.Tests
             Click(CategoryTab("category_production"));
             Click(BuildingCell(Crusher));
 
-            Mouse.current.rightButton = true;
-            EngineLoop.Step();
-            Mouse.current.rightButton = false;
-            EngineLoop.Step();
+            RightClick();
 
             Assert.Equal("undefined", _selection.SelectedStructureIdProperty.Value);
             Assert.Equal(0, CategoryIndex);
@@ -77,6 +75,26 @@ namespace Game.Tests
             Assert.Equal(-1, CategoryIndex);
             Assert.False(_gameplay.Stats.Get<bool>(GameplayEntity.BuildModeKey).Value);
             Assert.False(Window<UIBuildTabItemsWindow>().gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// Each round's states subscribe to the selection again; the states left must let go.
+        /// </summary>
+        [Fact]
+        public void RoundsOfPickCancelAndCloseLeaveTheSelectionWithTheSameListeners()
+        {
+            StartGame();
+            var listeners = new int[3];
+            for (var round = 0; round < listeners.Length; round++)
+            {
+                Click(CategoryTab("category_production"));
+                Click(BuildingCell(Crusher));
+                RightClick();
+                Click(Window<UIBuildTabItemsWindow>().ButtonsProvider.GetButtonRect("close"));
+                listeners[round] = Listeners(_selection.SelectedStructureIdProperty);
+            }
+
+            Assert.Equal(listeners[0], listeners[2]);
         }
 
         /// <summary>
@@ -125,6 +143,23 @@ namespace Game.Tests
             return Window<UIBuildTabItemsWindow>().CellsContainer.GetComponentsInChildren<UIBuildingCellView>()
                 .Where(cell => cell.GetComponentsInChildren<TextMeshProUGUI>().Any(label => label.text == name))
                 .ToArray();
+        }
+
+        private static int Listeners<T>(ReactiveProperty<T> property)
+        {
+            var count = 0;
+            var node = typeof(ReactiveProperty<T>).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(property);
+            for (; node != null; node = node.GetType().GetProperty("Next").GetValue(node))
+                count++;
+            return count;
+        }
+
+        private static void RightClick()
+        {
+            Mouse.current.rightButton = true;
+            EngineLoop.Step();
+            Mouse.current.rightButton = false;
+            EngineLoop.Step();
         }
 
         private static void Click(Component view)

@@ -2,6 +2,7 @@ using System.Linq;
 using EntityService;
 using Game;
 using ModelService;
+using UIService;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,7 @@ namespace Game.Tests
             Assert.All(prebuilt, position => Assert.True(location.OccupatedCells.ContainsKey(position.GridPos)));
             Assert.NotNull(Object.FindObjectOfType<UIGameHudWindow>());
             Assert.NotNull(Object.FindObjectOfType<Tutorial.UITutorialStepWindow>());
+            Assert.False(game.Resolve<IUIService>().Get<UIMainScreenWindow>().gameObject.activeSelf);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using InteractorService;
 using StateMachineService;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -71,6 +72,29 @@ namespace Game.Tests
             public override void Exit() => Clear();
         }
 
+        /// <summary>
+        /// Subscribes and adds an interactor in Enter, and leaves them to the machine.
+        /// </summary>
+        public class WatchState : LoggedState
+        {
+            public readonly Subject<Unit> Ticks = new Subject<Unit>();
+            public HudInteractor Hud;
+
+            public WatchState(Log log) : base(log)
+            {
+            }
+
+            public override void Enter(params object[] args)
+            {
+                Ticks.Subscribe(_ => Log.Add("WatchState.Tick")).AddTo(CompositeDisposable);
+                Hud = AddInteractor<HudInteractor>();
+            }
+
+            public override void Exit()
+            {
+            }
+        }
+
         private readonly DiContainer _container;
         private readonly Log _log;
         private readonly SMTriggerBroker _broker = new SMTriggerBroker();
@@ -126,6 +150,27 @@ namespace Game.Tests
             _machine.Change<IdleState>();
 
             Assert.True(hudState.Hud.IsDisposed);
+        }
+
+        [Fact]
+        public void AStateLeftByATriggerOrChangeIsReleasedAndWorksAgainOnReentry()
+        {
+            var watch = _container.Instantiate<WatchState>();
+            _machine.Add(watch.AddTrigger(new SMTrigger("watch")));
+            _machine.Change<WatchState>();
+            var firstHud = watch.Hud;
+
+            _broker.TriggerFire(new SMTrigger("idle"));
+            watch.Ticks.OnNext(Unit.Default);
+            Assert.True(firstHud.IsDisposed);
+
+            _broker.TriggerFire(new SMTrigger("watch"));
+            watch.Ticks.OnNext(Unit.Default);
+            _machine.Change<IdleState>();
+            watch.Ticks.OnNext(Unit.Default);
+
+            Assert.Single(_log, "WatchState.Tick");
+            Assert.True(watch.Hud.IsDisposed);
         }
     }
 }
