@@ -68,10 +68,6 @@ namespace Game
 
             LaunchSystems();
 
-            // Session data must be loaded before start buildings are erected and resources
-            // granted.
-            await _commandStorage.Get<InitSessionDataCommand>().Do();
-
             if (useLockMap)
             {
                 await _commandStorage.Execute("ErectStartBuildingsCommand");

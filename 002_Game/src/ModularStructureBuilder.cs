@@ -1,5 +1,6 @@
 using EntityService;
 using ModelService;
+using UniRx;
 using UnityEngine;
 
 namespace Game
@@ -79,7 +80,7 @@ namespace Game
                     view.SetWorkTransform(workStation);
             }
 
-            AddToEntitiesList(structure);
+            AddToEntitiesList(structure).AddTo(structure.LifecycleObject);
         }
 
         /// <summary>

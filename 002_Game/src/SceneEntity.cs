@@ -24,6 +24,7 @@ namespace Game
         
         public virtual void Dispose()
         {
+            OnDisposeCommand?.Execute();
             // Null-conditional because LifecycleObject is a public field that can be reassigned to
             // null.
             LifecycleObject?.Dispose();

@@ -43,10 +43,9 @@ namespace Game
         protected void RegisterEntity<T>(T entity) where T : SceneEntity
         {
             // Registered under the base SceneEntity type and added to EntitiesList<SceneEntity>,
-            // even for subclasses. The IDisposable returned by AddToEntitiesList is discarded
-            // here.
+            // even for subclasses, until the entity's LifecycleObject is disposed.
             EntityStorage.RegisterEntityWithType(entity, typeof(SceneEntity));
-            AddToEntitiesList<SceneEntity>(entity);
+            AddToEntitiesList<SceneEntity>(entity).AddTo(entity.LifecycleObject);
         }
 
         private void OnSceneEntityDispose(SceneEntity sceneEntity)

@@ -54,7 +54,7 @@ namespace Game
             // Only conveyors and pipes can be destroyed.
             structureEntity.CanBeDestroyed = StructureHelper.IsStructureDestructible(modelId);
 
-            AddToEntitiesList(structureEntity);
+            AddToEntitiesList(structureEntity).AddTo(structureEntity.LifecycleObject);
         }
 
         public readonly struct StructureBuildInjectProtocol

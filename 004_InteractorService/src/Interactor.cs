@@ -72,7 +72,7 @@ namespace InteractorService
             void CloseInteractor()
             {
                 interactor.DisposeEvent -= CloseInteractor;
-                RemoveInteractor<T>();
+                RemoveInteractor<T>(type);
             }
 			
             return interactor;

@@ -69,6 +69,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClosableChildAddedByTypeIsGoneFromItsParentOnceClosed()
+        {
+            var child = _parent.AddClosableInteractor<Child>(typeof(OtherChild));
+            Log.Clear();
+
+            child.Dispose();
+            Log.Add("closed");
+            _parent.Dispose();
+
+            Assert.Equal(new[] { "child.Dispose", "child.Dispose", "closed" }, Log);
+        }
+
+        [Fact]
         public void DisposeEndsSubscriptionsThenChildrenNewestFirstThenRaisesTheEvent()
         {
             _parent.AddSubscription();

@@ -1,6 +1,9 @@
+using System;
 using System.Linq;
 using CommandService;
 using EntityService;
+using Game.QuestModule;
+using Game.UI;
 using Services;
 using TMPro;
 using UIService;
@@ -13,8 +16,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The tech card, demolish and resource pop-up windows in a started game (tutorial skipped), through the HUD and
-    /// the demolish interactor that GameplayLoopState adds.
+    /// The tech card, demolish, resource pop-up and quest windows in a started game (tutorial skipped), through the
+    /// HUD and the demolish interactor that GameplayLoopState adds.
     /// </summary>
     public class WindowsTests
     {
@@ -59,6 +62,22 @@ namespace Game.Tests
         {
             Click(burner.StructureView.Transform.position);
             return _uiService.Get<UITechCardWindow>();
+        }
+
+        private static void Press(IButtonsProvider buttons, string key)
+        {
+            buttons.GetButtonRect(key).GetComponent<Button>().onClick.Invoke();
+            EngineLoop.Step();
+        }
+
+        /// <summary>The tutorial's quest, applied through the HUD's quest button and the quest window.</summary>
+        private IQuest ApplyQuest()
+        {
+            var quest = _game.Resolve<EntityStorage>().GetSingleByType<QuestSystemEntity>().CreateQuest("produce_soda_tutorial_quest");
+            Press(_uiService.Get<UIGameHudWindow>().ButtonsProvider, UIGameHudWindow.QuestButtonKey);
+            Press(_uiService.Get<QuestWindow>().ButtonsProvider, QuestWindow.ApplyButtonKey);
+            Assert.Equal(QuestStatus.InProgress, quest.Status.Value);
+            return quest;
         }
 
         private static string[] Labels(Component view) =>
@@ -122,6 +141,53 @@ namespace Game.Tests
             Click(_commands.Get<DefineGridCoordinatesCommand>().GridToWorldPosition(_scene, cell, true));
 
             Assert.False(_scene.OccupatedCells.ContainsKey(cell));
+        }
+
+        [Fact]
+        public void DemolishingAFastBeltRemovesItFromTheGameAndItsEnergyReturns()
+        {
+            var cell = new Vector2Int(25, 25);
+            var entities = _game.Resolve<EntityStorage>();
+            var energy = entities.GetSingleByType<SessionDataContainer>().Currency.Get<float>("energy");
+            EngineLoop.Step();
+            var before = energy.Value;
+            _commands.Get<ConstructTransporterCommand>().BuildOneCellTransporter(StructureKeys.FastConveyorBelt, cell, CellSide.Forward);
+            var belt = (ModularStructure)_scene.OccupatedCells[cell];
+            EngineLoop.Step();
+            Assert.Equal(before - 1, energy.Value);
+
+            _commands.Get<DemolishStructuresCommand>().ClearCell(cell);
+            EngineLoop.Step();
+
+            Assert.DoesNotContain(belt, entities.GetByType<SceneEntity>());
+            Assert.DoesNotContain(belt, entities.GetSingleByType<EntitiesList<ModularStructure>>());
+            Assert.True(belt.Transform == null);
+            Assert.Equal(before, energy.Value);
+        }
+
+        [Fact]
+        public void AnAppliedQuestCountsWhatTheStoragesHold()
+        {
+            var quest = ApplyQuest();
+            BuildBurner();
+
+            _commands.Get<ApplyRewardCommand>().AddResources("quicklime", 1);
+
+            Frames.Until(() => quest.ProgressCount["quicklime"] == 1, 10);
+        }
+
+        [Fact]
+        public void AnAppliedQuestWhoseTimeRunsOutFailsAndStaysFailed()
+        {
+            var quest = ApplyQuest();
+            quest.EndTime.Value = TimeSpan.FromMinutes(1);
+
+            Frames.Until(() => quest.Status.Value == QuestStatus.Failed, 120);
+            var end = quest.EndTime.Value;
+            for (var frame = 0; frame < 120; frame++)
+                EngineLoop.Step();
+
+            Assert.Equal((QuestStatus.Failed, end), (quest.Status.Value, quest.EndTime.Value));
         }
     }
 }

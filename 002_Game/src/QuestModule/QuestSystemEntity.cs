@@ -142,6 +142,7 @@ namespace Game.QuestModule
 
         public void FailQuest(IQuest quest)
         {
+            quest.FailQuest();
         }
 
         public void Dispose()
