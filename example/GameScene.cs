@@ -1,3 +1,4 @@
+using System.Reflection;
 using Game;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -24,12 +25,18 @@ namespace Example
             camera.transform.SetParent(cameraContainer.transform, false);
             camera.transform.localPosition = new Vector3(0, 20, -20);
             camera.transform.localRotation = Quaternion.Euler(45, 0, 0);
+            // Perspective zoom moves the camera's local z between its limits, around the placement above.
+            Serialize(cameraView.GetComponent<CameraView>(), ("movementSensitivity", 6f), ("zoomSpeedPerspective", 2f),
+                ("minPerspectiveZoom", -40f), ("maxPerspectiveZoom", -10f), ("moveSpeed", 20f));
 
             var loaderCanvas = new GameObject("LoaderCanvas");
             Object.Instantiate(Resources.Load<GameObject>("UILoaderWindow"), loaderCanvas.transform).tag = "UILoaderWindow";
             var idleRoom = Object.Instantiate(Resources.Load<GameObject>("IdleRoom"));
             idleRoom.tag = "IdleRoom";
             idleRoom.transform.position = new Vector3(-40, 0, -40);
+            var exit = new GameObject("exitPosition");
+            exit.transform.SetParent(idleRoom.transform, false);
+            exit.transform.localPosition = new Vector3(-10, 0, 0);
 
             new GameObject("EventSystem").AddComponent<EventSystem>();
 
@@ -40,6 +47,13 @@ namespace Example
             var scene = new GameObject("SceneContext");
             scene.AddComponent<AppInstaller>();
             scene.AddComponent<SceneContext>();
+        }
+
+        /// <summary>Sets a component's serialized fields to the values that the scene holds for them.</summary>
+        private static void Serialize(Object component, params (string Field, object Value)[] values)
+        {
+            foreach (var (field, value) in values)
+                component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
         }
     }
 }

@@ -3,8 +3,11 @@ using CommandService;
 using EntityService;
 using Game.SaveLoadModule;
 using Services;
+using UIService;
 using UniRx;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -83,6 +86,31 @@ namespace Game.Tests
             Assert.Equal(new[] { "quicklime" }, config.OutputStorageCapacity.Keys);
             Assert.False(_game.Resolve<StorageConfigsManager>().GetStorageConfig(StructureKeys.LimestoneStorage).HaveInputStorage);
         }
+
+        [Fact]
+        public void ArrowKeysMoveTheCameraAndTheScrollZoomsIt()
+        {
+            var camera = Camera.main.transform;
+            var start = camera.position;
+            Keyboard.current[Key.DownArrow] = true;
+            EngineLoop.Step(30);
+            Keyboard.current[Key.DownArrow] = false;
+            Assert.True(camera.position.x < start.x && camera.position.z < start.z);
+
+            // The scroll's step is scaled by the mouse level of the settings window.
+            var ui = _game.Resolve<IUIService>();
+            Click(ui.Get<UIGameHudWindow>().ButtonsProvider, "settings");
+            var settings = ui.Get<UIHudSettingsWindow>();
+            settings.GetComponentsInChildren<Slider>().Single(slider => slider.name == "mouseSlider").value = 1;
+            Click(settings.ButtonsProvider, "close");
+            var zoom = camera.localPosition.z;
+            Mouse.current.scroll = new Vector2(0, 1);
+            EngineLoop.Step();
+            Assert.Equal(zoom + camera.parent.parent.GetComponent<CameraView>().ZoomSpeedPerspective, camera.localPosition.z, 3);
+        }
+
+        private static void Click(Game.UI.IButtonsProvider buttons, string key) =>
+            buttons.GetButtonRect(key).GetComponent<Button>().onClick.Invoke();
 
         [Fact]
         public void SavedProgressLoadsBack()
