@@ -20,7 +20,7 @@ namespace UnityEngine
         /// <summary>A loaded asset (a prefab) is outside the scene: never active in the hierarchy, found by no search.</summary>
         internal bool IsAsset;
 
-        /// <summary>The keys that a placeholder prefab's serialized dictionaries hold, as its inspector would list them.</summary>
+        /// <summary>The keys that a placeholder prefab's serialized dictionaries and lists hold, as its inspector would list them.</summary>
         internal string[] PlaceholderKeys = new string[0];
 
         public GameObject() : this("New Game Object")
@@ -132,7 +132,8 @@ namespace UnityEngine
         /// the field (as a scene or prefab would wire it); else a field named "...Prefab" gets a blank prefab asset of its
         /// own, a component that is neither a transform nor a UI part sits on the object itself, and the rest on a new
         /// blank child of that name. An abstract field type gets its
-        /// first concrete subclass. Arrays and lists start empty, and a serializable class gets an instance filled
+        /// first concrete subclass. Arrays and other lists start empty, a list of components gets its items by the keys
+        /// (FillPlaceholderItems), and a serializable class gets an instance filled
         /// the same way.
         /// </summary>
         private void FillPlaceholderFields(object component)
@@ -154,7 +155,10 @@ namespace UnityEngine
                         continue;
                     if (field.FieldType.IsArray || (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
                     {
-                        field.SetValue(component, field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : Activator.CreateInstance(field.FieldType));
+                        var items = field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), 0) : (IList)Activator.CreateInstance(field.FieldType);
+                        if (!field.FieldType.IsArray && typeof(Component).IsAssignableFrom(field.FieldType.GetGenericArguments()[0]))
+                            FillPlaceholderItems(items, field.FieldType.GetGenericArguments()[0]);
+                        field.SetValue(component, items);
                         continue;
                     }
                     if (field.FieldType.IsClass && field.FieldType.IsSerializable && field.FieldType != typeof(string) && !typeof(Delegate).IsAssignableFrom(field.FieldType))
@@ -215,6 +219,25 @@ namespace UnityEngine
                     if (typeof(Component).IsAssignableFrom(entryField.FieldType) && entryField.GetValue(entry) == null)
                         entryField.SetValue(entry, child.GetComponent(entryField.FieldType));
                 dictionary[key] = entry;
+            }
+        }
+
+        /// <summary>
+        /// Each key of the prefab gets an item of a list of components: a blank child named by the key whose null
+        /// string fields hold the key (a tab's items with their resource ids), filled before it is enabled.
+        /// </summary>
+        private void FillPlaceholderItems(IList items, Type itemType)
+        {
+            foreach (var key in PlaceholderKeys)
+            {
+                var child = new GameObject(key) { IsPlaceholder = true, _activeSelf = false };
+                child.transform.SetParent(transform, false);
+                var item = child.GetComponent(itemType);
+                foreach (var itemField in itemType.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                    if (itemField.FieldType == typeof(string) && itemField.GetValue(item) == null)
+                        itemField.SetValue(item, key);
+                items.Add(item);
+                child.SetActive(true);
             }
         }
 

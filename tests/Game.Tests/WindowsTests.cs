@@ -109,6 +109,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheResourceTabListsItsItemsWithLiveCounts()
+        {
+            _uiService.Get<UIGameHudWindow>().ButtonsProvider.GetButtonRect("resource_tab").GetComponent<Button>().onClick.Invoke();
+
+            var items = _uiService.Get<UIResourceTabWindow>().ResourceTabItems;
+            Assert.Equal(_game.Resolve<ModelService.IModelStorage>().GetAllItems<ProductionResourceModel>().Select(model => model.Id),
+                items.Select(item => item.ResourceId));
+            var limestone = items[0];
+            Assert.Equal("Limestone", limestone.CaptionLabel.text);
+            // The totals that ResourcesCountUpdateSystem gathers from the storages.
+            _game.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>()
+                .SetResourceVolumes(new System.Collections.Generic.Dictionary<string, int> { ["Limestone"] = 5 });
+            Assert.Equal("x5", limestone.CountLabel.text);
+        }
+
+        [Fact]
         public void DemolishButtonSwitchesTheModeOnAndAClickClearsAConveyorCell()
         {
             var cell = new Vector2Int(25, 25);
