@@ -84,6 +84,9 @@ namespace Game.Tests
             Assert.True(config.HaveInputStorage && config.HaveOutputStorage);
             Assert.Equal(new[] { "crushed_limestone" }, config.InputStorageCapacity.Keys);
             Assert.Equal(new[] { "quicklime" }, config.OutputStorageCapacity.Keys);
+            // The tutorial quest's quicklime has to fit in the burner's output, its only tracked storage.
+            var quest = _game.Resolve<ModelService.IModelStorage>().GetItem<QuestModule.QuestModel>("produce_soda_tutorial_quest");
+            Assert.True(config.OutputStorageCapacity["quicklime"] >= quest.TaskList["quicklime"]);
             Assert.False(_game.Resolve<StorageConfigsManager>().GetStorageConfig(StructureKeys.LimestoneStorage).HaveInputStorage);
         }
 
