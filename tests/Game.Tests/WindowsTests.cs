@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CommandService;
 using EntityService;
@@ -138,9 +139,10 @@ namespace Game.Tests
             var limestone = items[0];
             Assert.Equal("Limestone", limestone.CaptionLabel.text);
             // The totals that ResourcesCountUpdateSystem gathers from the storages.
-            _game.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>()
-                .SetResourceVolumes(new System.Collections.Generic.Dictionary<string, int> { ["Limestone"] = 5 });
-            Assert.Equal("x5", limestone.CountLabel.text);
+            var held = _game.Resolve<EntityStorage>().GetSingleByType<EntitiesList<ITrackingStorage>>()
+                .Sum(storage => storage.GetContent().GetValueOrDefault("Limestone"));
+            Assert.True(held > 0);
+            Assert.Equal("x" + held, limestone.CountLabel.text);
         }
 
         [Fact]
