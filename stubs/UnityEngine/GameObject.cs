@@ -130,8 +130,9 @@ namespace UnityEngine
         /// <summary>
         /// Null serialized Component and GameObject fields of a placeholder's component get the descendant named like
         /// the field (as a scene or prefab would wire it); else a field named "...Prefab" gets a blank prefab asset of its
-        /// own, a component that is neither a transform nor a UI part sits on the object itself, and the rest on a new
-        /// blank child of that name. An abstract field type gets its
+        /// own, an engine component that is neither a transform nor a UI part, or one the object already carries, sits on
+        /// the object itself, and the rest (a game view too) on a new blank child of that name, a UI object's with a
+        /// RectTransform and the prefab's keys. An abstract field type gets its
         /// first concrete subclass. Arrays and lists start empty, and a serializable class gets an instance filled
         /// the same way.
         /// </summary>
@@ -175,7 +176,7 @@ namespace UnityEngine
                         continue;
                     }
                     if (typeof(Component).IsAssignableFrom(fieldType) && !typeof(Transform).IsAssignableFrom(fieldType) && !typeof(EventSystems.UIBehaviour).IsAssignableFrom(fieldType)
-                        && !SelfAndDescendants().Skip(1).Any(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase)))
+                        && (fieldType.Assembly == typeof(Component).Assembly || Components.Any(fieldType.IsInstanceOfType)) && !SelfAndDescendants().Skip(1).Any(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase)))
                     {
                         field.SetValue(component, GetComponent(fieldType));
                         continue;
@@ -183,7 +184,9 @@ namespace UnityEngine
                     var child = SelfAndDescendants().Skip(1).FirstOrDefault(go => string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase));
                     if (child == null)
                     {
-                        child = new GameObject(name) { IsPlaceholder = true };
+                        child = new GameObject(name) { IsPlaceholder = true, PlaceholderKeys = PlaceholderKeys };
+                        if (transform is RectTransform)
+                            child.AddComponent<RectTransform>();
                         child.transform.SetParent(transform, false);
                     }
                     field.SetValue(component, fieldType == typeof(GameObject) ? child : child.GetComponent(fieldType) ?? child.AddComponent(fieldType));

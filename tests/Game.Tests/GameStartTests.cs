@@ -1,4 +1,5 @@
 using System.Linq;
+using CommandService;
 using EntityService;
 using Game;
 using ModelService;
@@ -35,6 +36,21 @@ namespace Game.Tests
             Assert.All(prebuilt, position => Assert.True(location.OccupatedCells.ContainsKey(position.GridPos)));
             Assert.NotNull(Object.FindObjectOfType<UIGameHudWindow>());
             Assert.NotNull(Object.FindObjectOfType<Tutorial.UITutorialStepWindow>());
+        }
+
+        [Fact]
+        public void TheTutorialsSecondStagePointsAtTheProductionTab()
+        {
+            var game = StartedGame.Boot();
+            game.Play();
+            Object.FindObjectOfType<Tutorial.UITutorialStepWindow>().Button_Continue();
+            Object.FindObjectOfType<Tutorial.UITutorialStepWindow>().Button_Continue();
+
+            Frames.Until(() => Object.FindObjectOfType<Tutorial.UITutorialHandWindow>() != null);
+            var hand = Object.FindObjectOfType<Tutorial.UITutorialHandWindow>().GetComponentsInChildren<RectTransform>().Single(part => part.name == "handTransform");
+            var tab = game.Resolve<ICommandStorage>().Get<GetUiElementProviderCommand>()
+                .GetRectProvider(UIProviderKeys.ToCategoryButtonProviderKey("category_production")).GetRect();
+            Assert.Equal((Vector3)(tab.position + tab.height * 0.25f * Vector2.down), hand.position);
         }
     }
 }

@@ -101,6 +101,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AUnitThatHasWorkedWalksOnToTheNextStructureOfTheChain()
+        {
+            var first = PlaceCrusher(instantConstruction: false, new Vector2Int(9, 11), chained: true);
+            var second = PlaceCrusher(instantConstruction: false, new Vector2Int(9, 15), chained: true);
+
+            Click(_container.Resolve<IUIService>().Get<UIUrgentWorkWindow>().GetComponentsInChildren<UIUrgentView>().Single(), "button");
+            Click(Object.FindObjectsOfType<UIUnitButton>().First(), "button");
+
+            Frames.Until(() => first.IsConstructed, 20000);
+            Frames.Until(() => second.IsConstructed, 20000);
+        }
+
+        [Fact]
         public void AStructureAddedToAWorkersScheduleIsServicedByThatWorkerInItsHours()
         {
             var structure = PlaceCrusher(instantConstruction: true);
@@ -122,15 +135,17 @@ namespace Game.Tests
             Assert.Same(worker, busy.AssignedUnitEntity);
         }
 
-        private ModularStructure PlaceCrusher(bool instantConstruction)
+        private ModularStructure PlaceCrusher(bool instantConstruction, Vector2Int? cell = null, bool chained = false)
         {
             var commands = _container.Resolve<ICommandStorage>();
             return (ModularStructure)commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
             {
                 ModelId = Crusher,
-                InitialCellPos = new Vector2Int(9, 11),
+                InitialCellPos = cell ?? new Vector2Int(9, 11),
                 Orientation = CellSide.Forward,
                 InstantConstruction = instantConstruction,
+                IsChained = chained,
+                ChainedCount = 2,
             });
         }
 

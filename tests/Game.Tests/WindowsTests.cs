@@ -91,6 +91,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHudShowsHoneyAndEnergyApart()
+        {
+            var currency = _game.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>().Currency;
+            currency.Get<float>("resource_honey", 0).Add(7);
+            currency.Get<float>("energy", 0).Add(3);
+
+            var labels = Labels(_uiService.Get<UIGameHudWindow>());
+            Assert.Contains($"{currency.Get<float>("resource_honey", 0).Value:0}x", labels);
+            Assert.Contains($"{currency.Get<float>("energy", 0).Value:0}x", labels);
+        }
+
+        [Fact]
         public void HoveringAResourceIconShowsItsPopUpAndLeavingHidesIt()
         {
             var window = OpenTechCard(BuildBurner());
