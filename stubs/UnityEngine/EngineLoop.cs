@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's main loop. Not a Unity API: the host (the example or a test) calls Step() for each
 // frame. A frame advances Time by 1/60 s (scaled by Time.timeScale) and runs the PlayerLoop systems in order:
-// FixedUpdate, the input update, Start and Update, coroutines, LateUpdate, end-of-frame coroutines, then deferred Destroy.
+// FixedUpdate, the input update, Start and Update, coroutines, awaits' continuations, LateUpdate, end-of-frame coroutines,
+// then deferred Destroy.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,7 @@ namespace UnityEngine
         /// <summary>Runs the [RuntimeInitializeOnLoadMethod] methods once, as Unity does before the first scene loads.</summary>
         public static void Start()
         {
+            UnitySynchronizationContext.InitializeSynchronizationContext();
             if (_started)
                 return;
             _started = true;
@@ -84,6 +86,7 @@ namespace UnityEngine
             _coroutines.Clear();
             _destroyQueue.Clear();
             _scheduled.Clear();
+            UnitySynchronizationContext.Clear();
             QuitRequested = false;
             Time.Reset();
             InputSystem.InputAction.ResetAll();

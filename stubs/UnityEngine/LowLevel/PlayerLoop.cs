@@ -40,7 +40,7 @@ namespace UnityEngine.LowLevel
                 System(typeof(UnityEngine.PlayerLoop.Update),
                     System(typeof(UnityEngine.PlayerLoop.Update.ScriptRunBehaviourUpdate), EngineLoop.RunUpdate),
                     System(typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedDynamicFrameRate), EngineLoop.RunCoroutines),
-                    System(typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedTasks))),
+                    System(typeof(UnityEngine.PlayerLoop.Update.ScriptRunDelayedTasks), UnitySynchronizationContext.ExecuteTasks)),
                 System(typeof(UnityEngine.PlayerLoop.PreLateUpdate),
                     System(typeof(UnityEngine.PlayerLoop.PreLateUpdate.ScriptRunBehaviourLateUpdate), EngineLoop.RunLateUpdate)),
                 System(typeof(UnityEngine.PlayerLoop.PostLateUpdate),
