@@ -91,6 +91,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheVideoPopUpOffersReplayAfterTheClip()
+        {
+            OpenTechCard(BuildBurner()).GetComponentsInChildren<Button>().Single(button => button.name == "playButton").onClick.Invoke();
+            var replay = _uiService.Get<UITechCardVideoPopWindow>().GetComponentsInChildren<Button>().Single(button => button.name == "replayButton");
+
+            Assert.False(replay.interactable);
+            Frames.Until(() => replay.interactable, 120);
+        }
+
+        [Fact]
         public void TheHudShowsHoneyAndEnergyApart()
         {
             var currency = _game.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>().Currency;
