@@ -109,13 +109,17 @@ namespace UnityEngine
             SelfAndDescendants().Where(go => includeInactive || go.activeInHierarchy)
                 .SelectMany(go => go.Components).OfType<T>().ToArray();
 
-        /// <summary>A cube gets a box collider as in Unity; the quad and sphere only a renderer.</summary>
+        /// <summary>A cube gets a box collider as in Unity, a sphere a sphere collider, a quad or plane a mesh collider (the capsule and cylinder, unused, none).</summary>
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var primitive = new GameObject(type.ToString());
             primitive.AddComponent<MeshRenderer>();
             if (type == PrimitiveType.Cube)
                 primitive.AddComponent<BoxCollider>();
+            if (type == PrimitiveType.Sphere)
+                primitive.AddComponent<SphereCollider>();
+            if (type == PrimitiveType.Quad || type == PrimitiveType.Plane)
+                primitive.AddComponent<MeshCollider>().MeshSize = type == PrimitiveType.Quad ? new Vector3(1, 1, 0) : new Vector3(10, 0, 10);
             return primitive;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics: box colliders of active objects answer Physics.Raycast with the nearest hit. Also the
+// Stand-in for Unity's physics: the box, primitive mesh and sphere colliders of active objects answer Physics.Raycast with the nearest hit. Also the
 // animation and 2D physics types that UniRx's triggers name.
 using System;
 using System.Collections.Generic;
@@ -8,6 +8,13 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+
+        /// <summary>The distance along the ray to the collider's shape.</summary>
+        internal virtual bool Raycast(Ray ray, out float distance)
+        {
+            distance = 0;
+            return false;
+        }
     }
 
     public class BoxCollider : Collider
@@ -15,8 +22,10 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
+        internal override bool Raycast(Ray ray, out float distance) => RaycastBox(transform, ray, center, size, out distance);
+
         /// <summary>The distance along the ray to the box, from a slab test in the collider's own space.</summary>
-        internal bool Raycast(Ray ray, out float distance)
+        internal static bool RaycastBox(Transform transform, Ray ray, Vector3 center, Vector3 size, out float distance)
         {
             var origin = transform.InverseTransformPoint(ray.origin);
             var direction = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
@@ -48,6 +57,30 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The mesh of a primitive quad (1 × 1) or plane (10 × 10), hit as that flat box.</summary>
+    public class MeshCollider : Collider
+    {
+        internal Vector3 MeshSize;
+
+        internal override bool Raycast(Ray ray, out float distance) => BoxCollider.RaycastBox(transform, ray, Vector3.zero, MeshSize, out distance);
+    }
+
+    /// <summary>The primitive sphere's collider, of radius 0.5 in its own space.</summary>
+    public class SphereCollider : Collider
+    {
+        internal override bool Raycast(Ray ray, out float distance)
+        {
+            var origin = transform.InverseTransformPoint(ray.origin);
+            var direction = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
+            var a = Vector3.Dot(direction, direction);
+            var b = Vector3.Dot(origin, direction);
+            var discriminant = b * b - a * (Vector3.Dot(origin, origin) - 0.25f);
+            var root = discriminant < 0 ? 0f : (float)Math.Sqrt(discriminant);
+            distance = (-b - root) / a >= 0 ? (-b - root) / a : (-b + root) / a;
+            return discriminant >= 0 && distance >= 0;
+        }
+    }
+
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
@@ -63,7 +96,7 @@ namespace UnityEngine
         {
             hitInfo = default;
             var found = false;
-            foreach (var collider in Object.FindObjectsOfType<BoxCollider>())
+            foreach (var collider in Object.FindObjectsOfType<Collider>())
             {
                 if (!collider.enabled || !collider.Raycast(ray, out var distance) || distance > maxDistance || (found && distance >= hitInfo.distance))
                     continue;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Addressables: the catalog is Data/AssetCatalog.csv in the game's data folder (address, type,
-// space-separated labels, and for a prefab the space-separated keys of its serialized dictionaries and the components it
-// carries, such as a model's BoxCollider). Every asset is a blank placeholder named by its address; an unknown key fails. Nothing is
+// space-separated labels, and for a prefab the space-separated keys of its serialized dictionaries, the components it
+// carries, such as a model's BoxCollider, and the name of its layer). Every asset is a blank placeholder named by its address; an unknown key fails. Nothing is
 // remote, so the download size is 0.
 using System;
 using System.Collections;
@@ -30,7 +30,7 @@ namespace UnityEngine.AddressableAssets
             .Skip(1)
             .Where(line => line.Trim().Length > 0)
             .Select(line => line.Split(','))
-            .Select(cells => new Location(cells[0].Trim(), cells[1].Trim(), Words(cells, 2), Words(cells, 3), Words(cells, 4)))
+            .Select(cells => new Location(cells[0].Trim(), cells[1].Trim(), Words(cells, 2), Words(cells, 3), Words(cells, 4), Words(cells, 5)))
             .ToList();
 
         private static string[] Words(string[] cells, int index) =>
@@ -97,14 +97,16 @@ namespace UnityEngine.AddressableAssets
             public readonly string[] Labels;
             private readonly string[] _keys;
             private readonly string[] _components;
+            private readonly string[] _layer;
 
-            public Location(string address, string typeName, string[] labels, string[] keys, string[] components)
+            public Location(string address, string typeName, string[] labels, string[] keys, string[] components, string[] layer)
             {
                 PrimaryKey = address;
                 _typeName = typeName;
                 Labels = labels;
                 _keys = keys;
                 _components = components;
+                _layer = layer;
             }
 
             public string PrimaryKey { get; }
@@ -120,6 +122,8 @@ namespace UnityEngine.AddressableAssets
                     var prefab = new GameObject(PrimaryKey) { IsPlaceholder = true, IsAsset = true, PlaceholderKeys = _keys };
                     foreach (var component in _components)
                         prefab.AddComponent(EngineLoop.FindType(component, typeof(Component)));
+                    foreach (var layer in _layer)
+                        prefab.layer = LayerMask.NameToLayer(layer);
                     return prefab;
                 }
                 var asset = (Object)Activator.CreateInstance(ResourceType, true);
