@@ -1,4 +1,4 @@
-// Replacement for Zenject's installers, ProjectContext and SceneContext: a context installs its MonoInstallers into its container.
+// Replacement for Zenject's installers, ProjectContext and SceneContext: a context installs its MonoInstallers into its container, and the scene's injects the scene's MonoBehaviours.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -59,13 +59,20 @@ namespace Zenject
         }
     }
 
-    /// <summary>Installs its installers into a container under the project's when it wakes, as a scene starts.</summary>
+    /// <summary>
+    /// Installs its installers into a container under the project's when it wakes, as a scene starts, then injects the
+    /// MonoBehaviours that the scene held (inactive ones too; not the contexts and installers, which are injected apart).
+    /// </summary>
     public class SceneContext : Context
     {
         private void Awake()
         {
+            var sceneBehaviours = EngineLoop.GameObjects.Where(go => !go.transform.root.gameObject.IsAsset)
+                .SelectMany(go => go.GetComponents<MonoBehaviour>()).Where(behaviour => !(behaviour is Context || behaviour is MonoInstaller)).ToArray();
             Container = new DiContainer(ProjectContext.Instance.Container);
             InstallInstallers();
+            foreach (var behaviour in sceneBehaviours)
+                Container.Inject(behaviour);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using CommandService;
 using EntityService;
 using Game;
@@ -36,6 +37,18 @@ namespace Game.Tests
             Assert.All(prebuilt, position => Assert.True(location.OccupatedCells.ContainsKey(position.GridPos)));
             Assert.NotNull(Object.FindObjectOfType<UIGameHudWindow>());
             Assert.NotNull(Object.FindObjectOfType<Tutorial.UITutorialStepWindow>());
+        }
+
+        [Fact]
+        public void ASkipTutorialSetterInTheSceneStartsGameplayWithoutTheTutorial()
+        {
+            var game = StartedGame.Boot(() => typeof(DevelopUtils.Dev_DevelopFlagsSetter).GetField("skipTutorial", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(new GameObject("DevelopFlags").AddComponent<DevelopUtils.Dev_DevelopFlagsSetter>(), true));
+
+            game.Play();
+
+            Assert.NotNull(Object.FindObjectOfType<UIGameHudWindow>());
+            Assert.Null(Object.FindObjectOfType<Tutorial.UITutorialStepWindow>());
         }
 
         [Fact]

@@ -22,10 +22,12 @@ namespace Game.Tests
     {
         public DiContainer Container { get; private set; }
 
-        public static StartedGame Boot()
+        /// <summary>Boots the scene, with what <paramref name="placeInScene"/> adds to it before its contexts wake.</summary>
+        public static StartedGame Boot(System.Action placeInScene = null)
         {
             NewProcess();
             Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            placeInScene?.Invoke();
             GameScene.Create();
             var game = new StartedGame { Container = Object.FindObjectOfType<SceneContext>().Container };
             Frames.Until(() => Object.FindObjectOfType<UIMainScreenWindow>() != null, 2000);
