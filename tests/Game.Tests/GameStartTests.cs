@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using CommandService;
 using EntityService;
 using Game;
@@ -97,6 +98,33 @@ namespace Game.Tests
         {
             view.GetComponentInChildren<Button>().onClick.Invoke();
             EngineLoop.Step();
+        }
+
+        [Fact]
+        public void ASkipTutorialSetterInTheSceneStartsGameplayWithoutTheTutorial()
+        {
+            var game = StartedGame.Boot(() => typeof(DevelopUtils.Dev_DevelopFlagsSetter).GetField("skipTutorial", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(new GameObject("DevelopFlags").AddComponent<DevelopUtils.Dev_DevelopFlagsSetter>(), true));
+
+            game.Play();
+
+            Assert.NotNull(Object.FindObjectOfType<UIGameHudWindow>());
+            Assert.Null(Object.FindObjectOfType<Tutorial.UITutorialStepWindow>());
+        }
+
+        [Fact]
+        public void TheTutorialsSecondStagePointsAtTheProductionTab()
+        {
+            var game = StartedGame.Boot();
+            game.Play();
+            Object.FindObjectOfType<Tutorial.UITutorialStepWindow>().Button_Continue();
+            Object.FindObjectOfType<Tutorial.UITutorialStepWindow>().Button_Continue();
+
+            Frames.Until(() => Object.FindObjectOfType<Tutorial.UITutorialHandWindow>() != null);
+            var hand = Object.FindObjectOfType<Tutorial.UITutorialHandWindow>().GetComponentsInChildren<RectTransform>().Single(part => part.name == "handTransform");
+            var tab = game.Resolve<ICommandStorage>().Get<GetUiElementProviderCommand>()
+                .GetRectProvider(UIProviderKeys.ToCategoryButtonProviderKey("category_production")).GetRect();
+            Assert.Equal((Vector3)(tab.position + tab.height * 0.25f * Vector2.down), hand.position);
         }
     }
 }
