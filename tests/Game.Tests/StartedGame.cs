@@ -38,7 +38,7 @@ namespace Game.Tests
 
         /// <summary>
         /// What a new run of the game starts without: the engine's objects, the awaits still pending in UniTask's
-        /// runners, and the subscribers of the static MessageBroker.
+        /// runners, the subscribers of the static MessageBroker, and UniRx's dispatcher of the last run.
         /// </summary>
         private static void NewProcess()
         {
@@ -47,6 +47,8 @@ namespace Game.Tests
             PlayerLoopHelper.Initialize(ref playerLoop);
             var notifiers = typeof(MessageBroker).GetField("notifiers", BindingFlags.Instance | BindingFlags.NonPublic);
             ((IDictionary)notifiers.GetValue(MessageBroker.Default)).Clear();
+            typeof(MainThreadDispatcher).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(MainThreadDispatcher).GetField("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         }
 
         /// <summary>Clicks Play and runs frames until the HUD of the gameplay is up.</summary>
