@@ -78,15 +78,20 @@ namespace StateMachineService
         }
 
         /// <summary>
-        /// The state left has its subscriptions ended and its interactors disposed, and stays ready
-        /// for its next Enter.
+        /// The state left has its subscriptions ended and its interactors disposed once the next
+        /// state has entered, so that Enter still sees them; a state changed to again is released
+        /// before its new Enter. Either way it stays ready for its next Enter.
         /// </summary>
         private void ChangeTo(IState state)
         {
-            Current?.Exit();
-            Current?.Dispose();
+            var left = Current;
+            left?.Exit();
+            if (left == state)
+                left.Dispose();
             Current = state;
             state.Enter();
+            if (left != Current)
+                left?.Dispose();
         }
     }
 }

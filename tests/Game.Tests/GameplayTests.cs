@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using CommandService;
 using EntityService;
 using Game.SaveLoadModule;
+using Game.Utils;
 using Services;
 using UIService;
 using UniRx;
@@ -114,6 +116,25 @@ namespace Game.Tests
 
         private static void Click(Game.UI.IButtonsProvider buttons, string key) =>
             buttons.GetButtonRect(key).GetComponent<Button>().onClick.Invoke();
+
+        [Fact]
+        public void DisposingTheSessionSavesItsClockAndUnitsAndHidesTheHud()
+        {
+            EngineLoop.Step(100);
+            var entities = _game.Resolve<EntityStorage>();
+            var gameplay = entities.GetSingleByType<GameplayEntity>();
+            var time = entities.GetSingleByType<TimeManagement.GameTimeEntity>().Stats.Get("game_time_value", System.TimeSpan.Zero).Value;
+            var units = gameplay.Stats.Get<HashSet<Units.UnitEntity>>(GameplayEntity.Units).Value.Select(unit => unit.Guid).ToArray();
+
+            gameplay.Dispose();
+
+            var saved = PlayerPrefs.GetString(SaveProgressCommand.ProgressKey).ToDeserialized<PlayerProgress>();
+            Assert.Equal(time, saved.TimeData);
+            Assert.NotEmpty(units);
+            Assert.Equal(units, saved.UnitsData.Select(unit => unit.Id));
+            Assert.Null(Object.FindObjectOfType<UIGameHudWindow>());
+            Assert.False(_game.Resolve<IFlagsManager>().HasFlag<CanHandleUIBuildModeFlag>());
+        }
 
         [Fact]
         public void SavedProgressLoadsBack()

@@ -95,6 +95,20 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// Runs what the test gives it in its Enter.
+        /// </summary>
+        public class ProbeState : LoggedState
+        {
+            public System.Action Entered;
+
+            public ProbeState(Log log) : base(log)
+            {
+            }
+
+            public override void Enter(params object[] args) => Entered();
+        }
+
         private readonly DiContainer _container;
         private readonly Log _log;
         private readonly SMTriggerBroker _broker = new SMTriggerBroker();
@@ -171,6 +185,43 @@ namespace Game.Tests
 
             Assert.Single(_log, "WatchState.Tick");
             Assert.True(watch.Hud.IsDisposed);
+        }
+
+        [Fact]
+        public void TheStateEnteredStillSeesWhatTheLeftStateHoldsWhichIsReleasedAfterItsEnter()
+        {
+            var watch = _container.Instantiate<WatchState>();
+            _machine.Add(watch);
+            var probe = _container.Instantiate<ProbeState>();
+            _machine.Add(probe);
+            _machine.Change<WatchState>();
+            probe.Entered = () =>
+            {
+                watch.Ticks.OnNext(Unit.Default);
+                Assert.False(watch.Hud.IsDisposed);
+            };
+
+            _machine.Change<ProbeState>();
+            watch.Ticks.OnNext(Unit.Default);
+
+            Assert.Single(_log, "WatchState.Tick");
+            Assert.True(watch.Hud.IsDisposed);
+        }
+
+        [Fact]
+        public void AStateChangedToWhileCurrentKeepsWhatItsNewEnterAdds()
+        {
+            var watch = _container.Instantiate<WatchState>();
+            _machine.Add(watch);
+            _machine.Change<WatchState>();
+            var firstHud = watch.Hud;
+
+            _machine.Change<WatchState>();
+            watch.Ticks.OnNext(Unit.Default);
+
+            Assert.Single(_log, "WatchState.Tick");
+            Assert.True(firstHud.IsDisposed);
+            Assert.False(watch.Hud.IsDisposed);
         }
     }
 }

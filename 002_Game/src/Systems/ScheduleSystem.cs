@@ -100,8 +100,8 @@ namespace Game.Systems
         {
             base.Dispose();
 
-            var workShift = _entityStorage.GetSingleByType<WorkShiftEntity>();
-            workShift.SchedulesChanged -= UpdateWorkSystem;
+            foreach (var workShift in _entityStorage.GetByType<WorkShiftEntity>())
+                workShift.SchedulesChanged -= UpdateWorkSystem;
         }
     }
 }
