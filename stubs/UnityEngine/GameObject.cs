@@ -203,8 +203,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Each key of the prefab gets an entry, and each entry's null component fields get a blank child named by the
-        /// key that carries them (a button with its label and images).
+        /// Each key of the prefab gets an entry: its first null component field sits on a blank child named by the key
+        /// (a button), and the others each on a blank part of that child named by the field (its label and images).
         /// </summary>
         private void FillPlaceholderEntries(IDictionary dictionary, Type valueType)
         {
@@ -222,9 +222,17 @@ namespace UnityEngine
                     continue;
                 }
                 var entry = dictionary.Contains(key) && dictionary[key] != null ? dictionary[key] : Activator.CreateInstance(valueType);
-                foreach (var entryField in valueType.GetFields(BindingFlags.Instance | BindingFlags.Public))
-                    if (typeof(Component).IsAssignableFrom(entryField.FieldType) && entryField.GetValue(entry) == null)
-                        entryField.SetValue(entry, child.GetComponent(entryField.FieldType));
+                var fields = valueType.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(field => typeof(Component).IsAssignableFrom(field.FieldType)).ToArray();
+                foreach (var entryField in fields.Where(field => field.GetValue(entry) == null))
+                {
+                    var part = entryField == fields[0] ? child : child.SelfAndDescendants().Skip(1).FirstOrDefault(go => go.name == entryField.Name);
+                    if (part == null)
+                    {
+                        part = new GameObject(entryField.Name) { IsPlaceholder = true };
+                        part.transform.SetParent(child.transform, false);
+                    }
+                    entryField.SetValue(entry, part.GetComponent(entryField.FieldType));
+                }
                 dictionary[key] = entry;
             }
         }

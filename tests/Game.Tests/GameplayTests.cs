@@ -114,8 +114,26 @@ namespace Game.Tests
             Assert.Equal(zoom + camera.parent.parent.GetComponent<CameraView>().ZoomSpeedPerspective, camera.localPosition.z, 3);
         }
 
-        private static void Click(Game.UI.IButtonsProvider buttons, string key) =>
+        /// <summary>Clicks the button of the key, which has to be shown, as a player can.</summary>
+        private static void Click(Game.UI.IButtonsProvider buttons, string key)
+        {
+            Assert.True(Shown(buttons, key));
             buttons.GetButtonRect(key).GetComponent<Button>().onClick.Invoke();
+        }
+
+        private static bool Shown(Game.UI.IButtonsProvider buttons, string key) => buttons.GetButtonRect(key).gameObject.activeInHierarchy;
+
+        [Fact]
+        public void TheHudsSpeedButtonsStayShownWhenX3IsClicked()
+        {
+            var buttons = _game.Resolve<IUIService>().Get<UIGameHudWindow>().ButtonsProvider;
+            Assert.True(Shown(buttons, "pause") && Shown(buttons, "acceleration"));
+
+            Click(buttons, "acceleration");
+
+            Assert.Equal(3f, Time.timeScale);
+            Assert.True(Shown(buttons, "normalSpeed") && Shown(buttons, "pause"));
+        }
 
         [Fact]
         public void DisposingTheSessionSavesItsClockAndUnitsAndHidesTheHud()

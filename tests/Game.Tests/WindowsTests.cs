@@ -67,6 +67,7 @@ namespace Game.Tests
 
         private static void Press(IButtonsProvider buttons, string key)
         {
+            Assert.True(buttons.GetButtonRect(key).gameObject.activeInHierarchy);
             buttons.GetButtonRect(key).GetComponent<Button>().onClick.Invoke();
             EngineLoop.Step();
         }
