@@ -20,12 +20,13 @@ namespace Example
             var cameraView = Object.Instantiate(Resources.Load<GameObject>("CameraView"));
             var cameraContainer = new GameObject("cameraContainer");
             cameraContainer.transform.SetParent(cameraView.transform, false);
+            cameraContainer.transform.localRotation = Quaternion.Euler(45, 0, 0);
             var camera = new GameObject("targetCamera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             camera.transform.SetParent(cameraContainer.transform, false);
-            camera.transform.localPosition = new Vector3(0, 20, -20);
-            camera.transform.localRotation = Quaternion.Euler(45, 0, 0);
-            // Perspective zoom moves the camera's local z between its limits, around the placement above.
+            // The container is pitched, so the camera's local z runs along its view: 28.28 back from the point it looks
+            // at (20 up, 20 back), and the perspective zoom moves it between its limits, 40 and 10 from that point.
+            camera.transform.localPosition = new Vector3(0, 0, -28.28f);
             Serialize(cameraView.GetComponent<CameraView>(), ("movementSensitivity", 6f), ("zoomSpeedPerspective", 2f),
                 ("minPerspectiveZoom", -40f), ("maxPerspectiveZoom", -10f), ("moveSpeed", 20f));
 

@@ -107,6 +107,13 @@ namespace Game.Tests
             var burnerName = localization.Get(LocalizationKeys.ToBuildingName("limestone_burner"));
             Frames.Until(() => Labels(step).Contains(localization.Get("tutorial_build_second_installation").Replace("{installation_name}", burnerName)));
             step.Button_Continue();
+            // The camera has eased over to the burner's slot, which is near the screen's centre.
+            EngineLoop.Step(60);
+            var slot = game.Resolve<IModelStorage>().GetItem<StructureLockMapModel>("limestone_burner").FixedPositions[0];
+            var onScreen = Camera.main.WorldToScreenPoint(game.Resolve<ICommandStorage>().Get<DefineGridCoordinatesCommand>()
+                .CalculateStructureViewCenter("limestone_burner", slot.Orientation, entities.GetSingleByType<SceneLocationEntity>(), slot.GridPos));
+            Assert.InRange(onScreen.x, Screen.width * 0.4f, Screen.width * 0.6f);
+            Assert.InRange(onScreen.y, Screen.height * 0.4f, Screen.height * 0.6f);
             var buttons = Object.FindObjectsOfType<UIUrgentView>();
             var burner = PlaceInSlot(game, "limestone_burner");
             SendWorker(Object.FindObjectsOfType<UIUrgentView>().Single(view => !buttons.Contains(view)), Idle());

@@ -108,10 +108,21 @@ namespace Game.Tests
             var settings = ui.Get<UIHudSettingsWindow>();
             settings.GetComponentsInChildren<Slider>().Single(slider => slider.name == "mouseSlider").value = 1;
             Click(settings.ButtonsProvider, "close");
+            // Once the camera has settled, a scroll notch zooms along its view: the point at the screen's centre stays.
+            EngineLoop.Step(120);
             var zoom = camera.localPosition.z;
+            var centre = ScreenCentreOnTheGround();
             Mouse.current.scroll = new Vector2(0, 1);
             EngineLoop.Step();
             Assert.Equal(zoom + camera.parent.parent.GetComponent<CameraView>().ZoomSpeedPerspective, camera.localPosition.z, 3);
+            Assert.True(Vector3.Distance(centre, ScreenCentreOnTheGround()) < 0.01f);
+        }
+
+        private static Vector3 ScreenCentreOnTheGround()
+        {
+            var ray = Camera.main.ViewportPointToRay(0.5f * Vector2.one);
+            new Plane(Vector3.up, Vector3.zero).Raycast(ray, out var distance);
+            return ray.GetPoint(distance);
         }
 
         /// <summary>Clicks the button of the key, which has to be shown, as a player can.</summary>
