@@ -203,8 +203,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Each key of the prefab gets an entry: its first null component field sits on a blank child named by the key
-        /// (a button), and the others each on a blank part of that child named by the field (its label and images).
+        /// Each key of the prefab gets an entry whose null component fields are filled: its first component field from a
+        /// blank child named by the key (a button), the others each from a blank part of that child named by the field
+        /// (its label and images).
         /// </summary>
         private void FillPlaceholderEntries(IDictionary dictionary, Type valueType)
         {
