@@ -31,7 +31,7 @@ namespace Game
         /// <summary>
         /// Declared async void so it can await pool setup. Zenject does not wait for it, so
         /// anything after the first await runs once UIServiceInstaller.Prepare finishes, not during
-        /// the normal install pass.
+        /// the normal install pass; every binding that needs no loaded asset comes before it.
         /// </summary>
         public override async void InstallBindings()
         {
@@ -41,24 +41,24 @@ namespace Game
             Container.Bind<IFlagsManager>().To<FlagsManager>().AsSingle();
             GoogleSheetServiceInstaller.Install(Container);
             LocalizationInstaller.Install(Container);
-            // UIServiceInstaller.Prepare must finish before UIServiceInstaller.Install, and both
-            // before the pools below, which are created through the container.
-            await UIServiceInstaller.Prepare();
-            UIServiceInstaller.Install(Container);
             Container.Bind<IStateMachine>().To<StateMachine>().AsSingle().NonLazy();
             Container.Bind<EntityStorage>().AsSingle().NonLazy();
             Container.Bind<SettingsData>().AsSingle().NonLazy();
             
             PrepareInput();
             BindBuilders(Container);
+            Container.BindInterfacesAndSelfTo<UnityTime>().AsSingle();
+            BindSupportContainers(Container);
+            BindProgressService();
+            // UIServiceInstaller.Prepare must finish before UIServiceInstaller.Install, and both
+            // before the pools below, which are created through the container.
+            await UIServiceInstaller.Prepare();
+            UIServiceInstaller.Install(Container);
             // Pools are filled one after another; each InitPool is awaited before the next one
             // starts.
             await BindFactories(Container);
 
-            Container.BindInterfacesAndSelfTo<UnityTime>().AsSingle();
             BindUnitBuilders(Container);
-            BindSupportContainers(Container);
-            BindProgressService();
 
             // Must stay the last step: AppLauncher's constructor queues the startup commands at
             // once, so every binding above has to exist first.

@@ -288,6 +288,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASceneObjectIsInjectedWithTheGamesEntityStorage()
+        {
+            Dev_CreateUnit createUnit = null;
+            var game = StartedGame.Boot(() => createUnit = new GameObject("DevCreateUnit").AddComponent<Dev_CreateUnit>());
+
+            Assert.Same(game.Resolve<EntityStorage>(), typeof(Dev_CreateUnit).GetField("_entityStorage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(createUnit));
+        }
+
+        [Fact]
         public void TheTutorialsSecondStagePointsAtTheProductionTab()
         {
             var game = StartedGame.Boot();
