@@ -23,13 +23,15 @@ namespace Services
         public async UniTask Load()
         {
             var assetType = typeof(T);
-            var resourceLocation = await Addressables.LoadResourceLocationsAsync(_groupId, assetType);
+            var locationsHandle = Addressables.LoadResourceLocationsAsync(_groupId, assetType);
+            var resourceLocation = await locationsHandle;
 
             int currentLoadCountProgress = 0;
             // The total counts only locations in the group matching type T.
             int totalAssetsCount = resourceLocation.Count;
 
             await Addressables.LoadAssetsAsync<T>(resourceLocation, LoadCallback).Task;
+            Addressables.Release(locationsHandle);
 
             // Subscriptions added by subclasses end here, so progress is forwarded only during the
             // first Load.

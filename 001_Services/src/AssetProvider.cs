@@ -82,7 +82,8 @@ namespace Services
             if (!_handles.ContainsKey(address) || !_completedCache.ContainsKey(address))
                 return;
 
-            Addressables.Release(_completedCache[address]);
+            foreach (AsyncOperationHandle resourceHandle in _handles[address])
+                Addressables.Release(resourceHandle);
             _completedCache.Remove(address);
             _handles.Remove(address);
         }
@@ -100,7 +101,9 @@ namespace Services
         private async UniTask Load(UniTaskCompletionSource isDownloadComplete,
             UnityEngine.AddressableAssets.ResourceLocators.IResourceLocator locator)
         {
-            long size = await Addressables.GetDownloadSizeAsync(locator.Keys).Task;
+            var sizeHandle = Addressables.GetDownloadSizeAsync(locator.Keys);
+            long size = await sizeHandle.Task;
+            Addressables.Release(sizeHandle);
             if (AssetProviderSettings.IsDebug) Debug.Log("ASSETS SIZE:" + size);
             
             // With nothing to download, completion is signalled at once and no coroutine runs.
@@ -130,7 +133,7 @@ namespace Services
                 // 0.55.
                 if (percentageComplete > progress * 1.1)
                 {
-                    if (AssetProviderSettings.IsDebug) Debug.Log("DownloadDependenciesAsync progress:" + progress);
+                    if (AssetProviderSettings.IsDebug) Debug.Log("DownloadDependenciesAsync progress:" + percentageComplete);
                     progress = percentageComplete;
                 }
 
@@ -149,7 +152,8 @@ namespace Services
         {
             handle.Completed += completeHandle =>
             {
-                _completedCache[cacheKey] = completeHandle;
+                if (completeHandle.Status == AsyncOperationStatus.Succeeded)
+                    _completedCache[cacheKey] = completeHandle;
             };
             
             // Recorded before awaiting so Cleanup can release loads still in flight.

@@ -66,6 +66,7 @@ namespace Game
                 
                 callback(loadedAsset);
             }
+            Addressables.Release(handle);
         }
     }
 }

@@ -53,6 +53,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedLoadIsNotCachedSoTheNextLoadTriesAgain()
+        {
+            Assert.ThrowsAny<System.Exception>(() => Frames.Await(_provider.Load<GameObject>("missing_asset")));
+
+            var again = _provider.Load<GameObject>("missing_asset");
+            Assert.Equal(UniTaskStatus.Pending, again.Status);
+            Assert.ThrowsAny<System.Exception>(() => Frames.Await(again));
+        }
+
+        [Fact]
         public void ReleaseAndCleanupDropWhatWasLoaded()
         {
             Frames.Await(_provider.Load<GameObject>("floor_tile"));
