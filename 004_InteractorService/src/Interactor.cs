@@ -52,15 +52,15 @@ namespace InteractorService
         public T AddClosableInteractor<T>(params object[] args) where T : Interactor
         {
             var interactor = AddInteractor<T>(typeof(T), args);
-            // When the child disposes itself, the handler removes and disposes the first tracked
-            // child of the same concrete type.
+            // When the child disposes itself, the handler removes it and disposes it once more.
             interactor.DisposeEvent += CloseInteractor;
             return interactor;
 			
             void CloseInteractor()
             {
                 interactor.DisposeEvent -= CloseInteractor;
-                RemoveInteractor<T>();
+                if (_interactorList.Remove(interactor))
+                    interactor.Dispose();
             }
         }
         public T AddClosableInteractor<T>(Type type, params object[] args) where T : Interactor
@@ -72,7 +72,8 @@ namespace InteractorService
             void CloseInteractor()
             {
                 interactor.DisposeEvent -= CloseInteractor;
-                RemoveInteractor<T>(type);
+                if (_interactorList.Remove(interactor))
+                    interactor.Dispose();
             }
 			
             return interactor;
@@ -87,7 +88,8 @@ namespace InteractorService
             void CloseInteractor()
             {
                 interactor.DisposeEvent -= CloseInteractor;
-                RemoveInteractor<T>();
+                if (_interactorList.Remove(interactor))
+                    interactor.Dispose();
                 // Runs after removal, so the callback sees this parent without that child.
                 callback();
             }

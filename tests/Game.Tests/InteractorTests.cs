@@ -82,6 +82,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClosedChildIsRemovedInPlaceOfItsLiveTwin()
+        {
+            _parent.AddClosableInteractor<Child>().Name = "first";
+            var second = _parent.AddClosableInteractor<Child>();
+            second.Name = "second";
+
+            second.Dispose();
+            Log.Add("closed");
+            _parent.Dispose();
+
+            Assert.Equal(new[] { "second.Dispose", "second.Dispose", "closed", "first.Dispose", "first.Dispose" }, Log);
+        }
+
+        [Fact]
         public void DisposeEndsSubscriptionsThenChildrenNewestFirstThenRaisesTheEvent()
         {
             _parent.AddSubscription();
