@@ -16,7 +16,7 @@ namespace Game.Utils.MonoState
 
         private void OnValidate()
         {
-            if (group is null)
+            if (group == null)
                 group = GetComponent<MonoStateGroup>();
         }
 
@@ -112,7 +112,7 @@ namespace Game.Utils.MonoState
                     return "4:5";
                 
                 case var n when n == 0.84f:
-                    return "9:19";
+                    return "4:5";
 
                 default:
                     return string.Empty;

@@ -62,14 +62,15 @@ namespace Game.Utils.MonoState.Core
         {
             if (target != null)
             {
-                states[index].Apply(target);
+                states[Mathf.Clamp(index, 0, MaxState)].Apply(target);
             }
         }
 
         public void ApplyStateToTarget(string stateName, TTarget target)
         {
             var index = GetStateIndex(stateName);
-            states[index].Apply(target);
+            if (index >= 0)
+                states[index].Apply(target);
         }
 
 
@@ -77,7 +78,7 @@ namespace Game.Utils.MonoState.Core
         {
             if (target != null)
             {
-                states[index].Take(target);
+                states[Mathf.Clamp(index, 0, MaxState)].Take(target);
             }
         }
 
@@ -116,7 +117,8 @@ namespace Game.Utils.MonoState.Core
         private void OnValidate()
         {
             // Runs in the editor and fills an unset target from a component on the same object.
-            Target ??= GetComponent<TTarget>();
+            if (Target == null)
+                Target = GetComponent<TTarget>();
         }
     }
 }

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 namespace Game.Utils.MonoState.Core
@@ -26,10 +27,11 @@ namespace Game.Utils.MonoState.Core
             if (obj == null)
                 return default;
 
-            var settings = new JsonSerializerSettings {ReferenceLoopHandling = ReferenceLoopHandling.Ignore};
+            var settings = new JsonSerializerSettings {ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                ContractResolver = new DefaultContractResolver {IgnoreSerializableAttribute = false}};
 
             var json = JsonConvert.SerializeObject(obj, settings);
-            return JsonConvert.DeserializeObject<T>(json);
+            return JsonConvert.DeserializeObject<T>(json, settings);
         }
     }
 }
