@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ModelService;
 using UniRx;
 using UnityEngine;
@@ -35,8 +36,8 @@ namespace Game
         }
 
         /// <summary>
-        /// On overflow the storage still fills to capacity. With max 10, current 8 and volume 5, it
-        /// stores 10 and leaves a residue of 3.
+        /// Without full receive, an overflow still fills to capacity. With max 10, current 8 and
+        /// volume 5, it stores 10 and leaves a residue of 3.
         /// </summary>
         public bool TryAddResource(ProductionResourcePortion portion, out ProductionResourcePortion residue, bool requiresFullReceive = true)
         {
@@ -51,15 +52,19 @@ namespace Game
             var appliedValue = currentValue + portion.Volume;
             if (appliedValue > maxValue)
             {
+                if (requiresFullReceive)
+                {
+                    residue = portion;
+                    return false;
+                }
+
                 ChangeResourceCount(portion.Type, maxValue);
                 residue = new()
                 {
                     Type = portion.Type,
                     Volume = appliedValue - maxValue
                 };
-                // The partial fill has already happened, so even a false return leaves the storage
-                // full.
-                return !requiresFullReceive;
+                return true;
             }
 
             ChangeResourceCount(portion.Type, appliedValue);
@@ -68,8 +73,8 @@ namespace Game
         }
 
         /// <summary>
-        /// With receiveEvenLess the amount is capped at what is stored; without it the full volume
-        /// is taken even if that drives the count negative.
+        /// With receiveEvenLess the amount is capped at what is stored; without it a request for
+        /// more than is stored takes nothing.
         /// </summary>
         public bool TryGetResource(ProductionResourcePortion required, out ProductionResourcePortion output, bool receiveEvenLess = false)
         {
@@ -80,7 +85,7 @@ namespace Game
                     requiredValue = Mathf.Min(requiredValue, currentValue);
 
                 // A request that works out to zero takes nothing and reports failure.
-                if (requiredValue != 0)
+                if (requiredValue != 0 && requiredValue <= currentValue)
                 {
                     string resourceType = required.Type;
                     output = new()
@@ -185,9 +190,8 @@ namespace Game
                 if (!Content.TryGetValue(portion.Type, out var currentValue))
                     currentValue = 0;
 
-                // Each portion is checked alone, so two portions of the same type could together
-                // exceed capacity.
-                if (currentValue + portion.Volume > maxValue)
+                // Portions of the same type are checked together.
+                if (currentValue + portions.Where(p => p.Type == portion.Type).Sum(p => p.Volume) > maxValue)
                 {
                     return false;
                 }
@@ -206,14 +210,15 @@ namespace Game
 
         /// <summary>
         /// All portions are checked first, so a failed request removes nothing; reserved crates are
-        /// not excluded from the check.
+        /// excluded from the check.
         /// </summary>
         public bool TryGetResources(ProductionResourcePortion[] portions)
         {
             foreach (var portion in portions)
             {
                 if (!Content.TryGetValue(portion.Type, out int currentValue)
-                    || currentValue < portion.Volume)
+                    || currentValue - _reservedContainers.Values.Where(r => r.ResourcePortion.Type == portion.Type).Sum(r => r.ResourcePortion.Volume)
+                    < portions.Where(p => p.Type == portion.Type).Sum(p => p.Volume))
                     return false;
             }
 

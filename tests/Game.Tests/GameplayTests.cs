@@ -93,6 +93,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStorageNeitherOverfillsNorGivesMoreThanItHoldsUnreserved()
+        {
+            var structure = (ModularStructure)_commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = StructureKeys.LimestoneStorage, InitialCellPos = new Vector2Int(9, 11), Orientation = CellSide.Forward, InstantConstruction = true
+            });
+            var storage = (StorageObject)structure.InputStorage;
+            var capacity = storage.Capacity["Limestone"];
+            ProductionResourcePortion Portion(int volume) => new() { Type = "Limestone", Volume = volume };
+            int Held() => storage.Content.GetValueOrDefault("Limestone");
+
+            // A portion that has to fit whole and does not is refused, and the storage keeps nothing of it.
+            _commands.Get<AddResourceToBuildingCommand>().Execute(structure, Portion(capacity + 1), true);
+            Assert.Equal(0, Held());
+            _commands.Get<AddResourceToBuildingCommand>().Execute(structure, Portion(5), true);
+
+            // Portions of one type asking more together than is held, or a reserved crate, are not handed out.
+            Assert.False(storage.TryGetResources(new[] { Portion(3), Portion(3) }));
+            Assert.False(storage.TryGetResource(Portion(6), out _));
+            Assert.True(storage.TryReserveAnyResourceForSending(IResourcesFilter.Any, out var crate));
+            Assert.False(storage.TryGetResources(new[] { Portion(4) }));
+            storage.OnReservedPortionGet(crate.Ticket);
+            Assert.Equal(3, Held());
+        }
+
+        [Fact]
         public void ArrowKeysMoveTheCameraAndTheScrollZoomsIt()
         {
             var camera = Camera.main.transform;
