@@ -73,17 +73,18 @@ namespace Game
 			_viewFactory.Create(viewProtocol);
 			_structureEntity.ViewProtocol = viewProtocol;
 			
-			// On destroy, connectors are removed, the save is cleared and the entity is
-			// unregistered.
+			// On destroy, connectors are removed, the save is cleared, the entity is unregistered
+			// and the material is released.
 			_structureEntity.OnDestroyCommand.Subscribe(x =>
 			{
-				// DestroyConnector removes from Connectors while this foreach walks the same list.
-				foreach(var connector in _structureEntity.Connectors)
+				// DestroyConnector removes from Connectors, so this foreach walks a copy.
+				foreach(var connector in new List<ConnectorEntity>(_structureEntity.Connectors))
 				{
 					DestroyConnector(connector);
 				}
 				SceneStructureEntity.ClearSavedData(_structureEntity.SavedGuid);
 				_entityStorage.UnRegisterEntityWithType(_structureEntity, typeof(SceneStructureEntity));
+				Addressables.Release(mat);
 			}).AddTo(_structureEntity.Disposable);
 			
 			_entityStorage.RegisterEntityWithType(_structureEntity, typeof(SceneStructureEntity));
@@ -103,9 +104,10 @@ namespace Game
 
 		private void CreateConnector(ConnectorModel model)
 		{
-			// The cell index is x + y, not a row-major index; e.g. (1,0) and (0,1) both pick cell
-			// 1.
-			var structureCell = _structureEntity.OccupiedCells[model.PositionOnBuilding.x + model.PositionOnBuilding.y];
+			// Cells run column by column, as the footprint mask lists them, so (x, y) is cell
+			// x * height + y.
+			var height = _modelStorage.GetItem<StructureSettingsModel>(_structureEntity.ModelId).Size.y;
+			var structureCell = _structureEntity.OccupiedCells[model.PositionOnBuilding.x * height + model.PositionOnBuilding.y];
 			
 			var direction = structureCell.GridPos + model.Direction;
 			
