@@ -35,9 +35,8 @@ namespace Game
 
         public override void Dispose()
         {
-            // Only the current state is disposed; the rest are just dropped. If the current id has
-            // no state, this throws.
-            _states[StateProperty.Value].Dispose();
+            foreach (var state in _states.Values)
+                state.Dispose();
             _states.Clear();
             base.Dispose();
         }
