@@ -130,8 +130,8 @@ namespace Game.ModularStructureStates
             var canProduce = _productionModule.Recipe.HaveOutput ? _outputStorage.TryAddResources(_productionModule.Recipe.OutputResources): true;
             if (canProduce)
             {
-                // Carries the overshoot forward as a value of zero or below. For example, with a
-                // reaction time of 10 and 10.3 elapsed, the next cycle starts at -0.3.
+                // Carries the overshoot forward. For example, with a reaction time of 10 and 10.3
+                // elapsed, the next cycle starts at 0.3.
                 _productionModule.CycleTimeLeft = remainingTime;
                 _productionModule.IsProcessing = false;
             }
@@ -182,7 +182,7 @@ namespace Game.ModularStructureStates
             // efficiency changes.
             if (_productionModule.CycleTimeLeft >= _productionModule.SituationParameters.ResultingReactionTime)
             {
-                diff = _productionModule.SituationParameters.ResultingReactionTime - _productionModule.CycleTimeLeft;
+                diff = _productionModule.CycleTimeLeft - _productionModule.SituationParameters.ResultingReactionTime;
                 isCompleted = true;
             }
 
