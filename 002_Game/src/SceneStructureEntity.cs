@@ -141,9 +141,8 @@ namespace Game
 			
 			string newSavedGuids = String.Empty;
 			string structuresSaved = PlayerPrefs.GetString(SavedStructureKey);
-			// Splitting a string that ends in ';' yields a trailing empty entry; it is written
-			// back as ";" here.
-			var savedGuids = structuresSaved.Split(';');
+			// Empty entries, such as the one after the trailing ';', are dropped.
+			var savedGuids = structuresSaved.Split(';', StringSplitOptions.RemoveEmptyEntries);
 			foreach (var savedGuid in savedGuids)
 			{
 				// Removes every occurrence of the guid, not just the first.
