@@ -16,12 +16,13 @@ namespace Game
         
         public IDisposable BindStructureToButton(List<StructureEntity> structures, string buttonKey)
         {
-            // Binding a key again replaces the previous list, and disposing the older handle would
-            // then remove the newer binding.
+            // Binding a key again replaces the previous list; disposing the older handle then
+            // leaves the newer binding.
             _constructionList[buttonKey] = structures;
             return Disposable.Create(() =>
             {
-                _constructionList.Remove(buttonKey);
+                if (_constructionList.TryGetValue(buttonKey, out var bound) && bound == structures)
+                    _constructionList.Remove(buttonKey);
             });
         }
 
