@@ -81,8 +81,12 @@ namespace Game.Tests
             // The worker who is not at the crusher goes to the line, then the quiz is answered.
             SendWorker(Object.FindObjectsOfType<UIUrgentView>().Single(view => view != crusherButton), Idle());
             Frames.Until(() => Object.FindObjectOfType<Tutorial.UIQuizWindow>() != null);
+            // The stage's last advice waits for the quiz.
+            EngineLoop.Step(10);
+            Assert.Contains(localization.Get("tutorial_conveyor_advice_5"), Labels(step));
             Press(ui.Get<Tutorial.UIQuizWindow>().ButtonsProvider, game.Resolve<IModelStorage>().GetSingle<QuizModel>().CorrectAnswer.ToString());
-            Until("tutorial_conveyor_advice_6");
+            Fast();
+            Until("tutorial_conveyor_advice_6", 2000);
             step.Button_Continue();
 
             // Stage 5: the buyer's quest, opened from the HUD's quest button and accepted.

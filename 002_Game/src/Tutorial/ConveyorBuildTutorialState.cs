@@ -330,9 +330,9 @@ namespace Game.Tutorial
 
 
         /// <summary>
-        /// Polls once per frame until every conveyor is constructed, a quiz is open or the state
-        /// exits. Meanwhile it points the player at the urgent-work button of the first unbuilt
-        /// conveyor that has no worker yet.
+        /// Polls once per frame until every conveyor is constructed and no quiz is open, or the
+        /// state exits. Meanwhile it points the player at the urgent-work button of the first
+        /// unbuilt conveyor that has no worker yet.
         /// </summary>
         private async UniTask WaitUntilAllConveyorsBuilt()
         {
@@ -403,9 +403,9 @@ namespace Game.Tutorial
                         _tutorialInteractorDisposable.Add(workerAssignProtocol.UpdateWindowCommand);
                         workerAssignProtocol.OnCompleteCommand.Subscribe(_ =>
                         {
-                            // Opens the quiz once when workers are assigned. Because
-                            // quizInProgress becomes true, the loop exits after this, and the
-                            // quiz's own dispose handler clears the flag.
+                            // Opens the quiz once when workers are assigned. While
+                            // quizInProgress is true the loop only waits, and the quiz's own
+                            // dispose handler clears the flag.
                             if (!quizInProgress)
                             {
                                 var quizModel = _modelStorage.GetSingle<QuizModel>();
@@ -458,7 +458,7 @@ namespace Game.Tutorial
                     }
                 }
 
-            } while (quizInProgress == false && allConveyorsBuilt == false && !token.IsCancellationRequested);
+            } while (allConveyorsBuilt == false && !token.IsCancellationRequested);
 
             // Only the final message depends on the token; on cancel the interactor disposables
             // are still released.
