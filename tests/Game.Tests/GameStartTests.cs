@@ -305,5 +305,24 @@ namespace Game.Tests
                 .GetRectProvider(UIProviderKeys.ToCategoryButtonProviderKey("category_production")).GetRect();
             Assert.Equal((Vector3)(tab.position + tab.height * 0.25f * Vector2.down), hand.position);
         }
+
+        [Fact]
+        public void ATutorialStageReachedWhileTheSettingsPauseTheGameStartsOnceTheyClose()
+        {
+            var game = StartedGame.Boot();
+            game.Play();
+            var ui = game.Resolve<IUIService>();
+            var step = ui.Get<Tutorial.UITutorialStepWindow>();
+            step.Button_Continue();
+            step.Button_Continue();
+            Frames.Until(() => Object.FindObjectOfType<Tutorial.UITutorialHandWindow>() != null);
+
+            Press(ui.Get<UIGameHudWindow>().ButtonsProvider, "settings");
+            SelectToBuild(game, "limestone_crusher");
+            EngineLoop.Step(10);
+            Assert.False(step.gameObject.activeSelf);
+            Press(ui.Get<UIHudSettingsWindow>().ButtonsProvider, "close");
+            Frames.Until(() => Labels(step).Contains(game.Resolve<ILocalization>().Get("tutorial_building_construction")));
+        }
     }
 }

@@ -87,9 +87,8 @@ namespace Game.Tutorial
 
             var token = TokenSource.Token;
 
-            // The wait only runs when not paused, yet it waits for not paused, so as written it
-            // returns on its first check; a paused game skips it and goes straight on.
-            if (!_isGamePaused)
+            // A paused game waits here until it is unpaused; otherwise the state goes straight on.
+            if (_isGamePaused)
                 await UniTask.WaitUntil(() => !_isGamePaused || token.IsCancellationRequested, PlayerLoopTiming.Update);
 
             // Exit may run while the wait is pending; OnEnter must not run for a state already
@@ -176,7 +175,7 @@ namespace Game.Tutorial
         {
             _isGamePaused = isPaused;
 
-            if (!_isGamePaused)
+            if (_isGamePaused)
             {
                 if (_handIsShown)
                     UiService.Show<UITutorialHandWindow>();
