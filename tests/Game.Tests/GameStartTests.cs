@@ -149,10 +149,10 @@ namespace Game.Tests
             Until("repair_tutorial_text_2", 2000);
             step.Button_Continue();
 
-            // Stage 10: the hand leads the sliders to their ends; the burner runs best back at three quarters, and its values
-            // follow the sliders while a worker tends it, so the free worker's shift gets it.
+            // Stage 10: the hand leads the sliders to their middles; the burner runs best back at three quarters, and its
+            // values follow the sliders while a worker tends it, so the free worker's shift gets it.
             Until("techcard_balance_tutorial_advice_1");
-            SetSliders(ui, burner, 1f, 0.75f);
+            SetSliders(ui, burner, 0.5f, 0.75f);
             AddToShift(game, shifts.GetFreeUnits()[0], "limestone_burner");
             Fast();
             Until("techcard_balance_tutorial_advice_2", 2000);

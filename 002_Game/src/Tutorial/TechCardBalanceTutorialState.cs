@@ -13,10 +13,10 @@ namespace Game.Tutorial
 		public override bool CameraLockRequired => true;
 
 		/// <summary>
-		/// A coefficient of 1 places the hand target at the right edge of each slider row, since
+		/// A coefficient of 0.5 places the hand target at the centre of each slider row, since
 		/// the base maps coefficient 0.5 to the row centre.
 		/// </summary>
-		public override float TargetParameterCf => 1f;
+		public override float TargetParameterCf => 0.5f;
 
 		protected override ModularStructure ConstructedBuilding =>
 			Stats.Get<ModularStructure>("second_tutorial_building_link").Value;

@@ -91,7 +91,10 @@ namespace Game.Tutorial
 				await UniTask.Yield();
 			} while (!keyFound && !token.IsCancellationRequested);
 			
-			// Runs after a cancelled loop as well; the window key may not exist at that point.
+			// A cancelled loop ends here; the window key may not exist at that point.
+			if (token.IsCancellationRequested)
+				return;
+			
 			var parametersZone = _getUiProviderCommand.GetRectProvider(key).GetRect();
 			ShowStep(new TutorialStepInteractor.DisplayProtocol
 			{
@@ -151,9 +154,8 @@ namespace Game.Tutorial
 				var diapason = parameter.MaxValue - parameter.MinValue;
 				do
 				{
-					// Divides by the range without subtracting MinValue, so the normalised value
-					// equals the usual one only when MinValue is 0.
-					currentNormalizedValueProperty.Value = processSettings[parameter.Parameter] / diapason;
+					// The setting's place in its range, 0 at MinValue and 1 at MaxValue.
+					currentNormalizedValueProperty.Value = (processSettings[parameter.Parameter] - parameter.MinValue) / diapason;
 					
 					await UniTask.Yield();
 				} while (Mathf.Abs(currentNormalizedValueProperty.Value - targetParameter) > 0.1f && !token.IsCancellationRequested);
