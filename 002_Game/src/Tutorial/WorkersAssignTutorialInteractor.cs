@@ -31,6 +31,7 @@ namespace Game.Tutorial
         private UnitEntity _chosenWorker;
         private GetUiElementProviderCommand _getUiProviderCommand;
         private CancellationTokenSource _cancellationTokenSource;
+        private IDisposable _shiftChangedSubscription;
         private bool _isDisposed = false;
         private bool _isBriefingInProgress = false;
 
@@ -49,20 +50,15 @@ namespace Game.Tutorial
 
             _getUiProviderCommand = _commandStorage.Get<GetUiElementProviderCommand>();
 
-            // Cached so the async steps can check the briefing state synchronously.
-            _flags.GetOrCreateFlagReactiveProperty<BriefingInProcessFlag>().
-                Subscribe(x => _isBriefingInProgress = x).AddTo(CompositeDisposable);
-
             i_Init();
 
             // On a shift change, drops subscriptions and pending steps, closes modal windows and
             // starts again; after disposal it does nothing.
-            MessageBroker.Default.Receive<ShiftChangedMessage>().Subscribe(_ =>
+            _shiftChangedSubscription = MessageBroker.Default.Receive<ShiftChangedMessage>().Subscribe(_ =>
             {
                 if(_isDisposed) return;
 
-                // Clearing also removes the briefing subscription, so _isBriefingInProgress keeps
-                // its last value after a restart.
+                // Clearing also removes the briefing subscription, which the restart makes again.
                 CompositeDisposable.Clear();
                 _cancellationTokenSource.Cancel();
                 _cancellationTokenSource.Dispose();
@@ -81,6 +77,7 @@ namespace Game.Tutorial
             _isDisposed = true;
 
             base.Dispose();
+            _shiftChangedSubscription.Dispose();
             _cancellationTokenSource.Cancel();
             _cancellationTokenSource.Dispose();
         }
@@ -89,6 +86,9 @@ namespace Game.Tutorial
         {
             // A new source is made each run because the previous one is cancelled and disposed.
             _cancellationTokenSource = new CancellationTokenSource();
+            // Cached so the async steps can check the briefing state synchronously.
+            _flags.GetOrCreateFlagReactiveProperty<BriefingInProcessFlag>().
+                Subscribe(x => _isBriefingInProgress = x).AddTo(CompositeDisposable);
             WaitForWorkButton().Forget();
         }
 
