@@ -121,8 +121,13 @@ namespace Game.Tutorial
             else
             {
                 _uiService.Show<UITutorialStepWindow>();
-                if (_handEnabled)
-                    _uiService.Show<UITutorialHandWindow>();
+                // Hiding killed the hand's tween and switched the hand off, so its advice is
+                // shown anew.
+                var adviceInfo = _activeProtocol.HandAdviceInfo;
+                if (_handEnabled && adviceInfo.Behaviour == TutorialHandBehaviourType.Swap)
+                    _uiService.Show<UITutorialHandWindow>().ShowSwapAction(adviceInfo.StartPosition, adviceInfo.EndPosition);
+                else if (_handEnabled)
+                    _uiService.Show<UITutorialHandWindow>().ShowClickAtPoint(adviceInfo.StartPosition);
             }
         }
     }
