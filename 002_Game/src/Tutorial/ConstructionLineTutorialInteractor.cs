@@ -71,9 +71,11 @@ namespace Game.Tutorial
             // Without this check the arrow would be created after cleanup and never destroyed.
             if (_isDisposed) return;
             ScalingArrow arrow = Object.Instantiate(arrowPrefab).GetComponent<ScalingArrow>();
-            // The arrow sits at the midpoint, so it is expected to extend half its length each
-            // way; e.g. from (0,0,0) to (4,0,0) gives centre (2,0,0) and length 4.
+            // The arrow sits at the midpoint, turned from its forward axis onto the segment, so it
+            // extends half its length each way; e.g. from (0,0,0) to (4,0,0) gives centre (2,0,0)
+            // and length 4.
             arrow.transform.position = Vector3.Lerp(_startPos, _endPos, 0.5f);
+            arrow.transform.rotation = Quaternion.LookRotation(_endPos - _startPos, Vector3.up) * arrow.transform.rotation;
             arrow.SetArrowLength(Vector3.Distance(_startPos, _endPos));
             // Destruction is tied to CompositeDisposable, which base.Dispose is expected to
             // release.
