@@ -175,7 +175,7 @@ namespace Game.Tutorial
         {
             _isGamePaused = isPaused;
 
-            if (_isGamePaused)
+            if (!_isGamePaused)
             {
                 if (_handIsShown)
                     UiService.Show<UITutorialHandWindow>();
