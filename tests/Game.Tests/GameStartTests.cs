@@ -81,8 +81,12 @@ namespace Game.Tests
             // The worker who is not at the crusher goes to the line, then the quiz is answered.
             SendWorker(Object.FindObjectsOfType<UIUrgentView>().Single(view => view != crusherButton), Idle());
             Frames.Until(() => Object.FindObjectOfType<Tutorial.UIQuizWindow>() != null);
+            // The stage's last advice waits for the quiz.
+            EngineLoop.Step(10);
+            Assert.Contains(localization.Get("tutorial_conveyor_advice_5"), Labels(step));
             Press(ui.Get<Tutorial.UIQuizWindow>().ButtonsProvider, game.Resolve<IModelStorage>().GetSingle<QuizModel>().CorrectAnswer.ToString());
-            Until("tutorial_conveyor_advice_6");
+            Fast();
+            Until("tutorial_conveyor_advice_6", 2000);
             step.Button_Continue();
 
             // Stage 5: the buyer's quest, opened from the HUD's quest button and accepted.
@@ -145,10 +149,10 @@ namespace Game.Tests
             Until("repair_tutorial_text_2", 2000);
             step.Button_Continue();
 
-            // Stage 10: the hand leads the sliders to their ends; the burner runs best back at three quarters, and its values
-            // follow the sliders while a worker tends it, so the free worker's shift gets it.
+            // Stage 10: the hand leads the sliders to their middles; the burner runs best back at three quarters, and its
+            // values follow the sliders while a worker tends it, so the free worker's shift gets it.
             Until("techcard_balance_tutorial_advice_1");
-            SetSliders(ui, burner, 1f, 0.75f);
+            SetSliders(ui, burner, 0.5f, 0.75f);
             AddToShift(game, shifts.GetFreeUnits()[0], "limestone_burner");
             Fast();
             Until("techcard_balance_tutorial_advice_2", 2000);
@@ -309,6 +313,25 @@ namespace Game.Tests
             var tab = game.Resolve<ICommandStorage>().Get<GetUiElementProviderCommand>()
                 .GetRectProvider(UIProviderKeys.ToCategoryButtonProviderKey("category_production")).GetRect();
             Assert.Equal((Vector3)(tab.position + tab.height * 0.25f * Vector2.down), hand.position);
+        }
+
+        [Fact]
+        public void ATutorialStageReachedWhileTheSettingsPauseTheGameStartsOnceTheyClose()
+        {
+            var game = StartedGame.Boot();
+            game.Play();
+            var ui = game.Resolve<IUIService>();
+            var step = ui.Get<Tutorial.UITutorialStepWindow>();
+            step.Button_Continue();
+            step.Button_Continue();
+            Frames.Until(() => Object.FindObjectOfType<Tutorial.UITutorialHandWindow>() != null);
+
+            Press(ui.Get<UIGameHudWindow>().ButtonsProvider, "settings");
+            SelectToBuild(game, "limestone_crusher");
+            EngineLoop.Step(10);
+            Assert.False(step.gameObject.activeSelf);
+            Press(ui.Get<UIHudSettingsWindow>().ButtonsProvider, "close");
+            Frames.Until(() => Labels(step).Contains(game.Resolve<ILocalization>().Get("tutorial_building_construction")));
         }
     }
 }
