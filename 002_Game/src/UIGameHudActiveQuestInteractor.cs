@@ -44,10 +44,11 @@ namespace Game
             window.SetIcon(sprite);
             // Throws if the progress dictionary lacks the first key.
             window.UpdateProgress($"{_currentQuest.ProgressCount[taskResourceId]}/{taskResourceValue}");
-            // Only replacements of existing entries refresh the label; adds or removes are not
-            // observed, and other resources' changes also overwrite it.
+            // Only replacements of the shown resource's entry refresh the label; adds or removes
+            // are not observed.
             _currentQuest.ProgressCount
             .ObserveReplace()
+            .Where(x => x.Key == taskResourceId)
             .Subscribe(x =>
             {
                 window.UpdateProgress($"{x.NewValue}/{taskResourceValue}");

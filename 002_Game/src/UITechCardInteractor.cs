@@ -72,6 +72,9 @@ namespace Game
             // Both the close button and CloseAllModalWindowMessage lead to Dispose, which may
             // therefore run more than once.
             window.ButtonsProvider.Subscribe("close", Dispose);
+            MessageBroker.Default.Receive<CloseAllModalWindowMessage>()
+                .Subscribe(_ => { Dispose(); })
+                .AddTo(CompositeDisposable);
 
             window.PlayClickCommand.Subscribe(unit =>
                 {
@@ -127,10 +130,6 @@ namespace Game
             
             getUiElementProviderCommand
                 .RegisterRectProvider("tech_card_production_speed_container", window.OutputResourceContainer)
-                .AddTo(CompositeDisposable);
-
-            MessageBroker.Default.Receive<CloseAllModalWindowMessage>()
-                .Subscribe(_ => { Dispose(); })
                 .AddTo(CompositeDisposable);
         }
 

@@ -230,5 +230,59 @@ namespace Game.Tests
 
             Assert.Equal((QuestStatus.Failed, end), (quest.Status.Value, quest.EndTime.Value));
         }
+
+        [Fact]
+        public void AQuestWhoseTimeRanOutWhileItsWindowWasClosedStaysCompleteOnceClaimed()
+        {
+            var quest = ApplyQuest();
+            var hud = _uiService.Get<UIGameHudWindow>().ButtonsProvider;
+            var questWindow = _uiService.Get<QuestWindow>().ButtonsProvider;
+            Press(questWindow, QuestWindow.CloseButtonKey);
+            BuildBurner();
+            quest.EndTime.Value = TimeSpan.FromMinutes(1);
+            Frames.Until(() => quest.EndTime.Value < TimeSpan.Zero, 120);
+            _commands.Get<ApplyRewardCommand>().AddResources("quicklime", quest.ToCompleteValue["quicklime"]);
+            Frames.Until(() => quest.Status.Value == QuestStatus.Claim, 10);
+
+            Press(hud, UIGameHudWindow.QuestButtonKey);
+            Press(questWindow, QuestWindow.ClaumButtonKey);
+            Press(questWindow, QuestWindow.CloseButtonKey);
+            Press(hud, UIGameHudWindow.QuestButtonKey);
+
+            Assert.Equal(QuestStatus.Complete, quest.Status.Value);
+        }
+
+        [Fact]
+        public void TheHudsQuestLabelCountsOnlyItsFirstResource()
+        {
+            // A quest of two resources: quicklime, then the crushed limestone that a crusher puts out.
+            _game.Resolve<ModelService.IModelStorage>().GetItem<QuestModel>("produce_soda_tutorial_quest").TaskList["crushed_limestone"] = 5;
+            var quest = ApplyQuest();
+            _commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = StructureKeys.LimestoneCrusher, InitialCellPos = new Vector2Int(9, 11), Orientation = CellSide.Forward, InstantConstruction = true
+            });
+
+            _commands.Get<ApplyRewardCommand>().AddResources("crushed_limestone", 2);
+            Frames.Until(() => quest.ProgressCount["crushed_limestone"] == 2, 10);
+
+            Assert.Equal($"{quest.ProgressCount["quicklime"]}/10", Labels(_uiService.Get<UIGameHudActiveQuestWindow>()).Single());
+        }
+
+        [Fact]
+        public void AMarkerAtItsMaxDistanceShrinksToItsMinSize()
+        {
+            var settings = new MarkerResizeSettings
+            {
+                MinMarkerSize = new Vector2(50, 50), MaxMarkerSize = new Vector2(200, 200), MinMarkerDistance = 5, MaxMarkerDistance = 30
+            };
+            var camera = _game.Resolve<EntityStorage>().GetSingleByType<CameraEntity>().CameraPositionProperty.Value;
+
+            _commands.Get<ShowWorldSpaceUiMarkerCommand>().ShowSignAtPoint(camera + 30 * Vector3.forward, null, settings);
+
+            var host = _uiService.Get<UIGameMarkersWindow>().Host;
+            Assert.Equal(1, host.childCount);
+            Assert.Equal(settings.MinMarkerSize, ((RectTransform)host.GetChild(0)).sizeDelta);
+        }
     }
 }

@@ -125,10 +125,9 @@ namespace Game.QuestModule
             // Hours are taken from TotalHours so values past a day keep counting. For example, 1
             // day 2 h 5 min shows "26:05".
             _window.UpdateTime($"{(int)time.TotalHours:00}:{time.Minutes:00}");
-            // A quest waiting to be claimed is not failed when time runs out. Any other status at
-            // zero or below is failed, and this check runs again on every later tick that stays at
-            // or under zero.
-            if (time <= TimeSpan.Zero && _currentQuest.Status.Value != QuestStatus.Claim)
+            // Only a quest in progress is failed when time runs out; one waiting to be claimed,
+            // already complete or already failed keeps its status.
+            if (time <= TimeSpan.Zero && _currentQuest.Status.Value == QuestStatus.InProgress)
             {
                 _window.SetQuestState(4);
                 

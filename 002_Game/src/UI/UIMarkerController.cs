@@ -33,10 +33,10 @@ namespace Game.UI
             var cameraPosition = _camera.CameraPositionProperty.Value;
             var magnitude =
                 Mathf.Clamp((cameraPosition - _markerPosition).magnitude, _resizeSettings.MinMarkerDistance, _resizeSettings.MaxMarkerDistance);
-            // With Min 10 and Max 50: distance 30 gives 1 - 20/50 = 0.6, distance 10 gives 1, and
-            // distance 50 gives 0.2. Closer markers are larger.
+            // With Min 10 and Max 50: distance 30 gives 1 - 20/40 = 0.5, distance 10 gives 1, and
+            // distance 50 gives 0. Closer markers are larger.
             var normalizedDistance =
-                1 - (magnitude - _resizeSettings.MinMarkerDistance) / _resizeSettings.MaxMarkerDistance;
+                1 - (magnitude - _resizeSettings.MinMarkerDistance) / (_resizeSettings.MaxMarkerDistance - _resizeSettings.MinMarkerDistance);
             SizeProperty.Value = Vector2.Lerp(_resizeSettings.MinMarkerSize, _resizeSettings.MaxMarkerSize, normalizedDistance);
             // The depth component of the screen point is dropped when stored as a Vector2.
             ScreenPositionProperty.Value = _camera.Camera.WorldToScreenPoint(_markerPosition);
