@@ -135,6 +135,42 @@ namespace Game.Tests
             Assert.Same(worker, busy.AssignedUnitEntity);
         }
 
+        [Fact]
+        public void ANightShiftsWorkPastMidnightKeepsItsWorkerAfterMidnight()
+        {
+            var busy = (BusyModule)PlaceCrusher(instantConstruction: true).Modules[StructureModuleType.Busy];
+            var worker = _workShift.GetShiftUnits(1).First();
+            var schedule = _workShift.UnitSchedules[worker];
+            // The night shift starts at 20, so a work three hours in starts at 23 and runs past midnight.
+            schedule.Works.Add(new WorkData { StructureEntity = busy.Structure, StartTime = 23, Duration = 5 });
+            _workShift.SetSchedule(worker, schedule);
+
+            var time = _container.Resolve<ITime>();
+            time.SetTimeScale(60);
+            Frames.Until(() => _entities.GetSingleByType<GameTimeEntity>().Stats.Get<int>(GameTimeEntity.GameTimeHour).Value == 1, 1200);
+            time.SetTimeScale(1);
+
+            Assert.Same(worker, busy.AssignedUnitEntity);
+        }
+
+        [Fact]
+        public void AnUrgentMarkerDemolishedWithItsUnitListOpenReleasesTheListsButtons()
+        {
+            var commands = _container.Resolve<ICommandStorage>();
+            var cell = new Vector2Int(25, 25);
+            commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = StructureKeys.ConveyorBelt, InitialCellPos = cell, Orientation = CellSide.Forward
+            });
+            Click(_container.Resolve<IUIService>().Get<UIUrgentWorkWindow>().GetComponentsInChildren<UIUrgentView>().Single(), "button");
+            var keys = _workShift.GetCurrentUnits().Select(unit => UIProviderKeys.ToConstructionWorkerButtonProviderKey(unit.Guid)).ToArray();
+            Assert.All(keys, key => Assert.NotNull(commands.Get<GetUiElementProviderCommand>().GetRectProvider(key)));
+
+            commands.Get<DemolishStructuresCommand>().ClearCell(cell);
+
+            Assert.All(keys, key => Assert.Null(commands.Get<GetUiElementProviderCommand>().GetRectProvider(key)));
+        }
+
         private ModularStructure PlaceCrusher(bool instantConstruction, Vector2Int? cell = null, bool chained = false)
         {
             var commands = _container.Resolve<ICommandStorage>();

@@ -107,6 +107,8 @@ namespace Game.Systems
 
             _storageSubscriptions[storage.Guid] = command
                 .Subscribe(_ => _updateRequired = true);
+            // What the storage already holds is counted on the next tick.
+            _updateRequired = true;
         }
 
 

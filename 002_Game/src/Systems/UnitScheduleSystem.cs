@@ -174,9 +174,9 @@ namespace Game.Systems
                 for (int i = 0; i < _scheduleData.Works.Count; i++)
                 {
                     var work = _scheduleData.Works[i];
-                    // Half-open range: StartTime 8 with Duration 4 matches hours 8 through 11; the
-                    // first matching entry wins.
-                    if (hour >= work.StartTime && hour < work.StartTime + work.Duration)
+                    // Half-open range: StartTime 8 with Duration 4 matches hours 8 through 11, and
+                    // StartTime 23 with Duration 3 hours 23, 0 and 1; the first matching entry wins.
+                    if ((hour - work.StartTime + 24) % 24 < work.Duration)
                     {
                         workData = work;
                         return true;

@@ -39,12 +39,12 @@ namespace Game.UserData
             var sessionDataContainer = _instantiator.Instantiate<SessionDataContainer>();
             sessionDataContainer.SetDefaultValues();
 
-            // Missing keys default to full volume, 1. MouseLevel is not read here, so it starts at
-            // the model's default rather than the saved "mouse_level".
+            // Missing keys default to full volume, 1, and mouse level 0.5, as in LoadState.
             var settingsModel = new SettingsModel()
             {
                 SFXLevel = PlayerPrefs.GetFloat("sfx_level", 1f),
-                MusicLevel = PlayerPrefs.GetFloat("music_level", 1f)
+                MusicLevel = PlayerPrefs.GetFloat("music_level", 1f),
+                MouseLevel = PlayerPrefs.GetFloat("mouse_level", 0.5f)
             };
             // SettingsData.Init immediately writes these values back to PlayerPrefs through its
             // subscriptions.

@@ -253,10 +253,12 @@ namespace Game.Structures.UI
 
         public override void Dispose()
         {
+            // The list is cleared first, so its buttons' provider releases run before
+            // _disposables drops them.
+            ClearUnitButtons();
             _disposables.Clear();
             // The view is null when Init found no structure.
             _urgentView?.Despawn(); 
-            ClearUnitButtons();
             base.Dispose();
         }
     }
