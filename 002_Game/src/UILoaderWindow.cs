@@ -45,9 +45,8 @@ namespace Game
             slider.value = value / maxValue;
 
             int count = elements.Length;
-            // Segment is taken from the clamped raw value, not the fraction, so with maxValue
-            // other than 1 it does not line up with the slider.
-            int currentSegment = GetCurrentSegment(value, count);
+            // Segment is taken from the fraction, so it lines up with the slider.
+            int currentSegment = GetCurrentSegment(value / maxValue, count);
             
             for (int i = 0; i < count; i++)
             {

@@ -31,12 +31,13 @@ namespace Game.DevelopUtils
 
       var honeyStat = data.Currency.Get("resource_honey", 0);
       honeyStat.OnValueChange += UpdateHoneyView;
+      Disposable.Create(() => honeyStat.OnValueChange -= UpdateHoneyView).AddTo(CompositeDisposable);
       
       // Writes the value once here, because the OnValueChange handler fires only on later changes.
       _window.UpdateResourceViews("resource_honey", honeyStat.Value.ToString());
       
       // The soda count is read from "sodium_carbonate" but shown in the "resource_soda" view.
-      data.GetOrCreateResourceProperty("sodium_carbonate").Subscribe(UpdateSodaView);
+      data.GetOrCreateResourceProperty("sodium_carbonate").Subscribe(UpdateSodaView).AddTo(CompositeDisposable);
     }
 
     private void UpdateSodaView(int value)

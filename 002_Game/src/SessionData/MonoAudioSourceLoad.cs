@@ -12,9 +12,9 @@ namespace Game.SessionData
 
         private void Awake()
         {
-            // Applies the 0.17 music factor used by SettingsData. The mult field is not read here.
+            // Applies this source's own factor, mult, such as SettingsData's 0.17 for music.
             var volume = PlayerPrefs.GetFloat(key, defaultValue);
-            var volumeDesired = volume * 0.17f;
+            var volumeDesired = volume * mult;
             audioSource.volume = volumeDesired;
         }
     }

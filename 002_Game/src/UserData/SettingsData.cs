@@ -43,7 +43,7 @@ public class SettingsData
         {
             _settingsModel.MusicLevel = f;
             // Music is scaled to 17% of the slider value, so a level of 1 gives a volume of 0.17.
-            // MonoAudioSourceLoad uses the same factor.
+            // MonoAudioSourceLoad takes its factor from its mult field.
             uiRoot.AudioSource.volume = 0.17f * f;
             PlayerPrefs.SetFloat("music_level", f);
             PlayerPrefs.Save();
