@@ -75,11 +75,12 @@ namespace Game
             if (_connections.TryGetValue(id, out var connection))
             {
                 _connections.Remove(id);
-                if (connection.ReceivingPort != null)
+                // A port that has since been connected anew keeps its entry for the newer id.
+                if (connection.ReceivingPort != null && _connectionsByInput.TryGetValue(connection.ReceivingPort, out var inputId) && inputId == id)
                     _connectionsByInput.Remove(connection.ReceivingPort);
                 else _connectionsByInput.RemoveSingleItemWithValue(id);
                 
-                if (connection.SendingPort != null)
+                if (connection.SendingPort != null && _connectionsByOutput.TryGetValue(connection.SendingPort, out var outputId) && outputId == id)
                     _connectionsByOutput.Remove(connection.SendingPort);
                 else _connectionsByOutput.RemoveSingleItemWithValue(id);
                 // The sending port is told it is disconnected before subscribers hear of the

@@ -79,6 +79,86 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ABeltLinesChainIsKeptWhileOtherConnectionsAreMade()
+        {
+            var chains = _game.Resolve<EntityStorage>().GetSingleByType<EntitiesList<TransportationChain>>();
+            var (crusher, _, _) = BuildBeltLine();
+            var chain = chains.Single();
+            // From the crusher's output over four belts into the burner's input.
+            Assert.Equal(5, chain.Length);
+
+            // Two belts in a row elsewhere make one more connection.
+            Build(StructureKeys.ConveyorBelt, new Vector2Int(30, 30));
+            Build(StructureKeys.ConveyorBelt, new Vector2Int(30, 31));
+            EngineLoop.Step(3);
+
+            Assert.Same(chain, chains.Single());
+            Assert.Equal(5, chain.Length);
+            Assert.Same(crusher.OutputPorts[0], _game.Resolve<EntityStorage>().GetSingleByType<ConnectionsListEntity>()[chain.StartConnectionId].SendingPort);
+        }
+
+        [Fact]
+        public void AReceivingPortBuiltOverAnotherTakesItsConnection()
+        {
+            var connections = _game.Resolve<EntityStorage>().GetSingleByType<ConnectionsListEntity>();
+            var (_, lastBelt, burner) = BuildBeltLine();
+            var beltOutput = lastBelt.OutputPorts[0];
+
+            // The create command puts a second burner on the first one's cells, so its input port takes the same position.
+            var second = Build(StructureKeys.LimestoneBurner, burner.GridPosition);
+            EngineLoop.Step(3);
+
+            Assert.DoesNotContain(connections, pair => pair.Value.ReceivingPort == burner.InputPorts[0]);
+            Assert.True(connections.TryGetConnection(beltOutput, out var connection));
+            Assert.Same(second.InputPorts[0], connection.ReceivingPort);
+
+            // The sending port connected anew: removing its older connection leaves it found by its newer one.
+            connections.AddConnection(burner.InputPorts[0], beltOutput);
+            connections.RemoveConnection(connection.ID);
+            Assert.True(connections.TryGetConnection(beltOutput, out var newer));
+            Assert.Same(burner.InputPorts[0], newer.ReceivingPort);
+        }
+
+        [Fact]
+        public void ADemolishedBeltIsReleased()
+        {
+            var belt = BuildAndDemolishABelt(new Vector2Int(30, 30));
+            EngineLoop.Step(3);
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+
+            Assert.False(belt.IsAlive);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private System.WeakReference BuildAndDemolishABelt(Vector2Int cell)
+        {
+            var belt = new System.WeakReference(Build(StructureKeys.ConveyorBelt, cell));
+            EngineLoop.Step(3);
+            _commands.Get<DemolishStructuresCommand>().ClearCell(cell);
+            return belt;
+        }
+
+        /// <summary>The crusher and the burner in their slots, built at once, and belts from the one's output to the other's input.</summary>
+        private (TransportingStructure Crusher, TransportingStructure LastBelt, TransportingStructure Burner) BuildBeltLine()
+        {
+            var crusher = Build(StructureKeys.LimestoneCrusher, new Vector2Int(9, 11));
+            var burner = Build(StructureKeys.LimestoneBurner, new Vector2Int(9, 18));
+            var output = crusher.OutputPorts[0];
+            TransportingStructure belt = null;
+            for (var cell = output.WorldGridPos + output.CellSide.ToVector2Int(); cell != burner.InputPorts[0].WorldGridPos; cell += output.CellSide.ToVector2Int())
+                belt = Build(StructureKeys.ConveyorBelt, cell);
+            EngineLoop.Step(3);
+            return (crusher, belt, burner);
+        }
+
+        private TransportingStructure Build(string modelId, Vector2Int cell) =>
+            (TransportingStructure)_commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = modelId, InitialCellPos = cell, Orientation = CellSide.Forward, InstantConstruction = true
+            });
+
+        [Fact]
         public void ProducerStoragesHoldItsRecipesResources()
         {
             var config = _game.Resolve<StorageConfigsManager>().GetStorageConfig(StructureKeys.LimestoneBurner);

@@ -147,9 +147,9 @@ namespace Game.Systems
 
         private void OnStructureRemoved(TransportingStructure structure)
         {
-            // Removing the structure does not remove its dictionary entry, so a later add with the
-            // same key overwrites it.
-            if (_subscriptions.TryGetValue(structure, out var disposable)) disposable.Dispose();
+            // The entry and its subscription in the composite go with the structure; Remove also
+            // disposes the subscription.
+            if (_subscriptions.Remove(structure, out var disposable)) CompositeDisposable.Remove(disposable);
             _needRecalculation = true;
         }
         

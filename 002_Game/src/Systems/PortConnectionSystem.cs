@@ -57,6 +57,7 @@ namespace Game.Systems
             
             _receivingPorts.Clear();
             _sendingPorts.Clear();
+            foreach (var subscription in _repositionSubscriptions.Values) subscription.Dispose();
             _repositionSubscriptions.Clear();
         }
 
@@ -199,7 +200,7 @@ namespace Game.Systems
                 var position = connection.SendingPort.PortPosition;
                 if (_sendingPorts.TryGetValue(position, out var sendingPort) && sendingPort == connection.SendingPort)
                 {
-                    if (connection.ReceivingPort != null && _receivingPorts.TryGetValue(connection.ReceivingPort.PortPosition, out _) && ArePortsConnectable(connection.ReceivingPort, connection.SendingPort))
+                    if (connection.ReceivingPort != null && _receivingPorts.TryGetValue(connection.ReceivingPort.PortPosition, out var receivingPort) && receivingPort == connection.ReceivingPort && ArePortsConnectable(connection.ReceivingPort, connection.SendingPort))
                     {
                         return true;
                     }

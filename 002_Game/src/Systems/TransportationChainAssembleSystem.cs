@@ -173,7 +173,7 @@ namespace Game.Systems
                     
                     if (length > 2)
                     {
-                        for (var i = 1; i < length; i++)
+                        for (var i = 1; i < length - 1; i++)
                         {
                             if (_connectionsList.TryGetConnection(connections[i], out var connection))
                             {
@@ -188,6 +188,8 @@ namespace Game.Systems
                             }
                         }
                     }
+
+                    return true;
                 }
             }
 
