@@ -154,8 +154,8 @@ namespace Game
                 GameObject prefab = portConfig.TransportationConfig.PortType == PortType.Default
                     ? GetPrefabWithRotation("conveyor_belt", ConveyorRotation.NoRotation)
                     : GetPrefabWithRotation("liquid_pipe", ConveyorRotation.NoRotation);
-                // A missing prefab stops the whole loop, so ports after it get no markers.
-                if (prefab == null) return;
+                // A missing prefab skips only this port; ports after it still get their markers.
+                if (prefab == null) continue;
                 var view = UnityEngine.Object.Instantiate(prefab, structure.StructureView.Transform);
                 view.GetComponentInChildren<Renderer>().sharedMaterial = isInputPort ? _greenMaterial : _redMaterial;
                 // Cells are 2 world units wide. On a 3x1 structure, port cell x=0 gives local x =
@@ -204,15 +204,19 @@ namespace Game
         }
 
         /// <summary>
-        /// Returns null when the rotation prefab is missing, but the empty parent object has
-        /// already been created and is left in the scene.
+        /// Returns null when the rotation prefab is missing; the empty parent object already
+        /// created is then destroyed.
         /// </summary>
         public IStructureView BuildConveyorView(StructureEntity structure, ConveyorRotation rotation)
         {
             var conveyorParentView = new GameObject(structure.ModelId + "_view");
             var prefab = GetPrefabWithRotation(structure.ModelId, rotation);
             
-            if (prefab == null) return null;
+            if (prefab == null)
+            {
+                UnityEngine.Object.Destroy(conveyorParentView);
+                return null;
+            }
             
             UnityEngine.Object.Instantiate(
                 prefab,
@@ -228,9 +232,13 @@ namespace Game
         {
             var pipeView = new GameObject(structure.ModelId + "_view");
             var pipePrefab = GetPrefabWithRotation(structure.ModelId, rotation);
-            // Same as for conveyors: a missing prefab leaves an empty parent object in the scene
-            // and returns null.
-            if (pipePrefab == null) return null;
+            // Same as for conveyors: a missing prefab destroys the empty parent object and returns
+            // null.
+            if (pipePrefab == null)
+            {
+                UnityEngine.Object.Destroy(pipeView);
+                return null;
+            }
             
             UnityEngine.Object.Instantiate(pipePrefab,
                 Vector3.zero, Quaternion.identity,
