@@ -311,12 +311,12 @@ namespace Game
 
 
         /// <summary>
-        /// During a drag the rotate key swaps which axis is laid first instead of rotating the
-        /// piece.
+        /// During a drag of a transporter the rotate key swaps which axis is laid first instead of
+        /// rotating the piece.
         /// </summary>
         protected override void OnRotationButtonClick(InputAction.CallbackContext context)
         {
-            if (_isDragging)
+            if (_isDragging && _selectedBuilding != null)
             {
                 _constructLineByShortestBound = !_constructLineByShortestBound;
                 RecalculateOccupationCells();

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using EntityService;
@@ -123,6 +124,44 @@ namespace Game.Tests
             Click(container.Resolve<UICategoryButton.Factory>().Create(protocol));
 
             Assert.Equal(0, clicks);
+        }
+
+        /// <summary>
+        /// A right click drops the belt while its drag is held; the rotate key then has no line to
+        /// lay again.
+        /// </summary>
+        [Fact]
+        public void TheRotateKeyInADragWhoseBeltWasDroppedThrowsNothing()
+        {
+            StartGame();
+            Click(CategoryTab("category_logistics"));
+            Click(BuildingCell("conveyor_belt"));
+            var log = new StringWriter();
+            var output = System.Console.Out;
+            System.Console.SetOut(log);
+
+            var commands = _container.Resolve<CommandService.ICommandStorage>();
+            commands.Get<CastClickRayCommand>().ScreenPointToGridPos(0.5f * new Vector2(Screen.width, Screen.height), out var centre);
+            MoveTo(centre);
+            Mouse.current.leftButton = true;
+            EngineLoop.Step();
+            MoveTo(centre + new Vector2Int(0, 3));
+            RightClick();
+            Keyboard.current[Key.R] = true;
+            EngineLoop.Step();
+            Keyboard.current[Key.R] = false;
+            Mouse.current.leftButton = false;
+            EngineLoop.Step();
+
+            System.Console.SetOut(output);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        private void MoveTo(Vector2Int cell)
+        {
+            var grid = _container.Resolve<CommandService.ICommandStorage>().Get<DefineGridCoordinatesCommand>();
+            Mouse.current.position = Camera.main.WorldToScreenPoint(grid.GridToWorldPosition(cell, true));
+            EngineLoop.Step();
         }
 
         private int CategoryIndex => _gameplay.Stats.Get<int>(GameplayEntity.BuildModeCategoryIndex).Value;
