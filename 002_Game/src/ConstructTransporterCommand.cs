@@ -54,8 +54,8 @@ namespace Game
         /// <summary>
         /// Builds a chain along the given cells: the first cell uses the start orientation, the
         /// last the end orientation, and the inner cells switch from start to end at
-        /// orientationChangeIndex. cells must hold at least one entry, since cells[0] and
-        /// cells[count - 1] are read unguarded.
+        /// orientationChangeIndex. cells must hold at least one entry, since cells[0] is read
+        /// unguarded.
         /// </summary>
         public void BuildTransportersLine(
             string transporterId,
@@ -118,8 +118,8 @@ namespace Game
             // earlier.
             if (frontAndBackReversed) orientationChangeIndex--;
 
-            // One- and two-cell lines have no inner cells; both cells are covered by the first and
-            // last Execute calls below.
+            // One- and two-cell lines have no inner cells; their cells are covered by the first and
+            // last Execute calls, the last only when it is another cell.
             if (count > 2)
             {
                 for (int i = 1; i < count - 1; i++)
@@ -139,14 +139,17 @@ namespace Game
                 }
             }
 
-            createCommand.Execute(new CreateStructureCommand.StructureCreatingProtocol()
+            if (count > 1)
             {
-                ModelId = transporterId,
-                InitialCellPos = cells[count - 1].GridPos,
-                Orientation = initEndOrientation,
-                IsChained = true,
-                ChainedCount = count
-            });
+                createCommand.Execute(new CreateStructureCommand.StructureCreatingProtocol()
+                {
+                    ModelId = transporterId,
+                    InitialCellPos = cells[count - 1].GridPos,
+                    Orientation = initEndOrientation,
+                    IsChained = true,
+                    ChainedCount = count
+                });
+            }
         }
 
         /// <summary>

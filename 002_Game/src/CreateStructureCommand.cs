@@ -143,15 +143,15 @@ namespace Game
         }
         
         /// <summary>
-        /// The first chained structure creates and registers the shared chain entity without
-        /// setting Count; later calls overwrite Count with the given value.
+        /// The first chained structure creates and registers the shared chain entity; each call
+        /// sets Count to the given value.
         /// </summary>
         private void AddToChain(StructureEntity structure, int chainedCount)
         {
             ChainConstructionEntity chainConstructionEntity;
             if (!_entityStorage.HasByType<ChainConstructionEntity>())
             {
-                chainConstructionEntity = new ChainConstructionEntity();
+                chainConstructionEntity = new ChainConstructionEntity { Count = chainedCount };
                 _entityStorage.RegisterEntity(chainConstructionEntity);
             }
             else
@@ -196,7 +196,7 @@ namespace Game
             public string SpecialGuid; 
             public bool IsChained;
             /// <summary>
-            /// Written to the chain entity only when one already exists.
+            /// Written to the chain entity, which the first chained structure creates.
             /// </summary>
             public int ChainedCount;
             public bool InstantConstruction;

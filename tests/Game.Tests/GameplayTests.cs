@@ -78,6 +78,22 @@ namespace Game.Tests
             Assert.False(check.IsConstructionAvailable(StructureKeys.LimestoneCrusher, _location, cell, CellSide.Forward));
         }
 
+        /// <summary>A line of one cell is one belt, paid once, whose construction gets its urgent button.</summary>
+        [Fact]
+        public void ALineOfOneCellBuildsOneBeltWithItsConstructionButton()
+        {
+            var cell = new Vector2Int(3, 3);
+            var honey = _game.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>().Currency.Get<float>("resource_honey", 0);
+            var before = honey.Value;
+
+            _commands.Get<ConstructTransporterCommand>().BuildTransportersLine(
+                "conveyor_belt", cell, cell, CellSide.Forward, CellSide.Forward, 1, new[] { _location.GetCellData(cell) });
+            EngineLoop.Step();
+
+            Assert.Equal(before - _game.Resolve<ModelService.IModelStorage>().GetItem<StructureModel>("conveyor_belt").ConstructionCost, honey.Value);
+            Assert.Single(Object.FindObjectsOfType<Game.Structures.UI.UIUrgentView>());
+        }
+
         [Fact]
         public void ProducerStoragesHoldItsRecipesResources()
         {
