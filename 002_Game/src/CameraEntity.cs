@@ -133,6 +133,8 @@ namespace Game
             _compositeDisposable.Dispose();
             
             _moveAction.started -= OnMoveStarted;
+            _moveAction.canceled -= OnMoveCancelled;
+            _mousePosition.performed -= OnUpdateMousePosition;
             _moveAction.Disable();
             
             _scrollAction.Disable();
@@ -328,23 +330,23 @@ namespace Game
             var deltaTime = Time.unscaledDeltaTime;
 
             // Управление стрелками
-            if (Input.GetKey(KeyCode.UpArrow))
+            if (!_cameraControlsBlocked && Input.GetKey(KeyCode.UpArrow))
             {
                 _newPosition.x += _cameraView.MoveSpeed * deltaTime;
                 _newPosition.z += _cameraView.MoveSpeed * deltaTime;
             }
-            else if (Input.GetKey(KeyCode.DownArrow))
+            else if (!_cameraControlsBlocked && Input.GetKey(KeyCode.DownArrow))
             {
                 _newPosition.x -= _cameraView.MoveSpeed * deltaTime;
                 _newPosition.z -= _cameraView.MoveSpeed * deltaTime;
             }
 
-            if (Input.GetKey(KeyCode.LeftArrow))
+            if (!_cameraControlsBlocked && Input.GetKey(KeyCode.LeftArrow))
             {
                 _newPosition.x -= _cameraView.MoveSpeed * deltaTime;
                 _newPosition.z += _cameraView.MoveSpeed * deltaTime;
             }
-            else if (Input.GetKey(KeyCode.RightArrow))
+            else if (!_cameraControlsBlocked && Input.GetKey(KeyCode.RightArrow))
             {
                 _newPosition.x += _cameraView.MoveSpeed * deltaTime;
                 _newPosition.z -= _cameraView.MoveSpeed * deltaTime;

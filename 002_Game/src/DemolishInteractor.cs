@@ -158,7 +158,7 @@ namespace Game
 
                 // Resets any drag-area scale left over from the last time so the marker starts as
                 // a single cell.
-                _demolitionZoneView.localScale = Vector3.one;
+                _demolitionZoneView.localScale = 2 * new Vector3(1, 0.5f, 1);
 
                 if (TryCastClick(CursorPosition, out var gridPosition))
                 {
@@ -217,15 +217,15 @@ namespace Game
         }
 
         /// <summary>
-        /// The start cell comes from the ray result even when the ray misses, and the end is reset
-        /// to it so a click without movement clears one cell.
+        /// A press that misses the grid starts no drag, so its release clears nothing. The end is
+        /// reset to the start so a click without movement clears one cell.
         /// </summary>
         private void MouseDragStarted(InputAction.CallbackContext context)
         {
-            _isMouseDragging = true;
-
             var position = CursorPosition;
-            TryCastClick(position, out _startGridPos);
+            _isMouseDragging = TryCastClick(position, out _startGridPos);
+            if (!_isMouseDragging)
+                return;
 
             _endGridPos = _startGridPos;
 
@@ -263,8 +263,8 @@ namespace Game
         }
 
         /// <summary>
-        /// The mode is set to false before base.Dispose, so the UI-click flag is released while the
-        /// subscriptions still work.
+        /// An active mode is turned off before base.Dispose, so the mouse handlers and the camera
+        /// and UI-click flags are released while the subscriptions still work.
         /// </summary>
         public override void Dispose()
         {
@@ -272,7 +272,8 @@ namespace Game
 
             _demolishKey.performed -= SwitchActivity;
 
-            _isDemolishModeActiveProperty.Value = false;
+            if (IsDemolishModeActivated)
+                DisableDemolishMode(default);
             base.Dispose();
 
             UnityEngine.Object.Destroy(_demolitionZoneView.gameObject);
@@ -297,7 +298,7 @@ namespace Game
 
         private void HighlightCell(Vector2Int gridPos)
         {
-            _demolitionZoneView.localScale = Vector3.one;
+            _demolitionZoneView.localScale = 2 * new Vector3(1, 0.5f, 1);
             _demolitionZoneView.position = _defineGridCoordinatesCommand.GridToWorldPosition(_sceneEntity, gridPos);
             _demolitionZoneView.gameObject.SetActive(true);
         }

@@ -134,6 +134,57 @@ namespace Game.Tests
             Assert.True(Vector3.Distance(centre, ScreenCentreOnTheGround()) < 0.01f);
         }
 
+        /// <summary>Demolish mode holds the camera still, arrow keys too, and lets it go when its session ends.</summary>
+        [Fact]
+        public void DemolishModeHoldsTheCameraUntilItsSessionEnds()
+        {
+            var camera = Camera.main.transform;
+            EngineLoop.Step(120);
+            var start = camera.position;
+            Press(Key.X);
+
+            Keyboard.current[Key.DownArrow] = true;
+            EngineLoop.Step(30);
+            Keyboard.current[Key.DownArrow] = false;
+            Assert.True(Vector3.Distance(start, camera.position) < 0.01f);
+
+            _game.Resolve<EntityStorage>().GetSingleByType<GameplayEntity>().Dispose();
+            Assert.False(_game.Resolve<IFlagsManager>().HasFlag<BlockCameraControlsFlag>());
+        }
+
+        /// <summary>A demolish drag pressed off the grid, above the horizon, clears nothing when it ends on it.</summary>
+        [Fact]
+        public void ADemolishDragPressedOffTheGridClearsNothing()
+        {
+            var cast = _commands.Get<CastClickRayCommand>();
+            cast.ScreenPointToGridPos(0.5f * new Vector2(Screen.width, Screen.height), out var centre);
+            var belt = centre - new Vector2Int(1, 1);
+            _commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = "conveyor_belt", InitialCellPos = belt, Orientation = CellSide.Forward
+            });
+            Press(Key.X);
+
+            Mouse.current.position = new Vector2(Screen.width / 2f, Screen.height * 100f);
+            EngineLoop.Step();
+            Mouse.current.leftButton = true;
+            EngineLoop.Step();
+            Mouse.current.position = 0.5f * new Vector2(Screen.width, Screen.height);
+            EngineLoop.Step();
+            Mouse.current.leftButton = false;
+            EngineLoop.Step();
+
+            Assert.Equal("conveyor_belt", _location.OccupatedCells[belt].ModelId);
+        }
+
+        private static void Press(Key key)
+        {
+            Keyboard.current[key] = true;
+            EngineLoop.Step();
+            Keyboard.current[key] = false;
+            EngineLoop.Step();
+        }
+
         private static Vector3 ScreenCentreOnTheGround()
         {
             var ray = Camera.main.ViewportPointToRay(0.5f * Vector2.one);
