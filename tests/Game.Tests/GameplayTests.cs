@@ -94,6 +94,15 @@ namespace Game.Tests
             Assert.Single(Object.FindObjectsOfType<Game.Structures.UI.UIUrgentView>());
         }
 
+        /// <summary>The starter line's crusher sits past the belts from the storage, which all stay.</summary>
+        [Fact]
+        public void TheStarterSceneKeepsEveryBeltOfItsLine()
+        {
+            _game.Container.Instantiate<DevelopUtils.Dev_InitialSceneSetupCommand>().Execute();
+
+            Assert.Equal(12, _location.OccupatedCells.Values.Count(occupant => occupant.ModelId == "conveyor_belt"));
+        }
+
         [Fact]
         public void ProducerStoragesHoldItsRecipesResources()
         {

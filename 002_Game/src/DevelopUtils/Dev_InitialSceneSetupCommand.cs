@@ -41,14 +41,15 @@ namespace Game.DevelopUtils
         InitialCellPos = new Vector2Int(6, 1)
       }) as ModularStructure;
 
-      // endPort is the cell of the last belt, four cells out from the storage's first output.
+      // endPort is the cell of the last belt, four cells out from the storage's first output; the
+      // crusher starts one cell past it.
       var endPort = CreateConveyor(limestoneStorage.OutputPorts[0], 4, createCommand);
 
       var crusherSize = _structureModels.Get("limestone_crusher").Size;
       var limestoneCrusher = createCommand.Execute(new CreateStructureCommand.StructureCreatingProtocol()
       {
         ModelId = "limestone_crusher",
-        InitialCellPos = endPort - new Vector2Int(crusherSize.x / 2 , 0)
+        InitialCellPos = endPort + new Vector2Int(0, 1) - new Vector2Int(crusherSize.x / 2 , 0)
       }) as ModularStructure;
 
       foreach (var crusherOutputPort in limestoneCrusher.OutputPorts)
