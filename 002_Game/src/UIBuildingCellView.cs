@@ -36,8 +36,7 @@ namespace Game
 			_protocol.Transform = transform;
 			_pool = pool;
 			transform.SetParent(_protocol.Parent, false);
-			// The listener is never removed, so every reuse of a pooled cell adds another click
-			// listener.
+			// The listener is removed when the cell is despawned, so a reused cell has only one.
 			button.onClick.AddListener(() =>
 			{
 				// Guards against clicks arriving after the owner disposed the command.
@@ -89,7 +88,7 @@ namespace Game
 
 		public void OnDespawned()
 		{
-
+			button.onClick.RemoveAllListeners();
 		}
 
 		/// <summary>

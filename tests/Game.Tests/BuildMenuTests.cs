@@ -127,6 +127,37 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A pooled building cell spawned again for another building runs that building's click
+        /// once.
+        /// </summary>
+        [Fact]
+        public void AReusedBuildingCellRunsItsClickOnce()
+        {
+            var container = new DiContainer();
+            Frames.Await(UIBuildingCellView.InitPool(container, new GameObject("AssetProvider").AddComponent<AssetProvider>()));
+            var factory = container.Resolve<UIBuildingCellView.Factory>();
+            var clicks = 0;
+            UIBuildingCellViewProtocol Protocol() => new UIBuildingCellViewProtocol
+            {
+                ModelId = Crusher,
+                Parent = new GameObject("CellsContainer").transform,
+                OnClickCommand = new ReactiveCommand<string>(),
+                DespawnCommand = new ReactiveCommand(),
+                CompositeDisposable = new CompositeDisposable()
+            };
+            var first = Protocol();
+            var cell = factory.Create(first);
+            first.DespawnCommand.Execute();
+            var second = Protocol();
+            second.OnClickCommand.Subscribe(_ => clicks++);
+
+            Assert.Same(cell, factory.Create(second));
+            Click(cell);
+
+            Assert.Equal(1, clicks);
+        }
+
+        /// <summary>
         /// A right click drops the belt while its drag is held; the rotate key then has no line to
         /// lay again.
         /// </summary>
