@@ -179,7 +179,7 @@ namespace Game
             }
 
             _orientationMarker.position =
-                Vector3.Lerp(new Vector3(minX, 0, minZ), new Vector3(maxX, 0, maxZ), 0.5f);
+                0.5f * (new Vector3(minX, 0, minZ) + new Vector3(maxX, 0, maxZ));
         }
 
 
