@@ -54,10 +54,10 @@ namespace Game
                         // lambda keeps that instance.
                         var lockMap = _entityStorage.GetSingleByType<StructuresLockMapEntity>();
 
-                        // With the lock map active, a cell taken by a building of another model
-                        // still passes; only the same model blocks it.
+                        // With the lock map active, a cell must also be free, as in
+                        // IsConstructionAvailable.
                         return pos => lockMap.IsStructureCellPositionAllowed(buildingId, orientation, pos) &&
-                               (!scene.OccupatedCells.TryGetValue(pos, out var occupant) || occupant.ModelId != buildingId);
+                               scene.IsCellAvailableForBuilding(pos);
                     }
                     return scene.IsCellAvailableForBuilding;
             }

@@ -78,6 +78,20 @@ namespace Game.Tests
             Assert.False(check.IsConstructionAvailable(StructureKeys.LimestoneCrusher, _location, cell, CellSide.Forward));
         }
 
+        /// <summary>The placing check refuses a structure's slot that another structure has taken.</summary>
+        [Fact]
+        public void ASlotTakenByAnotherStructureIsRefused()
+        {
+            var slot = _game.Resolve<ModelService.IModelStorage>().GetItem<StructureLockMapModel>(StructureKeys.LimestoneCrusher).FixedPositions[0];
+            _commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = StructureKeys.LimestoneStorage, InitialCellPos = slot.GridPos, Orientation = slot.Orientation
+            });
+
+            var check = _commands.Get<CheckBuildingConstructionConditionsCommand>().GetCheckPredicate(StructureKeys.LimestoneCrusher, _location, slot.Orientation);
+            Assert.False(check(slot.GridPos));
+        }
+
         /// <summary>A line of one cell is one belt, paid once, whose construction gets its urgent button.</summary>
         [Fact]
         public void ALineOfOneCellBuildsOneBeltWithItsConstructionButton()
