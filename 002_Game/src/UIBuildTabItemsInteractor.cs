@@ -121,8 +121,8 @@ namespace Game
                 if (protocol.CategoryId != currentCategory)
                     continue;
 
-                // Subscriptions go into the protocol's own disposable. Coming back to a category
-                // adds more, so they pile up until Dispose.
+                // Subscriptions go into the protocol's own disposable, which the cell clears when
+                // it is despawned, so coming back to a category adds no more.
                 protocol.OnClickCommand
                     .Subscribe(modelId =>
                     {
