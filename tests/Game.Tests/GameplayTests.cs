@@ -78,6 +78,45 @@ namespace Game.Tests
             Assert.False(check.IsConstructionAvailable(StructureKeys.LimestoneCrusher, _location, cell, CellSide.Forward));
         }
 
+        /// <summary>The placing check refuses a structure's slot that another structure has taken.</summary>
+        [Fact]
+        public void ASlotTakenByAnotherStructureIsRefused()
+        {
+            var slot = _game.Resolve<ModelService.IModelStorage>().GetItem<StructureLockMapModel>(StructureKeys.LimestoneCrusher).FixedPositions[0];
+            _commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = StructureKeys.LimestoneStorage, InitialCellPos = slot.GridPos, Orientation = slot.Orientation
+            });
+
+            var check = _commands.Get<CheckBuildingConstructionConditionsCommand>().GetCheckPredicate(StructureKeys.LimestoneCrusher, _location, slot.Orientation);
+            Assert.False(check(slot.GridPos));
+        }
+
+        /// <summary>A line of one cell is one belt, paid once, whose construction gets its urgent button.</summary>
+        [Fact]
+        public void ALineOfOneCellBuildsOneBeltWithItsConstructionButton()
+        {
+            var cell = new Vector2Int(3, 3);
+            var honey = _game.Resolve<EntityStorage>().GetSingleByType<SessionDataContainer>().Currency.Get<float>("resource_honey", 0);
+            var before = honey.Value;
+
+            _commands.Get<ConstructTransporterCommand>().BuildTransportersLine(
+                "conveyor_belt", cell, cell, CellSide.Forward, CellSide.Forward, 1, new[] { _location.GetCellData(cell) });
+            EngineLoop.Step();
+
+            Assert.Equal(before - _game.Resolve<ModelService.IModelStorage>().GetItem<StructureModel>("conveyor_belt").ConstructionCost, honey.Value);
+            Assert.Single(Object.FindObjectsOfType<Game.Structures.UI.UIUrgentView>());
+        }
+
+        /// <summary>The starter line's crusher sits past the belts from the storage, which all stay.</summary>
+        [Fact]
+        public void TheStarterSceneKeepsEveryBeltOfItsLine()
+        {
+            _game.Container.Instantiate<DevelopUtils.Dev_InitialSceneSetupCommand>().Execute();
+
+            Assert.Equal(12, _location.OccupatedCells.Values.Count(occupant => occupant.ModelId == "conveyor_belt"));
+        }
+
         [Fact]
         public void ABeltLinesChainIsKeptWhileOtherConnectionsAreMade()
         {
@@ -222,6 +261,57 @@ namespace Game.Tests
             EngineLoop.Step();
             Assert.Equal(zoom + camera.parent.parent.GetComponent<CameraView>().ZoomSpeedPerspective, camera.localPosition.z, 3);
             Assert.True(Vector3.Distance(centre, ScreenCentreOnTheGround()) < 0.01f);
+        }
+
+        /// <summary>Demolish mode holds the camera still, arrow keys too, and lets it go when its session ends.</summary>
+        [Fact]
+        public void DemolishModeHoldsTheCameraUntilItsSessionEnds()
+        {
+            var camera = Camera.main.transform;
+            EngineLoop.Step(120);
+            var start = camera.position;
+            Press(Key.X);
+
+            Keyboard.current[Key.DownArrow] = true;
+            EngineLoop.Step(30);
+            Keyboard.current[Key.DownArrow] = false;
+            Assert.True(Vector3.Distance(start, camera.position) < 0.01f);
+
+            _game.Resolve<EntityStorage>().GetSingleByType<GameplayEntity>().Dispose();
+            Assert.False(_game.Resolve<IFlagsManager>().HasFlag<BlockCameraControlsFlag>());
+        }
+
+        /// <summary>A demolish drag pressed off the grid, above the horizon, clears nothing when it ends on it.</summary>
+        [Fact]
+        public void ADemolishDragPressedOffTheGridClearsNothing()
+        {
+            var cast = _commands.Get<CastClickRayCommand>();
+            cast.ScreenPointToGridPos(0.5f * new Vector2(Screen.width, Screen.height), out var centre);
+            var belt = centre - new Vector2Int(1, 1);
+            _commands.Get<CreateStructureCommand>().Execute(new CreateStructureCommand.StructureCreatingProtocol
+            {
+                ModelId = "conveyor_belt", InitialCellPos = belt, Orientation = CellSide.Forward
+            });
+            Press(Key.X);
+
+            Mouse.current.position = new Vector2(Screen.width / 2f, Screen.height * 100f);
+            EngineLoop.Step();
+            Mouse.current.leftButton = true;
+            EngineLoop.Step();
+            Mouse.current.position = 0.5f * new Vector2(Screen.width, Screen.height);
+            EngineLoop.Step();
+            Mouse.current.leftButton = false;
+            EngineLoop.Step();
+
+            Assert.Equal("conveyor_belt", _location.OccupatedCells[belt].ModelId);
+        }
+
+        private static void Press(Key key)
+        {
+            Keyboard.current[key] = true;
+            EngineLoop.Step();
+            Keyboard.current[key] = false;
+            EngineLoop.Step();
         }
 
         private static Vector3 ScreenCentreOnTheGround()
