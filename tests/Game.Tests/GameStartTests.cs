@@ -330,6 +330,7 @@ namespace Game.Tests
             SelectToBuild(game, "limestone_crusher");
             EngineLoop.Step(10);
             Assert.False(step.gameObject.activeSelf);
+            Assert.Equal(0, Time.timeScale);
             Press(ui.Get<UIHudSettingsWindow>().ButtonsProvider, "close");
             Frames.Until(() => Labels(step).Contains(game.Resolve<ILocalization>().Get("tutorial_building_construction")));
         }

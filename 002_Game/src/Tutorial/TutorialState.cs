@@ -77,7 +77,6 @@ namespace Game.Tutorial
         {
             // A fresh source per entry, because Exit disposes the previous one.
             TokenSource = new CancellationTokenSource();
-            EntityStorage.GetSingleByType<ITimeController>().SetNormalTimeSpeed();
 
             // The subscription reports the current pause value at once, so _isGamePaused is set
             // before the check below.
@@ -96,6 +95,7 @@ namespace Game.Tutorial
             if (token.IsCancellationRequested)
                 return;
 
+            EntityStorage.GetSingleByType<ITimeController>().SetNormalTimeSpeed();
             MessageBroker.Default.Publish(new CloseAllModalWindowMessage());
             OnEnter();
         }
