@@ -24,13 +24,13 @@ namespace Services
         {
             var assetType = typeof(T);
             var locationsHandle = Addressables.LoadResourceLocationsAsync(_groupId, assetType);
-            var resourceLocation = await locationsHandle;
+            var resourceLocations = await locationsHandle;
 
             int currentLoadCountProgress = 0;
             // The total counts only locations in the group matching type T.
-            int totalAssetsCount = resourceLocation.Count;
+            int totalAssetsCount = resourceLocations.Count;
 
-            await Addressables.LoadAssetsAsync<T>(resourceLocation, LoadCallback).Task;
+            await Addressables.LoadAssetsAsync<T>(resourceLocations, LoadCallback).Task;
             Addressables.Release(locationsHandle);
 
             // Subscriptions added by subclasses end here, so progress is forwarded only during the
@@ -39,8 +39,7 @@ namespace Services
 
             void LoadCallback(T asset)
             {
-                var cortegeData = (asset, ++currentLoadCountProgress, totalAssetsCount);
-                internalLoadProgressStep.Execute(cortegeData);
+                internalLoadProgressStep.Execute((asset, ++currentLoadCountProgress, totalAssetsCount));
             }
         }
 

@@ -15,7 +15,7 @@ namespace Services
             // Republishes every internal step; this subscription ends when the base disposes after
             // loading.
             internalLoadProgressStep
-                .Subscribe(cortegeData => { LoadProgressStep.Execute(cortegeData); })
+                .Subscribe(progressStep => { LoadProgressStep.Execute(progressStep); })
                 .AddTo(compositeDisposable);
         }
     }

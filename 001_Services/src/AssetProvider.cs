@@ -36,7 +36,7 @@ namespace Services
             var downloadComplete = new UniTaskCompletionSource();
             // This only starts the download coroutine; completion comes through downloadComplete,
             // hence the separate await.
-            await Load(downloadComplete, locator);
+            await StartDownload(downloadComplete, locator);
             await downloadComplete.Task;
 
             // Register groups before Init: adding one while this loop awaits breaks the list
@@ -98,7 +98,7 @@ namespace Services
             _handles.Clear();
         }
 
-        private async UniTask Load(UniTaskCompletionSource isDownloadComplete,
+        private async UniTask StartDownload(UniTaskCompletionSource isDownloadComplete,
             UnityEngine.AddressableAssets.ResourceLocators.IResourceLocator locator)
         {
             var sizeHandle = Addressables.GetDownloadSizeAsync(locator.Keys);
