@@ -37,8 +37,7 @@ namespace InteractorService
         /// </summary>
         public T AddInteractor<T>(params object[] args) where T : Interactor
         {
-            var type = typeof(T);
-            return AddInteractor<T>(type, args);
+            return AddInteractor<T>(typeof(T), args);
         }
 
         public T AddInteractor<T>(Type type, params object[] args) where T : Interactor
@@ -100,8 +99,7 @@ namespace InteractorService
         protected void RemoveInteractor<T>()
             where T : IInteractor
         {
-            var type = typeof(T);
-            RemoveInteractor<T>(type);
+            RemoveInteractor<T>(typeof(T));
         }
 
         protected void RemoveInteractor<T>(Type type)
