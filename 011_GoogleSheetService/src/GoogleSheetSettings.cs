@@ -5,7 +5,7 @@ namespace GoogleSheetService
 {
     /// <summary>
     /// Where the sheets are read from: a folder holding one "&lt;sheet name&gt;.csv" file per
-    /// sheet. The sheets were once downloaded from Google; they now ship with the game.
+    /// sheet.
     /// </summary>
     public class GoogleSheetSettings
     {
