@@ -60,8 +60,7 @@ namespace Core
         }
 
         /// <summary>
-        /// Like TryGetArray, but a missing key gives an empty array. The callers always pass false
-        /// for the flag and its meaning is not visible from them, so it changes nothing.
+        /// Like TryGetArray, but a missing key gives an empty array. The flag is not used.
         /// </summary>
         public static bool TryGetArrayWithEmpty<T>(this IDictionary d, string key, out T[] value, bool flag)
         {
