@@ -56,13 +56,13 @@ namespace Game.Systems
         private void StopWork(UnitEntity unit)
         {
             var workShift = _entityStorage.GetSingleByType<WorkShiftEntity>();
-            var cunrentUnits = workShift.GetCurrentUnits();
+            var currentUnits = workShift.GetCurrentUnits();
 
             // A unit without a system is skipped, but the other current units are still refreshed.
             if (_unitScheduleSystems.ContainsKey(unit))
                 _unitScheduleSystems[unit].StopWork();
 
-            foreach (var currentUnit in cunrentUnits)
+            foreach (var currentUnit in currentUnits)
             {
                 if (currentUnit == unit)
                     continue;
