@@ -35,18 +35,18 @@ public static class DictionaryExtension {
     public static void RemoveSingleItemWithValue<KeyType, ValueType>(this Dictionary<KeyType, ValueType> dictionary,
         ValueType value)
             where ValueType : struct {
-        var finded = false;
+        var found = false;
         KeyType keyToRemove = default(KeyType);
 
         foreach (var keyValuePair in dictionary) {
             if (keyValuePair.Value.Equals(value)) {
                 keyToRemove = keyValuePair.Key;
-                finded = true;
+                found = true;
                 break;
             }
         }
 
-        if (finded) dictionary.Remove(keyToRemove);
+        if (found) dictionary.Remove(keyToRemove);
     }
 }
 }
