@@ -76,7 +76,7 @@ namespace Game.SaveLoadModule
         /// Units must be restored before this runs, because units are matched by Guid from
         /// "gameplay_units".
         /// </summary>
-        private void SetScheldules()
+        private void SetSchedules()
         {
             var scheduleDataList = _progressService.Progress.SchedulesData;
             var gameplayEntity = _entityStorage.GetSingleByType<GameplayEntity>();
