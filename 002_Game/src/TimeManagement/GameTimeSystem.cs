@@ -55,8 +55,8 @@ namespace Game.TimeManagement
         private void Update()
         {
             // Calculate, how much time passed in game and update all time values in entity 
-            double game_seconds = _unityTime.DeltaTime() * _realToGameSecondsMultiplier;
-            _totalGameTime = _totalGameTime.Add(TimeSpan.FromSeconds(game_seconds));
+            double gameSeconds = _unityTime.DeltaTime() * _realToGameSecondsMultiplier;
+            _totalGameTime = _totalGameTime.Add(TimeSpan.FromSeconds(gameSeconds));
 
             // If new minute started, update minutes in entity and other stats 
             if (_totalGameTime.Minutes != _lastGameMinute)
