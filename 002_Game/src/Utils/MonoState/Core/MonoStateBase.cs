@@ -18,10 +18,10 @@ namespace Game.Utils.MonoState.Core {
             get => state;
             // The event only fires on a real change; assigning the same value again is silent.
             set {
-                int lastType = state;
+                int previousState = state;
                 state = value;
 
-                if (lastType != state) {
+                if (previousState != state) {
                     StateChanged?.Invoke(state);
                 }
             }
