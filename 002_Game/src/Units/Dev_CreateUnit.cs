@@ -102,7 +102,6 @@ namespace Game.Units
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             if (Physics.Raycast(ray, out var hit, 500f))
             {
-                Vector3 collisionPos = hit.point;
                 positionOnPlane = hit.point;
                 return true;
             }
