@@ -53,9 +53,9 @@ namespace Game.ModularStructureStates
             _emergencyModule.SetBroken();
 
             // The interactor gets a set holding only this structure.
-            var cachedMap = new HashSet<StructureEntity> { _structure };
+            var structures = new HashSet<StructureEntity> { _structure };
             var repairSprite = _spriteAssetManager.GetSprite("structure_repair_state", false);
-            _interactor = _instantiator.Instantiate<UIUrgentWorkButtonInteractor>(new object[] { cachedMap, repairSprite });
+            _interactor = _instantiator.Instantiate<UIUrgentWorkButtonInteractor>(new object[] { structures, repairSprite });
             _interactor.SetAnimation(true);
             _interactor.Init();
             
