@@ -54,12 +54,12 @@ namespace Game.Systems
         /// The list is kept by reference, not copied, and _index is not reset here, so a new list
         /// continues from wherever the previous run left the index.
         /// </summary>
-        public void SetWork(List<StructureEntity> structure)
+        public void SetWork(List<StructureEntity> structures)
         {
             _unitEntity.Stats.Set(UnitStatProperties.UnitActionType, UnitActionType.Construction);
             _unitEntity.Stats.Set(UnitStatProperties.UnitActionTypeSprite, _spriteAssetManager.GetSprite("unit_construction_state"));
             
-            _structures = structure;
+            _structures = structures;
             StartWork();
         }
         
