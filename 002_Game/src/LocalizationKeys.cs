@@ -6,12 +6,12 @@ namespace Game
     /// </summary>
     public static class LocalizationKeys
     {
-        private const string BuildingNamePrefix = "_name";
-        private const string BuildingDescriptionPrefix = "_description";
-        private const string BuildingShortDescriptionPrefix = "_short_description";
+        private const string BuildingNameSuffix = "_name";
+        private const string BuildingDescriptionSuffix = "_description";
+        private const string BuildingShortDescriptionSuffix = "_short_description";
 
-        private const string ItemNamePrefix = "_name";
-        private const string ItemDescriptionPrefix = "_description";
+        private const string ItemNameSuffix = "_name";
+        private const string ItemDescriptionSuffix = "_description";
 
         // tutorial
         public const string TutorialIntro = "tutorial_intro";
@@ -32,18 +32,15 @@ namespace Game
         /// <summary>
         /// Example: "smelter" becomes "smelter_name".
         /// </summary>
-        public static string ToBuildingName(string buildingId) => buildingId + BuildingNamePrefix;
+        public static string ToBuildingName(string buildingId) => buildingId + BuildingNameSuffix;
         
-        public static string ToBuildingDescription(string buildingId) => buildingId + BuildingDescriptionPrefix;
+        public static string ToBuildingDescription(string buildingId) => buildingId + BuildingDescriptionSuffix;
         
-        public static string ToBuildingShortDescription(string buildingId) => buildingId + BuildingShortDescriptionPrefix;
+        public static string ToBuildingShortDescription(string buildingId) => buildingId + BuildingShortDescriptionSuffix;
 
-        /// <summary>
-        /// The parameter is a resource id despite its name.
-        /// </summary>
-        public static string ToProductionResourceName(string buildingId) => buildingId + ItemNamePrefix;
+        public static string ToProductionResourceName(string resourceId) => resourceId + ItemNameSuffix;
         
-        public static string ToProductionResourceDescription(string buildingId) => buildingId + ItemDescriptionPrefix;
+        public static string ToProductionResourceDescription(string resourceId) => resourceId + ItemDescriptionSuffix;
 
         /// <summary>
         /// Category names are used as keys unchanged.
