@@ -65,14 +65,14 @@ namespace Game
 
         private bool CheckBalancerPlacement(Vector2Int pos, SceneLocationEntity scene, CellSide orientation)
         {
-            if (!scene.OccupatedCells.TryGetValue(pos, out var occupant))
+            if (!scene.OccupiedCells.TryGetValue(pos, out var occupant))
                 return true;
 
             return StructureHelper.IsConveyor(occupant.ModelId) && occupant.Orientation == orientation;
         }
         private bool CheckLightGasBalancerPlacement(Vector2Int pos, SceneLocationEntity scene, CellSide orientation)
         {
-            if (!scene.OccupatedCells.TryGetValue(pos, out var occupant))
+            if (!scene.OccupiedCells.TryGetValue(pos, out var occupant))
                 return true;
 
             return occupant.ModelId == "light_gas_pipe" && occupant.Orientation == orientation;
@@ -80,7 +80,7 @@ namespace Game
         
         private bool CheckHeavyGasBalancerPlacement(Vector2Int pos, SceneLocationEntity scene, CellSide orientation)
         {
-            if (!scene.OccupatedCells.TryGetValue(pos, out var occupant))
+            if (!scene.OccupiedCells.TryGetValue(pos, out var occupant))
                 return true;
 
             return occupant.ModelId == "heavy_gas_pipe" && occupant.Orientation == orientation;
@@ -88,7 +88,7 @@ namespace Game
         
         private bool CheckLiquidBalancerPlacement(Vector2Int pos, SceneLocationEntity scene, CellSide orientation)
         {
-            if (!scene.OccupatedCells.TryGetValue(pos, out var occupant))
+            if (!scene.OccupiedCells.TryGetValue(pos, out var occupant))
                 return true;
 
             return occupant.ModelId == "liquid_pipe" && occupant.Orientation == orientation;

@@ -87,7 +87,7 @@ namespace Game
                 var cells = _commandStorage.Get<DefineGridCoordinatesCommand>().ProjectStructureOccupationMask(structureModelId, initialCell, orientation);
                 var demolishCommand = _commandStorage.Get<DemolishStructuresCommand>();
                 foreach (var cell in cells)
-                    if (sceneEntity.OccupatedCells.ContainsKey(cell)) demolishCommand.ClearCell(cell);
+                    if (sceneEntity.OccupiedCells.ContainsKey(cell)) demolishCommand.ClearCell(cell);
                 
                 StructureEntity constructedStructure = createdSceneEntity as StructureEntity;
                 // Positioning registers the occupation, so it must come after the clearing above

@@ -52,7 +52,7 @@ namespace Game
                 {
                     // A multi-cell occupant is cleared at its first cell; ClearOccupation frees
                     // its other cells so it is not met again.
-                    if (sceneEntity.OccupatedCells.TryGetValue(new Vector2Int(i, j), out var occupant))
+                    if (sceneEntity.OccupiedCells.TryGetValue(new Vector2Int(i, j), out var occupant))
                     {
                         if (!occupant.CanBeDestroyed)
                             continue;
@@ -76,7 +76,7 @@ namespace Game
         {
             var sceneEntity = _entityStorage.GetSingleByType<SceneLocationEntity>();
             
-            if (sceneEntity.OccupatedCells.TryGetValue(cell, out var occupant))
+            if (sceneEntity.OccupiedCells.TryGetValue(cell, out var occupant))
             {
                 if (!occupant.CanBeDestroyed)
                     return;

@@ -41,7 +41,7 @@ namespace Game
         /// Maps each taken cell to its occupant; a cell holds at most one occupant and later Occupy
         /// calls overwrite.
         /// </summary>
-        public readonly Dictionary<Vector2Int, ICellOccupant> OccupatedCells = new Dictionary<Vector2Int, ICellOccupant>();
+        public readonly Dictionary<Vector2Int, ICellOccupant> OccupiedCells = new Dictionary<Vector2Int, ICellOccupant>();
 
         public readonly ReactiveCommand<SceneStructureEntity> StructureCreated;
 
@@ -137,7 +137,7 @@ namespace Game
             return cellPos.x > 0 && cellPos.y > 0
                 && cellPos.x < GridBuildingLimit.x
                 && cellPos.y < GridBuildingLimit.y
-                && !OccupatedCells.ContainsKey(cellPos);
+                && !OccupiedCells.ContainsKey(cellPos);
         }
 
         public void Dispose() {
@@ -152,14 +152,14 @@ namespace Game
             if (cells.Count == 1) {
                 // Only removes a cell still owned by this occupant, so a cell taken over by
                 // another occupant is left intact.
-                if (OccupatedCells.TryGetValue(cells[0], out var occupator) && occupator == occupant) {
-                    OccupatedCells.Remove(cells[0]);
+                if (OccupiedCells.TryGetValue(cells[0], out var owner) && owner == occupant) {
+                    OccupiedCells.Remove(cells[0]);
                 }
             }
             else {
                 foreach (var cellPos in cells) {
-                    if (OccupatedCells.TryGetValue(cellPos, out var occupator) && occupator == occupant) {
-                        OccupatedCells.Remove(cellPos);
+                    if (OccupiedCells.TryGetValue(cellPos, out var owner) && owner == occupant) {
+                        OccupiedCells.Remove(cellPos);
                     }
                 }
             }
@@ -167,10 +167,10 @@ namespace Game
 
         public void Occupy(ICellOccupant occupant, IList<Vector2Int> cellsList) {
             if (cellsList.Count == 1) {
-                OccupatedCells[cellsList[0]] = occupant;
+                OccupiedCells[cellsList[0]] = occupant;
             } else {
                 foreach (var cell in cellsList) {
-                    OccupatedCells[cell] = occupant;
+                    OccupiedCells[cell] = occupant;
                 }
             }
         }

@@ -44,7 +44,7 @@ namespace Game.Tests
             var prebuilt = game.Resolve<IModelStorage>().GetAllItems<StructureLockMapModel>()
                 .SelectMany(model => model.FixedPositions.Where(position => position.IsPrebuilded)).ToList();
             Assert.NotEmpty(prebuilt);
-            Assert.All(prebuilt, position => Assert.True(location.OccupatedCells.ContainsKey(position.GridPos)));
+            Assert.All(prebuilt, position => Assert.True(location.OccupiedCells.ContainsKey(position.GridPos)));
             Assert.NotNull(Object.FindObjectOfType<UIGameHudWindow>());
             Assert.NotNull(Object.FindObjectOfType<Tutorial.UITutorialStepWindow>());
             Assert.False(game.Resolve<IUIService>().Get<UIMainScreenWindow>().gameObject.activeSelf);
@@ -206,8 +206,8 @@ namespace Game.Tests
             var location = game.Resolve<EntityStorage>().GetSingleByType<SceneLocationEntity>();
             ClickAt(game.Resolve<ICommandStorage>().Get<DefineGridCoordinatesCommand>()
                 .CalculateStructureViewCenter(structureId, slot.Orientation, location, slot.GridPos));
-            Assert.Equal(structureId, location.OccupatedCells[slot.GridPos].ModelId);
-            return (ModularStructure)location.OccupatedCells[slot.GridPos];
+            Assert.Equal(structureId, location.OccupiedCells[slot.GridPos].ModelId);
+            return (ModularStructure)location.OccupiedCells[slot.GridPos];
         }
 
         /// <summary>

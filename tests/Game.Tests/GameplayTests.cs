@@ -74,7 +74,7 @@ namespace Game.Tests
                 ModelId = StructureKeys.LimestoneCrusher, InitialCellPos = cell, Orientation = CellSide.Forward
             });
 
-            Assert.Equal(StructureKeys.LimestoneCrusher, _location.OccupatedCells[cell].ModelId);
+            Assert.Equal(StructureKeys.LimestoneCrusher, _location.OccupiedCells[cell].ModelId);
             Assert.False(check.IsConstructionAvailable(StructureKeys.LimestoneCrusher, _location, cell, CellSide.Forward));
         }
 
@@ -114,7 +114,7 @@ namespace Game.Tests
         {
             _game.Container.Instantiate<DevelopUtils.Dev_InitialSceneSetupCommand>().Execute();
 
-            Assert.Equal(12, _location.OccupatedCells.Values.Count(occupant => occupant.ModelId == "conveyor_belt"));
+            Assert.Equal(12, _location.OccupiedCells.Values.Count(occupant => occupant.ModelId == "conveyor_belt"));
         }
 
         [Fact]
@@ -303,7 +303,7 @@ namespace Game.Tests
             Mouse.current.leftButton = false;
             EngineLoop.Step();
 
-            Assert.Equal("conveyor_belt", _location.OccupatedCells[belt].ModelId);
+            Assert.Equal("conveyor_belt", _location.OccupiedCells[belt].ModelId);
         }
 
         private static void Press(Key key)

@@ -173,7 +173,7 @@ namespace Game.Tests
         {
             var cell = new Vector2Int(25, 25);
             _commands.Get<ConstructTransporterCommand>().BuildOneCellTransporter(StructureKeys.ConveyorBelt, cell, CellSide.Forward);
-            Assert.True(_scene.OccupatedCells.ContainsKey(cell));
+            Assert.True(_scene.OccupiedCells.ContainsKey(cell));
 
             var window = _uiService.Get<UIDemolishWindow>();
             window.ButtonsProvider.GetButtonRect("demolish").GetComponent<Button>().onClick.Invoke();
@@ -181,7 +181,7 @@ namespace Game.Tests
 
             Click(_commands.Get<DefineGridCoordinatesCommand>().GridToWorldPosition(_scene, cell, true));
 
-            Assert.False(_scene.OccupatedCells.ContainsKey(cell));
+            Assert.False(_scene.OccupiedCells.ContainsKey(cell));
         }
 
         [Fact]
@@ -193,7 +193,7 @@ namespace Game.Tests
             EngineLoop.Step();
             var before = energy.Value;
             _commands.Get<ConstructTransporterCommand>().BuildOneCellTransporter(StructureKeys.FastConveyorBelt, cell, CellSide.Forward);
-            var belt = (ModularStructure)_scene.OccupatedCells[cell];
+            var belt = (ModularStructure)_scene.OccupiedCells[cell];
             EngineLoop.Step();
             Assert.Equal(before - 1, energy.Value);
 

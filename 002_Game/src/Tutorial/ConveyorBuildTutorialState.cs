@@ -289,7 +289,7 @@ namespace Game.Tutorial
                 Vector2Int gridStep = _pointsData.StartPortOrientation.ToVector2Int();
                 int length = (int)(_pointsData.EndGridPos - _pointsData.StartGridPos).magnitude;
 
-                var buildings = _scene.OccupatedCells;
+                var buildings = _scene.OccupiedCells;
                 bool completed = true;
                 for (int i = 0; i <= length; i++)
                 {
