@@ -14,7 +14,7 @@ namespace Game
         public float WorkMaxValue;
         public string Prefix;
         public float ProductionWeight;
-        public float BrakingValue;
+        public float BreakingValue;
         public float RepairValue;
     }
 }

@@ -64,7 +64,7 @@ namespace Game
                     WorkMaxValue = workingMaxValueList[i],
                     ProductionWeight = productionWeightList[i],
                     RepairValue = repairValueList[i],
-                    BrakingValue = breakingValueList[i],
+                    BreakingValue = breakingValueList[i],
                     DefaultValue = defaultList[i],
                 };
             }

@@ -218,11 +218,11 @@ namespace Game.ModularStructureStates
                 // Uses Time.deltaTime rather than the update's delta time.
                 if (value > situationSetup.MaxValue / 2f)
                 {
-                    value += situationSetup.BrakingValue * Time.deltaTime;
+                    value += situationSetup.BreakingValue * Time.deltaTime;
                 }
                 else
                 {
-                    value -= situationSetup.BrakingValue * Time.deltaTime;
+                    value -= situationSetup.BreakingValue * Time.deltaTime;
                 }
                 
                 parameter.Value.SetValueAndForceNotify(value);
