@@ -63,7 +63,7 @@ namespace Game
 
             foreach (KeyValuePair<string, int> pair in volumes)
             {
-                i_GetOrCreateResourceProperty(pair.Key).Value = pair.Value;
+                GetOrCreateResourceCounter(pair.Key).Value = pair.Value;
             }
         }
 
@@ -74,9 +74,9 @@ namespace Game
             _resourceValues.TryGetValue(resourceKey, out IntReactiveProperty value) ? value.Value : 0;
         
         public IReadOnlyReactiveProperty<int> GetOrCreateResourceProperty(string resourceKey) => 
-            this.i_GetOrCreateResourceProperty(resourceKey);
+            GetOrCreateResourceCounter(resourceKey);
 
-        private IntReactiveProperty i_GetOrCreateResourceProperty(string resourceKey)
+        private IntReactiveProperty GetOrCreateResourceCounter(string resourceKey)
         {
             if (!_resourceValues.TryGetValue(resourceKey, out IntReactiveProperty value))
             {
