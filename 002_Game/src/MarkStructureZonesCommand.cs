@@ -41,15 +41,15 @@ namespace Game
                 // there.
                 var structureModel = structureModelStorage.Get(structureId);
                 
-                foreach (var structure in mapModel.FixedPositions)
+                foreach (var fixedPosition in mapModel.FixedPositions)
                 {
                     GameObject startPositionFrame = Object.Instantiate(startPositionFramePrefab, sceneContainer);
-                    startPositionFrame.transform.position = defineGridCoordinates.CalculateStructureViewCenter(structureId, structure.Orientation, scene, structure.GridPos);
+                    startPositionFrame.transform.position = defineGridCoordinates.CalculateStructureViewCenter(structureId, fixedPosition.Orientation, scene, fixedPosition.GridPos);
                     // Footprint projected onto the orientation axes; a component can be negative,
                     // e.g. size (2,3) turned may give (-2,3).
-                    Vector2Int xSize = structureModel.Size.x * structure.Orientation.GetXOrth() + structureModel.Size.y * structure.Orientation.GetYOrth();
+                    Vector2Int frameSize = structureModel.Size.x * fixedPosition.Orientation.GetXOrth() + structureModel.Size.y * fixedPosition.Orientation.GetYOrth();
                     
-                    startPositionFrame.GetComponent<InstallationBorderFrame>().Show(xSize, _localization.Get(LocalizationKeys.ToBuildingName(structureId)));
+                    startPositionFrame.GetComponent<InstallationBorderFrame>().Show(frameSize, _localization.Get(LocalizationKeys.ToBuildingName(structureId)));
                 }
             }
         }

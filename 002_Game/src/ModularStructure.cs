@@ -23,9 +23,9 @@ namespace Game
         public override void Dispose()
         {
             base.Dispose();
-            foreach (var moduleOriginHook in Modules.Values)
+            foreach (var module in Modules.Values)
             {
-                moduleOriginHook.Dispose();
+                module.Dispose();
             }
 
             Modules.Clear();

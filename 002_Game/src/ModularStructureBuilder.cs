@@ -76,8 +76,8 @@ namespace Game
                 var workStation = ViewBuilder.AddWorkstationView(structure, modularModel.WorkStationPosition);
                 // The Busy module added above receives the workstation transform as the place to
                 // work.
-                if (structure.TryGetModule<BusyModule>(StructureModuleType.Busy, out var view))
-                    view.SetWorkTransform(workStation);
+                if (structure.TryGetModule<BusyModule>(StructureModuleType.Busy, out var busy))
+                    busy.SetWorkTransform(workStation);
             }
 
             AddToEntitiesList(structure).AddTo(structure.LifecycleObject);

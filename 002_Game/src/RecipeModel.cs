@@ -53,11 +53,11 @@ namespace Game
 
             for (int i = 0; i < outputCount; i++)
             {
-                var inputResourceType = outputResourceTypesList[i];
+                var outputResourceType = outputResourceTypesList[i];
 
                 OutputResources[i] = new ProductionResourcePortion
                 {
-                    Type = inputResourceType,
+                    Type = outputResourceType,
                     Volume = outputResourceValuesList[i],
                 };
             }

@@ -70,7 +70,7 @@ namespace Game
 				OnLoadCommand.Subscribe((x) =>
 				{
 					Save();
-					(disposable).Dispose();
+					disposable.Dispose();
 				}).AddTo(disposable);
 			}
 
@@ -123,13 +123,13 @@ namespace Game
 		/// </summary>
 		public static (string, Vector3) LoadStructureData(string structureGuid)
 		{
-			string modelGuid = PlayerPrefs.GetString(_prefixModelSaveKey + structureGuid);
+			string modelId = PlayerPrefs.GetString(_prefixModelSaveKey + structureGuid);
 			float assetx = PlayerPrefs.GetFloat("structure_position_x_" + structureGuid);
 			float assety = PlayerPrefs.GetFloat("structure_position_y_" + structureGuid);
 			float assetz = PlayerPrefs.GetFloat("structure_position_z_" + structureGuid);
 
 			var position = new Vector3(assetx, assety, assetz);
-			return (modelGuid, position);
+			return (modelId, position);
 		}
 
 		public static void ClearSavedData(string structureSavedGuid)

@@ -35,14 +35,14 @@ namespace Game
                 && _receiver.MaxOverlayPosition >= 0.5f
                 && OutputStorage.TryReserveAnyResourceForSending(PortConfig.ResourcesFilter, out ReservedResourcesPortion reservedPortion))
             {
-                TransportingResourceEntity transObj = _cratesBuilder.Build(reservedPortion.ResourcePortion);
-                if (_receiver.TryAddItem(transObj))
+                TransportingResourceEntity crate = _cratesBuilder.Build(reservedPortion.ResourcePortion);
+                if (_receiver.TryAddItem(crate))
                 {
                     OutputStorage.OnReservedPortionGet(reservedPortion.Ticket);
                 }
                 else
                 {
-                    transObj.Dispose();
+                    crate.Dispose();
                     OutputStorage.OnReservedPortionCancelled(reservedPortion.Ticket);
                 }
             }
