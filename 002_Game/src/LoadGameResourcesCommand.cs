@@ -62,9 +62,7 @@ namespace Game
                 AsyncOperationHandle<T> loadHandle = Addressables.LoadAssetAsync<T>(location);
                 await loadHandle;
 
-                var loadedAsset = loadHandle.Result;
-                
-                callback(loadedAsset);
+                callback(loadHandle.Result);
             }
             Addressables.Release(handle);
         }

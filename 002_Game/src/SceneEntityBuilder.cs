@@ -33,8 +33,7 @@ namespace Game
             instance.Transform = gameObject.transform;
             // The dispose command is tied to the entity's LifecycleObject, so disposing that
             // object also tears down the subscription below.
-            var disposeCommand = new ReactiveCommand().AddTo(instance.LifecycleObject);
-            instance.OnDisposeCommand = disposeCommand;
+            instance.OnDisposeCommand = new ReactiveCommand().AddTo(instance.LifecycleObject);
             // On dispose, the entity is unregistered from storage and then its GameObject is
             // destroyed.
             instance.OnDisposeCommand.Subscribe(_ => OnSceneEntityDispose(instance));

@@ -48,8 +48,7 @@ namespace Game
             view.SetParent(structureEntity.Transform);
 
             // The command is disposed with the entity's lifecycle.
-            var command = new UniRx.ReactiveCommand().AddTo(structureEntity.LifecycleObject);
-            structureEntity.OnStructureRepositionedCommand = command;
+            structureEntity.OnStructureRepositionedCommand = new UniRx.ReactiveCommand().AddTo(structureEntity.LifecycleObject);
 
             // Only conveyors and pipes can be destroyed.
             structureEntity.CanBeDestroyed = StructureHelper.IsStructureDestructible(modelId);

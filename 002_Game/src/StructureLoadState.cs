@@ -89,7 +89,6 @@ namespace Game
 			
 			_entityStorage.RegisterEntityWithType(_structureEntity, typeof(SceneStructureEntity));
 
-			var connectorEntities = new List<ConnectorEntity>();
 			var connectorModels = model.ConnectorModels;
 			foreach(var connectorModel in connectorModels)
 			{
