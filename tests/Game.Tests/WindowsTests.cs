@@ -245,7 +245,7 @@ namespace Game.Tests
             Frames.Until(() => quest.Status.Value == QuestStatus.Claim, 10);
 
             Press(hud, UIGameHudWindow.QuestButtonKey);
-            Press(questWindow, QuestWindow.ClaumButtonKey);
+            Press(questWindow, QuestWindow.ClaimButtonKey);
             Press(questWindow, QuestWindow.CloseButtonKey);
             Press(hud, UIGameHudWindow.QuestButtonKey);
 

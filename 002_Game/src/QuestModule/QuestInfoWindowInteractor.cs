@@ -112,7 +112,7 @@ namespace Game.QuestModule
             else if(status == QuestStatus.Claim)
             {
                 _window.SetQuestState(2);
-                _window.ButtonsProvider.Subscribe(QuestWindow.ClaumButtonKey, CompleteAndGetRewards);
+                _window.ButtonsProvider.Subscribe(QuestWindow.ClaimButtonKey, CompleteAndGetRewards);
             }
             else if(status == QuestStatus.Complete)
                 _window.SetQuestState(3);
@@ -219,7 +219,7 @@ namespace Game.QuestModule
         public override void Dispose()
         {
             _window.ButtonsProvider.UnsubscribeAllListeners(QuestWindow.ApplyButtonKey);
-            _window.ButtonsProvider.UnsubscribeAllListeners(QuestWindow.ClaumButtonKey);
+            _window.ButtonsProvider.UnsubscribeAllListeners(QuestWindow.ClaimButtonKey);
             
             ClearResourceViews();
             

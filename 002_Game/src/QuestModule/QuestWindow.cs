@@ -26,7 +26,7 @@ namespace Game.QuestModule
         /// <summary>
         /// Must match the key configured on the claim button in the ButtonsProvider.
         /// </summary>
-        public const string ClaumButtonKey = "claim";
+        public const string ClaimButtonKey = "claim";
         
         //Customer
         [Header("Customer Info")]
