@@ -133,7 +133,7 @@ namespace Game
             var idleRoomEntity = _instantiator.Instantiate<IdleRoomEntity>();
             // Throws if no object has the IdleRoom tag or it lacks an IdleRoomView.
             var view = GameObject.FindWithTag("IdleRoom").GetComponent<IdleRoomView>();
-            idleRoomEntity.Init(view.Center, view.ExitPostion.position, view.ChiefPosition);
+            idleRoomEntity.Init(view.Center, view.ExitPosition.position, view.ChiefPosition);
 
             _entityStorage.RegisterEntity(idleRoomEntity);
         }

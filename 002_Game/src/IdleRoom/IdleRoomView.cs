@@ -12,7 +12,7 @@ namespace Game.IdleRoom
     [SerializeField] private Transform chiefPosition;
     
     public Transform Center => center;
-    public Transform ExitPostion => exitPosition;
+    public Transform ExitPosition => exitPosition;
     public Transform ChiefPosition => chiefPosition;
   }
 }
