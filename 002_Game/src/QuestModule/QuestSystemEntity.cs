@@ -58,15 +58,15 @@ namespace Game.QuestModule
             var quest = InstantiateQuest(model);
             // The target amounts come from the model's TaskList dictionary itself, which is not
             // copied.
-            var progressCount = model.TaskList;
-            var progressVal = new Dictionary<string, int>();
+            var toCompleteValue = model.TaskList;
+            var progressCount = new Dictionary<string, int>();
             // Collection counts start at 0 for every task.
             foreach (var task in model.TaskList)
-                progressVal[task.Key] = 0;
+                progressCount[task.Key] = 0;
             
             // The same hour duration as InitNewProgressCommand, for example Time = 3 gives 3
             // hours.
-            quest.Init(progressVal, progressCount, QuestStatus.NotStarted, TimeSpan.FromHours(model.Time));
+            quest.Init(progressCount, toCompleteValue, QuestStatus.NotStarted, TimeSpan.FromHours(model.Time));
             // Dictionary.Add throws if the same quest instance is added twice. Each call creates a
             // new instance, so one quest id can appear more than once.
             ActiveQuests.Add(quest, npc);
