@@ -50,7 +50,7 @@ namespace Game.Tutorial
 
             _getUiProviderCommand = _commandStorage.Get<GetUiElementProviderCommand>();
 
-            i_Init();
+            StartSteps();
 
             // On a shift change, drops subscriptions and pending steps, closes modal windows and
             // starts again; after disposal it does nothing.
@@ -63,9 +63,9 @@ namespace Game.Tutorial
                 _cancellationTokenSource.Cancel();
                 _cancellationTokenSource.Dispose();
 
-                MessageBroker.Default.Publish<CloseAllModalWindowMessage>(default(CloseAllModalWindowMessage));
+                MessageBroker.Default.Publish(default(CloseAllModalWindowMessage));
 
-                i_Init();
+                StartSteps();
             });
         }
 
@@ -82,7 +82,7 @@ namespace Game.Tutorial
             _cancellationTokenSource.Dispose();
         }
 
-        private void i_Init()
+        private void StartSteps()
         {
             // A new source is made each run because the previous one is cancelled and disposed.
             _cancellationTokenSource = new CancellationTokenSource();
