@@ -42,13 +42,13 @@ namespace Game.Tutorial
             // stop.
             _cancellationTokenSource = new CancellationTokenSource();
             
-            var token = _cancellationTokenSource;
+            var tokenSource = _cancellationTokenSource;
             var targetBuilding = TargetBuilding;
             // The building stored by an earlier stage may still be under construction; the step
             // waits for it.
             if (!targetBuilding.IsConstructed)
-                await UniTask.WaitUntil(() => targetBuilding.IsConstructed || token.IsCancellationRequested);
-            if (token.IsCancellationRequested)
+                await UniTask.WaitUntil(() => targetBuilding.IsConstructed || tokenSource.IsCancellationRequested);
+            if (tokenSource.IsCancellationRequested)
                 return;
 
             _getUiProviderCommand = _commandStorage.Get<GetUiElementProviderCommand>();
@@ -97,20 +97,20 @@ namespace Game.Tutorial
             var addButtonKey = UIProviderKeys.ToWorkshiftAddButtonKey(_trackingWorker.Guid);
             
             var fullPlankKey = IRectDataProvider.FormProviderGuid(plankKey);
-            var fullAddButtonkey = IRectDataProvider.FormProviderGuid(addButtonKey);
+            var fullAddButtonKey = IRectDataProvider.FormProviderGuid(addButtonKey);
             var token = _cancellationTokenSource.Token;
             
-            bool providersAreFree;
+            bool keepWaiting;
             // Polls each frame until both the worker plank and its add button are registered as
             // entities, or cancellation.
             do
             {
                 var plankFound = EntityStorage.HasByGuid(fullPlankKey);
-                var addButtonFound = EntityStorage.HasByGuid(fullAddButtonkey);
+                var addButtonFound = EntityStorage.HasByGuid(fullAddButtonKey);
                 await UniTask.Yield();
-                providersAreFree = !(plankFound && addButtonFound) && !token.IsCancellationRequested;
+                keepWaiting = !(plankFound && addButtonFound) && !token.IsCancellationRequested;
             }
-            while (providersAreFree);
+            while (keepWaiting);
             if (token.IsCancellationRequested)
                 return;
             
