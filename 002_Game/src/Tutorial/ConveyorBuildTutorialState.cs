@@ -137,7 +137,7 @@ namespace Game.Tutorial
 
             // The camera looks at the midpoint of the two port cells, e.g. ports at (2,4) and
             // (8,4) give grid (5,4).
-            Vector3 lookWorldPos = _defineCoordCommand.GridToWorldPosition(in _scene, new Vector2((float)(startPos.x + endPos.x) / 2f, (float)(startPos.y + endPos.y) / 2f));
+            Vector3 lookWorldPos = _defineCoordCommand.GridToWorldPosition(in _scene, new Vector2((startPos.x + endPos.x) / 2f, (startPos.y + endPos.y) / 2f));
             // The track starts and ends on the cell next to each port, one step in the direction
             // the port faces.
             Vector2Int startGridPos = startPort.WorldGridPos + startPort.CellSide.ToVector2Int();
@@ -272,7 +272,7 @@ namespace Game.Tutorial
                 .Where(a => _conveyorsProgressTrackerActive == false)
                 .Subscribe(OnBuildingPlaced).AddTo(_conveyorConstructionDisposable);
 
-            var buildingSelectDisposable = EntityStorage.GetSingleByType<IConstructionSelectionEntity>().SelectedStructureIdProperty
+            EntityStorage.GetSingleByType<IConstructionSelectionEntity>().SelectedStructureIdProperty
                 .Subscribe(OnSelectedBuildingChanged).AddTo(_conveyorConstructionDisposable);
         }
 
@@ -357,7 +357,7 @@ namespace Game.Tutorial
             bool constructionAdviceInteractorActive = false;
             bool quizInProgress = false;
 
-            var _tutorialInteractorDisposable = new CompositeDisposable();
+            var tutorialInteractorDisposable = new CompositeDisposable();
 
             var urgentWorkEntity = EntityStorage.GetSingleByType<UrgentWorkEntity>();
 
@@ -399,8 +399,8 @@ namespace Game.Tutorial
                             TrackingBuilding = conveyor
                         };
 
-                        _tutorialInteractorDisposable.Add(workerAssignProtocol.OnCompleteCommand);
-                        _tutorialInteractorDisposable.Add(workerAssignProtocol.UpdateWindowCommand);
+                        tutorialInteractorDisposable.Add(workerAssignProtocol.OnCompleteCommand);
+                        tutorialInteractorDisposable.Add(workerAssignProtocol.UpdateWindowCommand);
                         workerAssignProtocol.OnCompleteCommand.Subscribe(_ =>
                         {
                             // Opens the quiz once when workers are assigned. While
@@ -427,7 +427,7 @@ namespace Game.Tutorial
                             constructionAdviceInteractorActive = false;
                             // Disposes the worker interactor and both commands, including the one
                             // that is running this callback.
-                            _tutorialInteractorDisposable.Clear();
+                            tutorialInteractorDisposable.Clear();
                             ShowStep(new DisplayProtocol
                             {
                                 CharacterInfo = _characterInfo,
@@ -451,7 +451,7 @@ namespace Game.Tutorial
 
                         var interactor = AddInteractor<WorkersAssignTutorialInteractor>(workerAssignProtocol);
                         interactor.Init();
-                        _tutorialInteractorDisposable.Add(interactor);
+                        tutorialInteractorDisposable.Add(interactor);
 
                         constructionAdviceInteractorActive = true;
                         break;
@@ -462,7 +462,7 @@ namespace Game.Tutorial
 
             // Only the final message depends on the token; on cancel the interactor disposables
             // are still released.
-            _tutorialInteractorDisposable.Dispose();
+            tutorialInteractorDisposable.Dispose();
             if(!token.IsCancellationRequested)
                 ShowFinalMessage();
         }
