@@ -81,38 +81,38 @@ namespace Game.Tutorial
 
         private void OnQuestsListOpen(UpdateAdviceProtocol protocol)
         {
-            var protocol2 = new DisplayProtocol
+            var adviceProtocol = new DisplayProtocol
             {
                 HandAdviceInfo = new TutorialHandAdviceInfo(protocol.ClickPosition),
                 HighlightZone = protocol.HighlightRect,
                 NoMessagePanel = true
             };
 
-            ShowStep(protocol2);
+            ShowStep(adviceProtocol);
         }
 
         public void OnSelectedQuestOpened(UpdateAdviceProtocol protocol)
         {
-            var protocol2 = new DisplayProtocol
+            var adviceProtocol = new DisplayProtocol
             {
                 HandAdviceInfo = new TutorialHandAdviceInfo(protocol.ClickPosition),                
                 HighlightZone = protocol.HighlightRect,
                 NoMessagePanel = true
             };
 
-            ShowStep(protocol2);
+            ShowStep(adviceProtocol);
         }
 
         public void OnComplete()
         {
-            var protocol2 = new DisplayProtocol
+            var adviceProtocol = new DisplayProtocol
             {
                 CharacterInfo = GetTutorialCharacterInfo(),
                 PanelPosition = MessagePanelPosition.BottomCenter,
                 Text = Localization.Get("accept_quest_tutorial_2"),
                 ContinueAction = MoveNext,
             };
-            ShowStep(protocol2);
+            ShowStep(adviceProtocol);
 
             // Closes the quest windows so the follow-up message is visible.
             MessageBroker.Default.Publish(new CloseAllModalWindowMessage());

@@ -164,11 +164,11 @@ namespace Game.Tutorial
 
 		private IDisposable FocusCameraOnDispatchedWorker()
 		{
-			var tempStorage = EntityStorage.GetSingleByType<UrgentWorkEntity>();
+			var urgentWorkEntity = EntityStorage.GetSingleByType<UrgentWorkEntity>();
 			
 			// The worker is looked up by building in the urgent work entity; the emergency created
 			// in OnEnter is expected to have put one there by now.
-			tempStorage.WorkingUnits.TryGetValue(_constructedBuilding, out UnitEntity unitEntity);
+			urgentWorkEntity.WorkingUnits.TryGetValue(_constructedBuilding, out UnitEntity unitEntity);
 
 			var unitTransform = unitEntity.Transform;
 			var cameraTargetEntity = new CameraTargetEntity(unitTransform);

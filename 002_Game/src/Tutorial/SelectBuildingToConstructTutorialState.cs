@@ -43,12 +43,12 @@ namespace Game.Tutorial
 			Flags.AddTemporalFlag<BlockConstructionCancellationFlag>()
 				.AddTo(CompositeDisposable);
 			
-			var childKey = Localization.Get("tutorial_building_menu");
+			var adviceTemplate = Localization.Get("tutorial_building_menu");
 			_structureCategory = _modelStorage.GetItem<StructureModel>(RequiredStructureId).Category;
 			
 			// Fills both placeholders of the localized template with the localized category name
 			// and building name.
-			_adviceText = childKey.Replace("{category}", Localization.Get(LocalizationKeys.ToCategoryName(_structureCategory)));
+			_adviceText = adviceTemplate.Replace("{category}", Localization.Get(LocalizationKeys.ToCategoryName(_structureCategory)));
             _adviceText = _adviceText.Replace("{storage_name}", Localization.Get(LocalizationKeys.ToBuildingName(RequiredStructureId)));
 			
 			_updateAdviceCommand.Subscribe(ShowStep).AddTo(CompositeDisposable);

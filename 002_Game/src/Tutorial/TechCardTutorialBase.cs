@@ -151,11 +151,11 @@ namespace Game.Tutorial
 					});
 				});
 
-				var diapason = parameter.MaxValue - parameter.MinValue;
+				var range = parameter.MaxValue - parameter.MinValue;
 				do
 				{
 					// The setting's place in its range, 0 at MinValue and 1 at MaxValue.
-					currentNormalizedValueProperty.Value = (processSettings[parameter.Parameter] - parameter.MinValue) / diapason;
+					currentNormalizedValueProperty.Value = (processSettings[parameter.Parameter] - parameter.MinValue) / range;
 					
 					await UniTask.Yield();
 				} while (Mathf.Abs(currentNormalizedValueProperty.Value - targetParameter) > 0.1f && !token.IsCancellationRequested);

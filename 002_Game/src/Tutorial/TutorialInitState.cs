@@ -50,13 +50,13 @@ namespace Game.Tutorial
 			camera.SetZoom(0.35f);
 			camera.SetLookPosition(lookPosition);
 			
-			var footnoteKey = Localization.Get("tutorial_intro_1");
-			footnoteKey = footnoteKey.Replace("{instructor_name}", _characterInfo.CharacterName);
+			var footnote = Localization.Get("tutorial_intro_1");
+			footnote = footnote.Replace("{instructor_name}", _characterInfo.CharacterName);
 			
 			ShowStep(new TutorialStepInteractor.DisplayProtocol
 			{
 				CharacterInfo = _characterInfo,
-				Text = footnoteKey,
+				Text = footnote,
 				ContinueAction = ShowSecondMessage
 			});
 		}

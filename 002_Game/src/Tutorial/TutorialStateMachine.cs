@@ -185,15 +185,15 @@ namespace Game.Tutorial
             // The localized value must hold a name and a description separated by ';', for example
             // "Name;Role"; without a ';' the [1] index throws.
             var charactersInfo = _localization.Get("accept_quest_tutorial_character_name");
-            var characterInfoSplited = charactersInfo.Split(';');
-            Stats.Set("tutorial_quest_npc_name", characterInfoSplited[0]);
-            Stats.Set("tutorial_quest_npc_description", characterInfoSplited[1]);
+            var characterInfoParts = charactersInfo.Split(';');
+            Stats.Set("tutorial_quest_npc_name", characterInfoParts[0]);
+            Stats.Set("tutorial_quest_npc_description", characterInfoParts[1]);
             Stats.Set("tutorial_questor_sprite", _spriteManager.GetSprite("npc_image_1", false));
 
             charactersInfo = _localization.Get("tutorial_instructor_name");
-            characterInfoSplited = charactersInfo.Split(';');
-            Stats.Set("tutorial_instructor_name", characterInfoSplited[0]);
-            Stats.Set("tutorial_instructor_description", characterInfoSplited[1]);
+            characterInfoParts = charactersInfo.Split(';');
+            Stats.Set("tutorial_instructor_name", characterInfoParts[0]);
+            Stats.Set("tutorial_instructor_description", characterInfoParts[1]);
             Stats.Set("tutorial_instructor_sprite", _spriteManager.GetSprite("tutorial_character", false));
 
             // Fraction stored for later tech card steps, e.g. 0.75 of the parameter range.
