@@ -14,8 +14,7 @@ namespace Game.SessionData
         {
             // Applies this source's own factor, mult, such as SettingsData's 0.17 for music.
             var volume = PlayerPrefs.GetFloat(key, defaultValue);
-            var volumeDesired = volume * mult;
-            audioSource.volume = volumeDesired;
+            audioSource.volume = volume * mult;
         }
     }
 }

@@ -46,11 +46,10 @@ namespace Game.Structures.UI
         public static async UniTask InitPool(DiContainer container, IAssetProvider assetProvider)
         {
             var prefab   = await assetProvider.Load<GameObject>("UIObjectSelector");
-            var prefabGO = prefab;
             container.BindFactory<UIObjectSelector, Factory>()
                 .FromPoolableMemoryPool<UIObjectSelector, Pool>(poolBinder => poolBinder
                     .WithInitialSize(4)
-                    .FromComponentInNewPrefab(prefabGO)
+                    .FromComponentInNewPrefab(prefab)
                     .UnderTransformGroup("UIObjectSelector"));
         }
 

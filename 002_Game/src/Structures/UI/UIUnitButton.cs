@@ -83,11 +83,10 @@ namespace Game.Structures.UI
         public static async UniTask InitPool(DiContainer container, IAssetProvider assetProvider)
         {
             var prefab   = await assetProvider.Load<GameObject>("UIUnitButton");
-            var prefabGO = prefab;
             container.BindFactory<UIUnitButtonProtocol, UIUnitButton, Factory>()
                 .FromPoolableMemoryPool<UIUnitButtonProtocol, UIUnitButton, Pool>(poolBinder => poolBinder
                     .WithInitialSize(4)
-                    .FromComponentInNewPrefab(prefabGO)
+                    .FromComponentInNewPrefab(prefab)
                     .UnderTransformGroup("UIUnitButton"));
         }
 

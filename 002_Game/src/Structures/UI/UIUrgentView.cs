@@ -103,11 +103,10 @@ namespace Game.Structures.UI
         {
             // Pool starts with 4 markers loaded from the "UIUrgentView" prefab.
             var prefab   = await assetProvider.Load<GameObject>("UIUrgentView");
-            var prefabGO = prefab;
             container.BindFactory<UrgentButtonProtocol, UIUrgentView, Factory>()
                 .FromPoolableMemoryPool<UrgentButtonProtocol, UIUrgentView, Pool>(poolBinder => poolBinder
                     .WithInitialSize(4)
-                    .FromComponentInNewPrefab(prefabGO)
+                    .FromComponentInNewPrefab(prefab)
                     .UnderTransformGroup("UIUrgentView"));
         }
 

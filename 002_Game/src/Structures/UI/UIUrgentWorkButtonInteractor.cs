@@ -179,7 +179,7 @@ namespace Game.Structures.UI
                         UnitSprite = unit.Stats.Get<Sprite>("unit_avatar_key").Value,
                         ActionSprite = unit.Stats.Get<Sprite>("unit_action_type_sprite", null),
                         UnitName = unit.Stats.Get<string>("unit_name_key").Value,
-                        IsSelected = urgentWorkEntity.WorkingUnits.TryGetValue(GetFirstValidStructure(), out var unitwork) && unitwork == unit,
+                        IsSelected = urgentWorkEntity.WorkingUnits.TryGetValue(GetFirstValidStructure(), out var workingUnit) && workingUnit == unit,
                         BubbleState = UnitBubbleState.FirstClick,
                     };
 
@@ -205,7 +205,6 @@ namespace Game.Structures.UI
                         .Receive<CloseAllModalWindowMessage>()
                         .Subscribe(_ => ClearUnitButtons())
                         .AddTo(_disposables);
-                    ;
 
 
                 }
