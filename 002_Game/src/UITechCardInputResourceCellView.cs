@@ -23,7 +23,7 @@ namespace Game
 
         public void SetIconSprite(Sprite iconSprite) => resourceIcon.sprite = iconSprite;
 
-        public void SetCountTest(string text) => countLabel.text = text;
+        public void SetCountText(string text) => countLabel.text = text;
 
         /// <summary>
         /// The value selects a MonoStateGroup state; the tech card uses 0, 1 and 2.

@@ -28,7 +28,7 @@ namespace Game
 
         public void SetIconSprite(Sprite iconSprite) => resourceIcon.sprite = iconSprite;
 
-        public void SetCountTest(string text) => countLabel.text = text;
+        public void SetCountText(string text) => countLabel.text = text;
 
         /// <summary>
         /// Stores the module and item volume used to compute per-second rates each frame.

@@ -151,7 +151,7 @@ namespace Game
         {
             var cell = SpawnCell(inputCellPrefab, inputResourceContainer);
             cell.SetIconSprite(icon);
-            cell.SetCountTest(countText);
+            cell.SetCountText(countText);
             cell.SetResourceId(resourceId);
             return cell;
         }
@@ -160,7 +160,7 @@ namespace Game
         {
             var cell = SpawnCell(outputCellPrefab, outputResourceContainer);
             cell.SetIconSprite(icon);
-            cell.SetCountTest(countText);
+            cell.SetCountText(countText);
             cell.SetResourceId(resourceId);
             cell.SetProductionModule(module, volume);
         }
