@@ -196,7 +196,7 @@ namespace Game
         private void SetSetterParam(ProcessParameterSetup initialParam, ProductionModule productionModule,
             UITechCardWindow window)
         {
-            var param = productionModule.ProcessSettings;
+            var processSettings = productionModule.ProcessSettings;
             var situationParameters = productionModule.SituationParameters;
 
             var data = new TechCardSetterParamProtocol
@@ -208,9 +208,8 @@ namespace Game
                 CurrentValue = situationParameters[initialParam.Parameter],
             };
 
-            var settedValueFloat = param[initialParam.Parameter];
             // Starts from the stored setting, so opening the card shows the saved value.
-            data.SettedValue = new ReactiveProperty<float>(settedValueFloat);
+            data.SettedValue = new ReactiveProperty<float>(processSettings[initialParam.Parameter]);
 
             // ReactiveProperty pushes its start value on subscribe, so the stored value is applied
             // once at once.
@@ -225,17 +224,17 @@ namespace Game
                         MaxValue = initialParam.MaxValue,
                         Prefix = initialParam.Prefix
                     };
-                    param.ApplySetup(processParameterSetup);
+                    processSettings.ApplySetup(processParameterSetup);
                 })
                 .AddTo(CompositeDisposable);
 
-            var window1 = window.SetSetterCell(data);
+            var setterCell = window.SetSetterCell(data);
 
             // Registers the slider rect under a key built from the parameter name, so other code
             // can point at this line.
             _commandStorage.Get<GetUiElementProviderCommand>()
                 .RegisterRectProvider(UIProviderKeys.ToTechCardParameterLineKey(initialParam.Parameter.ToString()),
-                    window1.GetSettedValueSlider().GetComponent<RectTransform>())
+                    setterCell.GetSettedValueSlider().GetComponent<RectTransform>())
                 .AddTo(CompositeDisposable);
         }
 
