@@ -193,13 +193,13 @@ namespace Game
                         break;
                 }
 
-                var diresctionArrow = UnityEngine.Object.Instantiate(
+                var directionArrow = UnityEngine.Object.Instantiate(
                     _directionArrowPrefab,
                     view.transform);
                 // The arrow is moved one unit backward for inputs and one forward for outputs,
                 // along the marker's own axis.
-                diresctionArrow.transform.localPosition = new Vector3(0f, 0f, isInputPort ? -1 : 1);
-                diresctionArrow.transform.localRotation = Quaternion.identity;
+                directionArrow.transform.localPosition = new Vector3(0f, 0f, isInputPort ? -1 : 1);
+                directionArrow.transform.localRotation = Quaternion.identity;
             }
         }
 

@@ -33,6 +33,6 @@ namespace Game
             PositionProperty.Dispose();
         }
 
-        public void SetVisibility(bool x) => _model.SetActive(x);
+        public void SetVisibility(bool isVisible) => _model.SetActive(isVisible);
     }
 }

@@ -124,10 +124,10 @@ namespace Game
                 var hasExternalStorage = false;
                 if (ModelStorage.HasKey<ModularStructureModel>(structure.ModelId))
                 {
-                    ModularStructureModel modularFront = ModelStorage.GetItem<ModularStructureModel>(structure.ModelId);
-                    if (modularFront.Functions != null)
+                    ModularStructureModel modularModel = ModelStorage.GetItem<ModularStructureModel>(structure.ModelId);
+                    if (modularModel.Functions != null)
                     {
-                        foreach (var function in modularFront.Functions)
+                        foreach (var function in modularModel.Functions)
                         {
                             if (function == "storage")
                             {

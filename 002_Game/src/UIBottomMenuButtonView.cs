@@ -32,7 +32,7 @@ namespace Game
 
         private readonly CompositeDisposable _compositeDisposable = new CompositeDisposable();
 
-        private bool _isPlayed;
+        private bool _isPlaying;
         private Sequence _sequence;
         private IMemoryPool _pool;
         private UIBottomMenuButtonViewProtocol _protocol;
@@ -74,14 +74,14 @@ namespace Game
         private void ChangeStyle(BottomMenuButtonStyle style) {
             // Kill a running sequence so two style tweens never fight over the same properties;
             // the new one starts from wherever the old one stopped.
-            if (_isPlayed) {
+            if (_isPlaying) {
                 _sequence.Kill();
             }
             _sequence = DOTween.Sequence();
             
             // Reset to false only by OnComplete, so after a finished animation no Kill is
             // attempted.
-            _isPlayed = true;
+            _isPlaying = true;
             
             _sequence.Join(layoutElement.DOMinSize(style.minLayoutSize, duration, true).SetEase(animationEase))
                 .Join(iconTransform.DOAnchorPos(style.iconPosition, duration, true).SetEase(animationEase))
@@ -90,7 +90,7 @@ namespace Game
                 .Join(textTransform.DOSizeDelta(style.textSize, duration, true).SetEase(animationEase))
                 .Join(lightBackground.DOFade(style.lightBackgroundValue, duration).SetEase(animationEase))
                 .OnComplete(() => {
-                    _isPlayed = false;
+                    _isPlaying = false;
                 })
                 .Play();
         }

@@ -56,7 +56,7 @@ namespace Game
                 // Categories whose localized names contain these Russian substrings are shown
                 // locked. The check uses the localized text, so it depends on the current
                 // language.
-                var condition = (categoryName.Contains("Хранение")|| categoryName.Contains("Поставки") || categoryName.Contains("Обслуживание"));
+                var isLocked = (categoryName.Contains("Хранение")|| categoryName.Contains("Поставки") || categoryName.Contains("Обслуживание"));
 
                 var categoryProtocol = new UICategoryButtonProtocol
                 {
@@ -67,7 +67,7 @@ namespace Game
                     ClickCommand = new ReactiveCommand<string>(),
                     DespawnCommand = new ReactiveCommand(),
                     CompositeDisposable = new CompositeDisposable(),
-                    IsLocked = condition
+                    IsLocked = isLocked
                 };
 
                 // A copy per loop pass, so each click handler keeps its own index.

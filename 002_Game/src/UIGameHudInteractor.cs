@@ -80,8 +80,8 @@ namespace Game
             // tutorial looks the button up by this guid, so renaming either side changes what the
             // tutorial finds.
             var guid = IRectDataProvider.FormProviderGuid("quests_button");
-            var pvdr = new ElementRectProvider(guid, _window.ButtonsProvider.GetButtonRect(UIGameHudWindow.QuestButtonKey));
-            provider.RegisterRectProvider(pvdr).AddTo(CompositeDisposable);
+            var rectProvider = new ElementRectProvider(guid, _window.ButtonsProvider.GetButtonRect(UIGameHudWindow.QuestButtonKey));
+            provider.RegisterRectProvider(rectProvider).AddTo(CompositeDisposable);
 
             // resource tab
             _window.ButtonsProvider.Subscribe("resource_tab", OnResourceTabClick);
