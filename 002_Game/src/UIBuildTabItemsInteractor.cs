@@ -87,7 +87,7 @@ namespace Game
 
             var gameEntity = _entityStorage.GetSingleByType<GameplayEntity>();
 
-            var categoryIndexStat = gameEntity.Stats.Get<int>("gameplay_build_mode_category_index");
+            var categoryIndexStat = gameEntity.Stats.Get<int>(GameplayEntity.BuildModeCategoryIndex);
 
             AddInteractor<EntityService.StatInteractor>()
                 .Init(categoryIndexStat, (stat, data) => { OnCategoryChange(stat.Value); }, true);
@@ -128,7 +128,7 @@ namespace Game
                     {
                         // Picking a building closes the category, which despawns this grid, and
                         // then sets the chosen id.
-                        var categoryIndexStat = gameEntity.Stats.Get<int>("gameplay_build_mode_category_index");
+                        var categoryIndexStat = gameEntity.Stats.Get<int>(GameplayEntity.BuildModeCategoryIndex);
                         categoryIndexStat.Set(-1);
                         _selectionEntity.SelectedStructureIdProperty.Value = modelId;
                     })

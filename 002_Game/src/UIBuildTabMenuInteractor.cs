@@ -90,11 +90,11 @@ namespace Game
             SelectCategory(-1, string.Empty);
 
             getUIElementProviderCommand.RegisterRectProvider(
-                    "buildings_category_zone",
+                    UIProviderKeys.BuildingCategoryZoneKey,
                     tabMenu.CategoryContainer as RectTransform)
                 .AddTo(CompositeDisposable);
 
-            var buildModeCategory = gameEntity.Stats.Get<int>("gameplay_build_mode_category_index");
+            var buildModeCategory = gameEntity.Stats.Get<int>(GameplayEntity.BuildModeCategoryIndex);
 
             // On each change of the index, the tab highlight is refreshed; a negative index turns
             // build mode off and any other value turns it on.
@@ -121,13 +121,13 @@ namespace Game
         private void SelectCategory(int index, string categoryId)
         {
             var gameEntity = _entityStorage.GetSingleByType<GameplayEntity>();
-            gameEntity.Stats.Set("gameplay_build_mode_category_index", index);
+            gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryIndex, index);
             if (index >= 0)
             {
-                gameEntity.Stats.Set("gameplay_build_mode_category_index_cash", index);
+                gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryIndexCash, index);
             }
 
-            gameEntity.Stats.Set("gameplay_build_mode_category_id", categoryId);
+            gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryId, categoryId);
 
             _categorySelectionEntity.CurrentCategory = categoryId;
         }
@@ -135,7 +135,7 @@ namespace Game
         private void UpdateCategoryViewSelection()
         {
             var gameEntity = _entityStorage.GetSingleByType<GameplayEntity>();
-            var currentCategory = gameEntity.Stats.Get<int>("gameplay_build_mode_category_index").Value;
+            var currentCategory = gameEntity.Stats.Get<int>(GameplayEntity.BuildModeCategoryIndex).Value;
 
             for (var index = 0; index < _categoryProtocols.Count; index++)
             {
