@@ -255,7 +255,7 @@ namespace Game
         /// </summary>
         public Transform AddWorkstationView(StructureEntity structure, WorkStationPosition position)
         {
-            var prefab = _resourcesStorage.GetPrefab("workstation");
+            var prefab = _resourcesStorage.GetPrefab(PrefabKeys.WorkstationPrefab);
             var view = UnityEngine.Object.Instantiate(prefab, structure.StructureView.Transform);
 
             var size = structure.Size;

@@ -41,7 +41,7 @@ namespace Game
             var transportingStructureModel = _transportingStructureModels.Get(modelId);
             // Balancers get one hidden belt per port instead of storages and ports, and they are
             // ticked through the transport tick list.
-            if (transportingStructureModel.SpecialTags.Contains("balancer"))
+            if (transportingStructureModel.SpecialTags.Contains(TransportingStructureModel.BalancerTag))
             {
                 var portCount = transportingStructureModel.PortsList.Length;
                 var conveyors = new ConveyorBeltEntity[portCount];
@@ -129,7 +129,7 @@ namespace Game
                     {
                         foreach (var function in modularModel.Functions)
                         {
-                            if (function == "storage")
+                            if (function == ModularStructureFunctionKeys.StorageKey)
                             {
                                 hasExternalStorage = true;
                                 break;

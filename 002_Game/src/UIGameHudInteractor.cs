@@ -79,7 +79,7 @@ namespace Game
             // The guid is built from "quests_button" while the rect comes from QuestButtonKey; the
             // tutorial looks the button up by this guid, so renaming either side changes what the
             // tutorial finds.
-            var guid = IRectDataProvider.FormProviderGuid("quests_button");
+            var guid = IRectDataProvider.FormProviderGuid(UIProviderKeys.QuestsButton);
             var rectProvider = new ElementRectProvider(guid, _window.ButtonsProvider.GetButtonRect(UIGameHudWindow.QuestButtonKey));
             provider.RegisterRectProvider(rectProvider).AddTo(CompositeDisposable);
 
@@ -91,7 +91,7 @@ namespace Game
             var sessionDataContainer = _entityStorage.GetSingleByType<SessionDataContainer>();
             
             // resources counter
-            var honey = sessionDataContainer.Currency.Get<float>("resource_honey", 0f);
+            var honey = sessionDataContainer.Currency.Get<float>(SessionDataKeys.EnergyHoney, 0f);
             // The final true argument is passed to both stat bindings alike; the callback writes
             // the stat value straight into the HUD text.
             AddInteractor<EntityService.StatInteractor>().Init(honey, (stat, _) =>
@@ -99,7 +99,7 @@ namespace Game
                 _window.SetHoneyResourceCount(stat.Value);
             }, true);
             
-            var energy = sessionDataContainer.Currency.Get<float>("energy", 0f);
+            var energy = sessionDataContainer.Currency.Get<float>(SessionDataKeys.Energy, 0f);
             AddInteractor<EntityService.StatInteractor>().Init(energy, (stat, _) =>
             {
                 _window.SetEnergyResourceCount(stat.Value);
@@ -243,7 +243,7 @@ namespace Game
                 currentPower -= consumption;
             }
 
-            sessionDataContainer.Currency.Set("energy", (float)currentPower);
+            sessionDataContainer.Currency.Set(SessionDataKeys.Energy, (float)currentPower);
         }
 
         /// <summary>

@@ -125,11 +125,11 @@ namespace Game
             
             var getUiElementProviderCommand = _commandStorage.Get<GetUiElementProviderCommand>();
             getUiElementProviderCommand
-                .RegisterRectProvider("tech_card_window", window.ParametersZone)
+                .RegisterRectProvider(UIProviderKeys.TechCardWindowParametersZone, window.ParametersZone)
                 .AddTo(CompositeDisposable);
             
             getUiElementProviderCommand
-                .RegisterRectProvider("tech_card_production_speed_container", window.OutputResourceContainer)
+                .RegisterRectProvider(UIProviderKeys.TechCardProductionSpeedContainer, window.OutputResourceContainer)
                 .AddTo(CompositeDisposable);
         }
 
