@@ -56,7 +56,7 @@ namespace Game
                 // Categories whose localized names contain these Russian substrings are shown
                 // locked. The check uses the localized text, so it depends on the current
                 // language.
-                var condition = (categoryName.Contains("Хранение")|| categoryName.Contains("Поставки") || categoryName.Contains("Обслуживание"));
+                var isLocked = (categoryName.Contains("Хранение")|| categoryName.Contains("Поставки") || categoryName.Contains("Обслуживание"));
 
                 var categoryProtocol = new UICategoryButtonProtocol
                 {
@@ -67,7 +67,7 @@ namespace Game
                     ClickCommand = new ReactiveCommand<string>(),
                     DespawnCommand = new ReactiveCommand(),
                     CompositeDisposable = new CompositeDisposable(),
-                    IsLocked = condition
+                    IsLocked = isLocked
                 };
 
                 // A copy per loop pass, so each click handler keeps its own index.
@@ -90,11 +90,11 @@ namespace Game
             SelectCategory(-1, string.Empty);
 
             getUIElementProviderCommand.RegisterRectProvider(
-                    "buildings_category_zone",
+                    UIProviderKeys.BuildingCategoryZoneKey,
                     tabMenu.CategoryContainer as RectTransform)
                 .AddTo(CompositeDisposable);
 
-            var buildModeCategory = gameEntity.Stats.Get<int>("gameplay_build_mode_category_index");
+            var buildModeCategory = gameEntity.Stats.Get<int>(GameplayEntity.BuildModeCategoryIndex);
 
             // On each change of the index, the tab highlight is refreshed; a negative index turns
             // build mode off and any other value turns it on.
@@ -121,13 +121,13 @@ namespace Game
         private void SelectCategory(int index, string categoryId)
         {
             var gameEntity = _entityStorage.GetSingleByType<GameplayEntity>();
-            gameEntity.Stats.Set("gameplay_build_mode_category_index", index);
+            gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryIndex, index);
             if (index >= 0)
             {
-                gameEntity.Stats.Set("gameplay_build_mode_category_index_cash", index);
+                gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryIndexCash, index);
             }
 
-            gameEntity.Stats.Set("gameplay_build_mode_category_id", categoryId);
+            gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryId, categoryId);
 
             _categorySelectionEntity.CurrentCategory = categoryId;
         }
@@ -135,7 +135,7 @@ namespace Game
         private void UpdateCategoryViewSelection()
         {
             var gameEntity = _entityStorage.GetSingleByType<GameplayEntity>();
-            var currentCategory = gameEntity.Stats.Get<int>("gameplay_build_mode_category_index").Value;
+            var currentCategory = gameEntity.Stats.Get<int>(GameplayEntity.BuildModeCategoryIndex).Value;
 
             for (var index = 0; index < _categoryProtocols.Count; index++)
             {
