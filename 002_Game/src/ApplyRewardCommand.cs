@@ -38,11 +38,9 @@ namespace Game
         /// </summary>
         public void AddResources(string key, int value)
         {
-            var resourceKey = key;
-            
             var resourcePortion = new ProductionResourcePortion()
             {
-                Type = resourceKey,
+                Type = key,
                 Volume = value
             };
 

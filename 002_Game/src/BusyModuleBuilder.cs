@@ -18,8 +18,7 @@ namespace Game
         /// </summary>
         public BusyModule Build(ModularStructure structure) {
             var productionTime = _modelStorage.GetItem<ProductionModel>(structure.ModelId).ServiceTime;
-            var busyModule = new BusyModule(productionTime, structure);
-            return busyModule;
+            return new BusyModule(productionTime, structure);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace Game
         public ConstructionModule Build(ModularStructure structure)
         {
             StructureModel structureModel = _structureModel.Get(structure.ModelId); 
-            ConstructionModule constructionModule = new ConstructionModule(structureModel.ConstructionTime, structure);
-            return constructionModule;
+            return new ConstructionModule(structureModel.ConstructionTime, structure);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace Game
         public EmergencyModule Build(ModularStructure structure)
         {
             StructureModel structureModel = _structureModel.Get(structure.ModelId);
-            EmergencyModule emergencyModule = new EmergencyModule(structureModel.RepairTime, structure);
-            return emergencyModule;
+            return new EmergencyModule(structureModel.RepairTime, structure);
         }
     }
 }

@@ -35,8 +35,7 @@ namespace Game
                 // Set before the event so subscribers already see a non-empty list.
                 _isNotEmpty.Value = true;
                 OnElementAdded.Execute(instance);
-                var cachedLink = instance;
-                return Disposable.Create(() => RemoveElement(cachedLink));
+                return Disposable.Create(() => RemoveElement(instance));
             }
 
             return default;
