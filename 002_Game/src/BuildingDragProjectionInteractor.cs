@@ -436,18 +436,18 @@ namespace Game
                 var inputSideY = yDistance > 0 ? CellSide.Forward : CellSide.Backward;
                 // A connector just behind the start on the x side means the line must leave along
                 // x.
-                if (_connectorsMap.IsConnectorPresented(startGridIndex - inputSideX.ToVector2Int(), type, inputSideX))
+                if (_connectorsMap.IsConnectorPresent(startGridIndex - inputSideX.ToVector2Int(), type, inputSideX))
                     return true;
 
-                if (_connectorsMap.IsConnectorPresented(startGridIndex - inputSideY.ToVector2Int(), type, inputSideY))
+                if (_connectorsMap.IsConnectorPresent(startGridIndex - inputSideY.ToVector2Int(), type, inputSideY))
                     return false;
 
                 // A connector just beyond the end on x means the line must arrive along x, so y is
                 // laid first.
-                if (_connectorsMap.IsConnectorPresented(endGridIndex + inputSideX.ToVector2Int(), type, inputSideX.ToOpposite()))
+                if (_connectorsMap.IsConnectorPresent(endGridIndex + inputSideX.ToVector2Int(), type, inputSideX.ToOpposite()))
                     return false;
 
-                if (_connectorsMap.IsConnectorPresented(endGridIndex + inputSideY.ToVector2Int(), type, inputSideY.ToOpposite()))
+                if (_connectorsMap.IsConnectorPresent(endGridIndex + inputSideY.ToVector2Int(), type, inputSideY.ToOpposite()))
                     return true;
             }
 

@@ -24,7 +24,7 @@ namespace Game
 
         private readonly CompositeDisposable _compositeDisposable = new CompositeDisposable();
 
-        private bool _isConnectorsMapActual = false;
+        private bool _isConnectorsMapUpToDate = false;
 
         private Dictionary<Vector2Int, ConnectorInfo> _cachedConnectorsMap = 
             new Dictionary<Vector2Int, ConnectorInfo>();
@@ -39,7 +39,7 @@ namespace Game
             _placedTransportingStructures.Add(transportingStructure);
             // Any add, removal or controller state change only marks the cache stale; the rebuild
             // happens on the next read.
-            _isConnectorsMapActual = false;
+            _isConnectorsMapUpToDate = false;
 
             var disposable = new CompositeDisposable();
             
@@ -47,13 +47,13 @@ namespace Game
                 && modularStructure.TryGetModule(StructureModuleType.Controller, out StatesModule statesModule))
             {
                 // A structure's state change can alter its ports, so it also invalidates the map.
-                statesModule.StateProperty.Subscribe(_ => _isConnectorsMapActual = false).AddTo(disposable);
+                statesModule.StateProperty.Subscribe(_ => _isConnectorsMapUpToDate = false).AddTo(disposable);
             }
 
             disposable.Add(Disposable.Create(() =>
             {
                 _placedTransportingStructures.Remove(transportingStructure);
-                _isConnectorsMapActual = false;
+                _isConnectorsMapUpToDate = false;
             }));
 
             return disposable;
@@ -68,23 +68,23 @@ namespace Game
         /// <summary>
         /// True only when a connector exists at the cell with matching port type and orientation.
         /// </summary>
-        public bool IsConnectorPresented(UnityEngine.Vector2Int gridPosition, PortType portType,
+        public bool IsConnectorPresent(UnityEngine.Vector2Int gridPosition, PortType portType,
             CellSide orientation)
         {
             return GetConnectorsMap().TryGetValue(gridPosition, out var connector) &&
                    connector.Config.PortType == portType && connector.Orientation == orientation;
         }
 
-        public bool TryGetConnector(UnityEngine.Vector2Int gridPosition, PortType portType, CellSide orientation, out PortConnectionType connectorInOutType)
+        public bool TryGetConnector(UnityEngine.Vector2Int gridPosition, PortType portType, CellSide orientation, out PortConnectionType connectionType)
         {
             if (GetConnectorsMap().TryGetValue(gridPosition, out var connector) &&
                 connector.Config.PortType == portType && connector.Orientation == orientation)
             {
-                connectorInOutType = connector.ConnectionType;
+                connectionType = connector.ConnectionType;
                 return true;
             }
             
-            connectorInOutType = default;
+            connectionType = default;
             return false;
         }
         
@@ -94,7 +94,7 @@ namespace Game
         /// </summary>
         public IReadOnlyDictionary<Vector2Int, ConnectorInfo> GetConnectorsMap()
         {
-            if (_isConnectorsMapActual)
+            if (_isConnectorsMapUpToDate)
             {
                 return _cachedConnectorsMap;
             }
@@ -162,7 +162,7 @@ namespace Game
                 }
             }
 
-            _isConnectorsMapActual = true;
+            _isConnectorsMapUpToDate = true;
 
             return _cachedConnectorsMap;
         }
@@ -175,8 +175,8 @@ namespace Game
         {
             var list = _entityStorage.GetSingleByType<EntitiesList<TransportingStructure>>();
             
-            list.OnElementAdded.Subscribe(_ => _isConnectorsMapActual = false).AddTo(_compositeDisposable);
-            list.OnElementRemoved.Subscribe(_ => _isConnectorsMapActual = false).AddTo(_compositeDisposable);
+            list.OnElementAdded.Subscribe(_ => _isConnectorsMapUpToDate = false).AddTo(_compositeDisposable);
+            list.OnElementRemoved.Subscribe(_ => _isConnectorsMapUpToDate = false).AddTo(_compositeDisposable);
         }
 
         public struct ConnectorInfo

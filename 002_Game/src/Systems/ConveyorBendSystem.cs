@@ -97,7 +97,7 @@ namespace Game.Systems
                     if ((conveyorMap.TryGetValue(frontPos, out var frontConveyor)
                          && transportConfig.IsCompatible(frontConveyor.TransportationConfig) 
                          && frontConveyor.Structure.Orientation == originalOrientation) 
-                        || connectorsMap.IsConnectorPresented(frontPos, transportConfig.PortType, originalOrientation.ToOpposite()))
+                        || connectorsMap.IsConnectorPresent(frontPos, transportConfig.PortType, originalOrientation.ToOpposite()))
                     {
                         // The view is rebuilt only when the shape really changes.
                         if (conveyor.ConveyorRotation != ConveyorRotation.NoRotation) BendConveyor(conveyor, ConveyorRotation.NoRotation);
@@ -110,7 +110,7 @@ namespace Game.Systems
                         if ((conveyorMap.TryGetValue(leftPos, out var leftConveyor)
                              && transportConfig.IsCompatible(leftConveyor.TransportationConfig)
                              && leftConveyor.Structure.Orientation == leftSide) 
-                            || connectorsMap.IsConnectorPresented(leftPos, transportConfig.PortType, leftSide.ToOpposite()))
+                            || connectorsMap.IsConnectorPresent(leftPos, transportConfig.PortType, leftSide.ToOpposite()))
                         {
                             if (conveyor.ConveyorRotation != ConveyorRotation.RotationLeft) BendConveyor(conveyor, ConveyorRotation.RotationLeft);
                         } 
@@ -122,7 +122,7 @@ namespace Game.Systems
                             if ((conveyorMap.TryGetValue(rightPos, out var rightConveyor)
                                  && transportConfig.IsCompatible(rightConveyor.TransportationConfig)
                                  && rightConveyor.Structure.Orientation == rightSide)
-                                || connectorsMap.IsConnectorPresented(rightPos, transportConfig.PortType, rightSide.ToOpposite()))
+                                || connectorsMap.IsConnectorPresent(rightPos, transportConfig.PortType, rightSide.ToOpposite()))
                             {
                                 if (conveyor.ConveyorRotation != ConveyorRotation.RotationRight) BendConveyor(conveyor, ConveyorRotation.RotationRight);
                             }
