@@ -133,20 +133,20 @@ namespace Game
 
             int xmax, xmin;
             int ymax, ymin;
-            bool xIsMaxAtStart, yIsMaxAtStart;
+            bool xIsMinAtStart, yIsMaxAtStart;
             int xDistance, yDistance;
 
             if (_startGridPosition.x > _endGridPosition.x)
             {
                 xmax = _startGridPosition.x;
                 xmin = _endGridPosition.x;
-                xIsMaxAtStart = false;
+                xIsMinAtStart = false;
             }
             else
             {
                 xmax = _endGridPosition.x;
                 xmin = _startGridPosition.x;
-                xIsMaxAtStart = true;
+                xIsMinAtStart = true;
             }
 
             // Note the y flag is set the opposite way to the x flag: yIsMaxAtStart is true when
@@ -169,7 +169,7 @@ namespace Game
 
             // Picks a bounding-box corner: 1 selects the max coordinate and 0 the min on each
             // axis.
-            Vector2Int gt(int x, int y) => new Vector2Int(
+            Vector2Int corner(int x, int y) => new Vector2Int(
                 x == 1 ? xmax : xmin,
                 y == 1 ? ymax : ymin
             );
@@ -178,14 +178,14 @@ namespace Game
             // (0,0)->(3,2) going along x first, the bend is (3,0).
             Vector2Int[] points = new Vector2Int[3];
 
-            Vector2Int firstAngle  = new Vector2Int(xIsMaxAtStart ? 0 : 1, yIsMaxAtStart ? 1 : 0);
-            Vector2Int secondAngle = new Vector2Int(xIsMaxAtStart ? 1 : 0, yIsMaxAtStart ? 0 : 1);
+            Vector2Int startCorner = new Vector2Int(xIsMinAtStart ? 0 : 1, yIsMaxAtStart ? 1 : 0);
+            Vector2Int endCorner   = new Vector2Int(xIsMinAtStart ? 1 : 0, yIsMaxAtStart ? 0 : 1);
 
-            points[0] = gt(firstAngle.x, firstAngle.y);
-            points[2] = gt(secondAngle.x, secondAngle.y);
+            points[0] = corner(startCorner.x, startCorner.y);
+            points[2] = corner(endCorner.x, endCorner.y);
 
             bool xShift = ShouldShiftXAxisFirst(_startGridPosition, _endGridPosition);
-            points[1] = xShift ? gt(secondAngle.x, firstAngle.y) : gt(firstAngle.x, secondAngle.y);
+            points[1] = xShift ? corner(endCorner.x, startCorner.y) : corner(startCorner.x, endCorner.y);
 
             // When the bend coincides with an end, the path is a straight line and both segments
             // share one orientation.
@@ -229,7 +229,7 @@ namespace Game
             {
                 int secondLineIndex = points[1].y;
 
-                if (xIsMaxAtStart)
+                if (xIsMinAtStart)
                 {
                     for (int x = xmin; x <= xmax; x++)
                         pushCell(new Vector2Int(x, secondLineIndex), _trackStartOrientation);
@@ -276,7 +276,7 @@ namespace Game
                 
                 int secondLineIndex = points[2].y;
 
-                if (xIsMaxAtStart)
+                if (xIsMinAtStart)
                 {
                     for (int x = xmin; x <= xmax; x++)
                         pushCell(new Vector2Int(x, secondLineIndex), _trackEndOrientation);
@@ -369,14 +369,14 @@ namespace Game
             // create command, and a longer drag builds the whole line with its bend index.
             if (_selectedBuilding != null && _selectedBuilding.IsBuildingAvailableProperty.Value)
             {
-                string fabricId = _selectedBuilding.BuildingId;
+                string buildingId = _selectedBuilding.BuildingId;
                 CellSide cellSide = _orientationProperty.Value;
 
                 if (_startGridPosition == _endGridPosition)
                 {
                     _createStructureCommand.Execute(new CreateStructureCommand.StructureCreatingProtocol
                     {
-                        ModelId = fabricId,
+                        ModelId = buildingId,
                         InitialCellPos = _startGridPosition,
                         Orientation = cellSide
                     });
@@ -384,7 +384,7 @@ namespace Game
                 else
                 {
                     _constructTransporterCommand.BuildTransportersLine(
-                            fabricId, 
+                            buildingId, 
                             _startGridPosition, 
                             _endGridPosition,
                             _trackStartOrientation, 
