@@ -34,8 +34,8 @@ namespace Game
 
         public Camera Camera => _cameraView.Camera;
 
-        private readonly Vector3ReactiveProperty _cameraLookPointPositionProperty = new Vector3ReactiveProperty();
-        public IReadOnlyReactiveProperty<Vector3> CameraContainerPositionProperty => _cameraLookPointPositionProperty;
+        private readonly Vector3ReactiveProperty _cameraContainerPositionProperty = new Vector3ReactiveProperty();
+        public IReadOnlyReactiveProperty<Vector3> CameraContainerPositionProperty => _cameraContainerPositionProperty;
         
         private readonly Vector3ReactiveProperty _cameraPositionProperty = new Vector3ReactiveProperty();
         public IReadOnlyReactiveProperty<Vector3> CameraPositionProperty => _cameraPositionProperty;
@@ -43,18 +43,18 @@ namespace Game
         /// <summary>
         /// The container carries pan movement, while the camera's local z carries perspective zoom.
         /// </summary>
-        private Transform i_cameraTransform => _cameraView.CameraContainer;
+        private Transform CameraContainerTransform => _cameraView.CameraContainer;
         
         /// <summary>
         /// Setting through this property also publishes the new position to subscribers.
         /// </summary>
         private Vector3 CameraContainerPosition
         {
-            get => i_cameraTransform.position;
+            get => CameraContainerTransform.position;
             set
             {
-                i_cameraTransform.position = value;
-                _cameraLookPointPositionProperty.Value = value;
+                CameraContainerTransform.position = value;
+                _cameraContainerPositionProperty.Value = value;
             }
         }
         
