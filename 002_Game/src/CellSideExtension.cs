@@ -79,35 +79,35 @@ namespace Game
         /// </summary>
         public static CellSide ToOrientation(this Vector2Int vector)
         {
-            var signedXInSpawning = vector.x == 0 ? 0 : Mathf.Sign(vector.x);
-            var signedYInSpawning = vector.y == 0 ? 0 : Mathf.Sign(vector.y);
+            var signX = vector.x == 0 ? 0 : Mathf.Sign(vector.x);
+            var signY = vector.y == 0 ? 0 : Mathf.Sign(vector.y);
 
-            if (signedXInSpawning > 0)
+            if (signX > 0)
             {
-                if (signedYInSpawning == 0 || Mathf.Abs(vector.x) > Mathf.Abs(vector.y))
+                if (signY == 0 || Mathf.Abs(vector.x) > Mathf.Abs(vector.y))
                 {
                     return CellSide.Right;
                 }
             }
             else
             {
-                if (signedXInSpawning == 0)
+                if (signX == 0)
                 {
-                    if (signedYInSpawning == 0)
+                    if (signY == 0)
                     {
                         return CellSide.Forward;
                     }
                 }
                 else
                 {
-                    if (signedYInSpawning == 0 || Mathf.Abs(vector.x) > Mathf.Abs(vector.y))
+                    if (signY == 0 || Mathf.Abs(vector.x) > Mathf.Abs(vector.y))
                     {
                         return CellSide.Left;
                     }
                 }
             }
 
-            return signedYInSpawning > 0 ? CellSide.Forward : CellSide.Backward;
+            return signY > 0 ? CellSide.Forward : CellSide.Backward;
         }
     }
 }
