@@ -24,7 +24,7 @@ namespace Game
         
         public string Guid => nameof(ConnectionsListEntity);
         
-        /// <summary> Iterates throw all connections </summary>
+        /// <summary> Iterates through all connections </summary>
         public IEnumerator<KeyValuePair<int, ConnectionData>> GetEnumerator() => _connections.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => _connections.GetEnumerator();
 

@@ -28,7 +28,7 @@ namespace Game
             var conveyorBelt = new ConveyorBeltEntity(
                 structure,
                 protocol.PortConfig,
-                protocol.HideItemsOnOnConveyor);
+                protocol.HideItemsOnConveyor);
 
             // This is a placeholder track. The real one is built on every reposition command.
             conveyorBelt.TransportationTrack = new LinearTransportationTrack();
@@ -113,7 +113,7 @@ namespace Game
             public TransportingStructure Structure;
             public PortConfig PortConfig;
             public bool DontAddToConveyorsList;
-            public bool HideItemsOnOnConveyor;
+            public bool HideItemsOnConveyor;
         }
     }
 }

@@ -12,10 +12,10 @@ namespace Game
         private readonly IInstantiator _instantiator;
         public override string Id => "CreateAndRegisterEntityCommand";
 
-        public CreateAndRegisterEntityCommand(EntityStorage entityStorage, IInstantiator instatiator)
+        public CreateAndRegisterEntityCommand(EntityStorage entityStorage, IInstantiator instantiator)
         {
             _entityStorage = entityStorage;
-            _instantiator = instatiator;
+            _instantiator = instantiator;
         }
         
         /// <summary>

@@ -19,7 +19,7 @@ namespace Game
         public const string GameplayClearStateTrigger = "gameplay_clear_state_trigger";
 
         public const string BuildModeCategoryIndex = "gameplay_build_mode_category_index";
-        public const string BuildModeCategoryIndexCash = "gameplay_build_mode_category_index_cash";
+        public const string BuildModeCategoryIndexCache = "gameplay_build_mode_category_index_cash";
         public const string BuildModeCategoryId = "gameplay_build_mode_category_id";
         public const string Units = "gameplay_units";
         public const string Structures = "gameplay_structures";

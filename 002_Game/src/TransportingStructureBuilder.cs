@@ -56,7 +56,7 @@ namespace Game
                         Structure = structure,
                         PortConfig = port,
                         DontAddToConveyorsList = true,
-                        HideItemsOnOnConveyor = true
+                        HideItemsOnConveyor = true
                     });
                     positions[i] = port.Position;
                 }
