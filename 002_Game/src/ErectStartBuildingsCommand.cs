@@ -31,16 +31,16 @@ namespace Game
             {
                 string structureId = mapModel.Id;
                 
-                foreach (var structure in mapModel.FixedPositions)
+                foreach (var position in mapModel.FixedPositions)
                 {
-                    if (structure.IsPrebuilded)
+                    if (position.IsPrebuilded)
                     {
                         // Construction cost is still charged here, as for any created structure.
                         var createStructureProtocol = new CreateStructureCommand.StructureCreatingProtocol
                         {
                             ModelId = structureId,
-                            InitialCellPos = structure.GridPos,
-                            Orientation = structure.Orientation,
+                            InitialCellPos = position.GridPos,
+                            Orientation = position.Orientation,
                             InstantConstruction = true
                         };
                     
