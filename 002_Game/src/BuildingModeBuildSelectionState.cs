@@ -45,7 +45,7 @@ namespace Game
                 {
                     if (string.IsNullOrEmpty(x))
                     {
-                        SMTriggerBroker.TriggerFire(new SMTrigger("build_is_not_selected"));
+                        SMTriggerBroker.TriggerFire(new SMTrigger(BuildingConstructionInteractor.BuildingIsEmptyTriggerKey));
                     }
 
                     RemoveInteractor<BuildingModeHelpInteractor>();
