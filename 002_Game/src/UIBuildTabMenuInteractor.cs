@@ -124,7 +124,7 @@ namespace Game
             gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryIndex, index);
             if (index >= 0)
             {
-                gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryIndexCash, index);
+                gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryIndexCache, index);
             }
 
             gameEntity.Stats.Set(GameplayEntity.BuildModeCategoryId, categoryId);
