@@ -41,7 +41,7 @@ namespace Services
             
             // The property is created on first raise if nobody has asked for it yet, so later
             // watchers see true.
-            i_GetOrCreateFlagReactiveProperty<T>().Value = true;
+            GetOrCreateFlagProperty<T>().Value = true;
 
             return guid;
         }
@@ -77,7 +77,7 @@ namespace Services
         }
 
         public IReadOnlyReactiveProperty<bool> GetOrCreateFlagReactiveProperty<T>() where T : IFlagEntity => 
-            i_GetOrCreateFlagReactiveProperty<T>();
+            GetOrCreateFlagProperty<T>();
 
         public void Dispose()
         {
@@ -103,7 +103,7 @@ namespace Services
                 property.Value = false;
         }
 
-        private BoolReactiveProperty i_GetOrCreateFlagReactiveProperty<T>() where T : IFlagEntity
+        private BoolReactiveProperty GetOrCreateFlagProperty<T>() where T : IFlagEntity
         {
             var flagType = typeof(T);
             // One property per type is shared by every caller and reused across raise and release
