@@ -10,8 +10,8 @@ namespace Game
         bool TryAddResources(ProductionResourcePortion[] portions);
         bool TryReserveAnyResourceForSending(IResourcesFilter filter, out ReservedResourcesPortion reservedPortion);
         bool TryGetResources(ProductionResourcePortion[] portions);
-        void OnReservedPortionGet(int index);
-        void OnReservedPortionCancelled(int index);
+        void OnReservedPortionGet(int ticket);
+        void OnReservedPortionCancelled(int ticket);
 
         /// <summary>
         /// Shorthand that requires the whole portion to fit and discards the residue.

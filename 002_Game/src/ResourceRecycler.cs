@@ -13,11 +13,11 @@ namespace Game
             ResourceId = resourceId;
         }
 
-        public void OnReservedPortionCancelled(int index)
+        public void OnReservedPortionCancelled(int ticket)
         {
         }
 
-        public void OnReservedPortionGet(int index)
+        public void OnReservedPortionGet(int ticket)
         {
         }
 
@@ -43,9 +43,9 @@ namespace Game
         /// </summary>
         public bool TryAddResources(ProductionResourcePortion[] portions)
         {
-            foreach (var prodResPortion in portions)
+            foreach (var portion in portions)
             {
-                if (prodResPortion.Type != ResourceId)
+                if (portion.Type != ResourceId)
                     return false;
             }
 

@@ -163,16 +163,16 @@ namespace Game
         /// Collecting a crate deducts its volume and frees the ticket; an unknown ticket does
         /// nothing.
         /// </summary>
-        public void OnReservedPortionGet(int index)
+        public void OnReservedPortionGet(int ticket)
         {
-            if (_reservedContainers.TryGetValue(index, out var reservedPortion))
+            if (_reservedContainers.TryGetValue(ticket, out var reservedPortion))
             {
                 var resourceType = reservedPortion.ResourcePortion.Type;
                 ChangeResourceCount(resourceType, Content[resourceType] - reservedPortion.ResourcePortion.Volume);
-                _reservedContainers.Remove(index);
+                _reservedContainers.Remove(ticket);
             }
         }
-        public void OnReservedPortionCancelled(int index) => _reservedContainers.Remove(index);
+        public void OnReservedPortionCancelled(int ticket) => _reservedContainers.Remove(ticket);
 
         /// <summary>
         /// The first pass checks every portion against capacity before the second pass writes, so a

@@ -17,8 +17,8 @@ namespace Game
             // Crate volume is read once; the model must exist for resourceId when this is built.
             _crateVolume = modelStorage.GetStorage<ProductionResourceModel>().Get(ResourceId).CrateVolume;
         }
-        public void OnReservedPortionCancelled(int index) {}
-        public void OnReservedPortionGet(int index) {}
+        public void OnReservedPortionCancelled(int ticket) {}
+        public void OnReservedPortionGet(int ticket) {}
 
         public bool TryAddResource(ProductionResourcePortion portion, out ProductionResourcePortion residue, bool requiresFullReceive)
         {
@@ -53,8 +53,8 @@ namespace Game
     /// </summary>
     public class Dev_UtilizingStorage : IStorage
     {
-        public void OnReservedPortionCancelled(int index) {}
-        public void OnReservedPortionGet(int index) {}
+        public void OnReservedPortionCancelled(int ticket) {}
+        public void OnReservedPortionGet(int ticket) {}
 
         public bool TryAddResource(ProductionResourcePortion portion, out ProductionResourcePortion residue, bool requiresFullReceive)
         {
