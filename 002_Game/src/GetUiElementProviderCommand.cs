@@ -65,9 +65,9 @@ namespace Game
             {
                 // Checked before the yield, so a provider found here still costs one frame before
                 // leaving the loop.
-                bool elementPresented = _entityStorage.HasByGuid(fullKey);
+                bool elementPresent = _entityStorage.HasByGuid(fullKey);
                 await UniTask.Yield();
-                if(token.IsCancellationRequested || elementPresented)
+                if(token.IsCancellationRequested || elementPresent)
                     break;
             } 
             while(true);
