@@ -32,11 +32,11 @@ namespace Game
         /// </summary>
         public void SetStructureInitialPosition(StructureEntity structure, SceneLocationEntity scene, Vector2Int gridZeroPos)
         {
-            var commandsStorage = _commandStorage.Get<DefineGridCoordinatesCommand>();
-            structure.Transform.position = commandsStorage.CalculateStructureViewCenter(structure.Size, scene, gridZeroPos, structure.Orientation);
+            var gridCoordinates = _commandStorage.Get<DefineGridCoordinatesCommand>();
+            structure.Transform.position = gridCoordinates.CalculateStructureViewCenter(structure.Size, scene, gridZeroPos, structure.Orientation);
             structure.GridPosition = gridZeroPos;
             
-            var occupationMask = commandsStorage.ProjectStructureOccupationMask(structure.ModelId, gridZeroPos, structure.Orientation);
+            var occupationMask = gridCoordinates.ProjectStructureOccupationMask(structure.ModelId, gridZeroPos, structure.Orientation);
             scene.Occupy(structure, occupationMask);
             
             // Notifies listeners only after transform, grid position and occupation all agree.
