@@ -124,11 +124,11 @@ namespace Game
 		public static (string, Vector3) LoadStructureData(string structureGuid)
 		{
 			string modelId = PlayerPrefs.GetString(_prefixModelSaveKey + structureGuid);
-			float assetx = PlayerPrefs.GetFloat("structure_position_x_" + structureGuid);
-			float assety = PlayerPrefs.GetFloat("structure_position_y_" + structureGuid);
-			float assetz = PlayerPrefs.GetFloat("structure_position_z_" + structureGuid);
+			float positionX = PlayerPrefs.GetFloat("structure_position_x_" + structureGuid);
+			float positionY = PlayerPrefs.GetFloat("structure_position_y_" + structureGuid);
+			float positionZ = PlayerPrefs.GetFloat("structure_position_z_" + structureGuid);
 
-			var position = new Vector3(assetx, assety, assetz);
+			var position = new Vector3(positionX, positionY, positionZ);
 			return (modelId, position);
 		}
 
