@@ -108,13 +108,13 @@ namespace Game
 			var height = _modelStorage.GetItem<StructureSettingsModel>(_structureEntity.ModelId).Size.y;
 			var structureCell = _structureEntity.OccupiedCells[model.PositionOnBuilding.x * height + model.PositionOnBuilding.y];
 			
-			var direction = structureCell.GridPos + model.Direction;
+			var targetGridPos = structureCell.GridPos + model.Direction;
 			
 			// Connectors whose target cell lies outside the field are skipped silently.
-			if(direction.x < 0 || direction.x >= SceneLocationEntity.FieldSize.x || direction.y < 0 || direction.y >= SceneLocationEntity.FieldSize.y)
+			if(targetGridPos.x < 0 || targetGridPos.x >= SceneLocationEntity.FieldSize.x || targetGridPos.y < 0 || targetGridPos.y >= SceneLocationEntity.FieldSize.y)
 				return;
 
-			var nextCell = _locationEntity.GetCellData(direction, true);
+			var nextCell = _locationEntity.GetCellData(targetGridPos, true);
 			var cells = new KeyValuePair<CellData, CellData>(structureCell, nextCell);
 			var connectionEntity = _instantiator.Instantiate<ConnectorEntity>(new object[] { cells, model.ConnectorInOutType });
 			_entityStorage.RegisterEntity(connectionEntity);
