@@ -116,8 +116,8 @@ namespace Game {
                 HighlightConstructionPositions(buildingId);
             }
             
-            if (StructureHelper.TryGetStructureConnectorType(buildingId, out PortType connectionConfig)) {
-                HighlightConnectors(connectionConfig);
+            if (StructureHelper.TryGetStructureConnectorType(buildingId, out PortType portType)) {
+                HighlightConnectors(portType);
             }
         }
 
@@ -143,7 +143,7 @@ namespace Game {
 
         private void HighlightConnectors(PortType portType) {
             _connectorsHighlightStatus = new ConnectorsHighlightStatus {
-                ConnectionConfig = portType,
+                PortType = portType,
                 IsActive = true
             };
             var scale = new Vector3(2f, SignHeight, 2f);
@@ -186,7 +186,7 @@ namespace Game {
                 // New buildings can change the connector map, so markers are rebuilt rather than
                 // added to.
                 _connectorsHighlightDisposable.Clear();
-                HighlightConnectors(statusCopy.ConnectionConfig);
+                HighlightConnectors(statusCopy.PortType);
             }
         }
 
@@ -212,7 +212,7 @@ namespace Game {
 
         private struct ConnectorsHighlightStatus {
             public bool IsActive;
-            public PortType ConnectionConfig;
+            public PortType PortType;
         }
     }
 }
