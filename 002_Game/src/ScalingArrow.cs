@@ -11,9 +11,9 @@ namespace Game
         /// </summary>
         public void SetArrowLength(float length)
         {
-            Vector2 tempVec = spriteRenderer.size;
-            tempVec.y = length;
-            spriteRenderer.size = tempVec;
+            Vector2 size = spriteRenderer.size;
+            size.y = length;
+            spriteRenderer.size = size;
         }
     }
 }

@@ -7,8 +7,8 @@ namespace Game
         /// <summary>
         /// Example: "smelter" gives "smelter_big" and "smelter_small".
         /// </summary>
-        public static string ToBuildingBigIconName(string structureID) => structureID + "_big";
-        public static string ToBuildingSmallIconName(string structureID) => structureID + "_small";
+        public static string ToBuildingBigIconName(string structureId) => structureId + "_big";
+        public static string ToBuildingSmallIconName(string structureId) => structureId + "_small";
         /// <summary>
         /// Resource icons are keyed by the bare resource id.
         /// </summary>
