@@ -161,7 +161,7 @@ namespace Game
                 // Cells are 2 world units wide. On a 3x1 structure, port cell x=0 gives local x =
                 // 2*(-1.5+0+0.5) = -2.
                 view.transform.localPosition =
-                    2f * new Vector3(-structure.Size.x * 0.5f + portGridPosition.x + .5f, 0f,
+                    GameConstants.CellSize * new Vector3(-structure.Size.x * 0.5f + portGridPosition.x + .5f, 0f,
                         -structure.Size.y * 0.5f + portGridPosition.y + .5f);
 
                 var orientation = portConfig.Position.CellSide;
@@ -261,7 +261,7 @@ namespace Game
             var size = structure.Size;
 
             view.transform.localPosition =
-                2f * new Vector3(-size.x * 0.5f + position.CellPosition.x + .5f, 0f,
+                GameConstants.CellSize * new Vector3(-size.x * 0.5f + position.CellPosition.x + .5f, 0f,
                     -size.y * 0.5f + position.CellPosition.y + .5f);
             view.transform.localRotation = position.Orientation.ToRotation();
             return view.transform;

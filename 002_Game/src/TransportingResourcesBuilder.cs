@@ -51,7 +51,7 @@ namespace Game
                 _cachedResourcePrefabs[portion.Type] = resourcePrefab;
             }
 
-            const float size = 0.5f;
+            const float size = GameConstants.ItemCrateSize;
             
             var sideScale = size * 0.8f;
             if (resourcePrefab == null)
