@@ -74,7 +74,7 @@ namespace Game
             }
 
             // A cell with no reservation rejects any non-connector structure.
-            return _map.TryGetValue(worldGridPos, out var p) && p.StructureId == structureId && p.Orientation == orientation;
+            return _map.TryGetValue(worldGridPos, out var allowedPosition) && allowedPosition.StructureId == structureId && allowedPosition.Orientation == orientation;
         }
 
         private class StructureAllowedPosition

@@ -142,19 +142,19 @@ namespace Game
                         popUp.SetTitle(protocol.BuildingName);
                         popUp.SetDescription(_localization.Get(LocalizationKeys.ToBuildingShortDescription(protocol.ModelId)));
 
-                        var stModel = _modelStorage.GetItem<StructureModel>(protocol.ModelId);
+                        var structureModel = _modelStorage.GetItem<StructureModel>(protocol.ModelId);
 
                         popUp.SetProperty(
                             _localization.Get("structure_building_time_caption"),
                             _spriteManager.GetSprite("construction_time_icon"),
-                            $"{stModel.ConstructionTime} сек");
+                            $"{structureModel.ConstructionTime} сек");
 
                         // Power use is only shown when it is above zero.
-                        if (stModel.EnergyConsumption > 0)
+                        if (structureModel.EnergyConsumption > 0)
                             popUp.SetProperty(
                                 _localization.Get("structure_energy_consumption_caption"),
                                 _spriteManager.GetSprite("energy_ico"),
-                                $"{stModel.EnergyConsumption} кв");
+                                $"{structureModel.EnergyConsumption} кв");
 
                         // Resource icons are shown only for transport structures that are not
                         // conveyors or pipes. InOut ports are skipped, and each port shows only

@@ -33,11 +33,11 @@ namespace Game
         
             var window = _uiService.Show<UIGameHudActiveQuestWindow>();
 
-            var dict = _currentQuest.ToCompleteValue;
+            var toCompleteValue = _currentQuest.ToCompleteValue;
             // Only the first key is shown; an empty requirement dictionary throws here.
-            var taskResourceId = dict.Keys.First();
+            var taskResourceId = toCompleteValue.Keys.First();
             // For example a target of 50 with progress 12 shows "12/50".
-            var taskResourceValue = dict[taskResourceId];
+            var taskResourceValue = toCompleteValue[taskResourceId];
             
             var sprite = _spriteManager.GetSprite(taskResourceId, false);
             
