@@ -53,15 +53,15 @@ namespace Game
             var sceneLocation = _entityStorage.GetSingleByType<SceneLocationEntity>();
 
             var defineGridCoordinatesCommand = _commandStorage.Get<DefineGridCoordinatesCommand>();
-            var startPos = defineGridCoordinatesCommand.GridToWorldPosition(in sceneLocation, conveyor.WorldGridPos);
+            var centerPos = defineGridCoordinatesCommand.GridToWorldPosition(in sceneLocation, conveyor.WorldGridPos);
             // Items travel one unit above the grid cell.
-            startPos.y += ConveyorItemYPos;
+            centerPos.y += ConveyorItemYPos;
 
             const float positionStep = 1f;
 
             // The track runs from one unit behind the cell centre to one unit ahead of it, along
             // the orientation.
-            var endPos = startPos - positionStep * conveyor.Structure.Orientation.ToVector();
+            var trackStartPos = centerPos - positionStep * conveyor.Structure.Orientation.ToVector();
 
             switch (conveyor.ConveyorRotation)
             {
@@ -74,9 +74,9 @@ namespace Game
 
                     conveyor.TransportationTrack = new CurvedTurnTrack
                     {
-                        StartPos = endPos,
-                        EndPos = startPos + positionStep * endVector,
-                        CircleCenter = endPos + positionStep * conveyor.Structure.Orientation.ToVector(),
+                        StartPos = trackStartPos,
+                        EndPos = centerPos + positionStep * endVector,
+                        CircleCenter = trackStartPos + positionStep * conveyor.Structure.Orientation.ToVector(),
                     };
                     break;
                 }
@@ -88,9 +88,9 @@ namespace Game
 
                     conveyor.TransportationTrack = new CurvedTurnTrack
                     {
-                        StartPos = endPos,
-                        EndPos = startPos + positionStep * endVector,
-                        CircleCenter = endPos + positionStep * conveyor.Structure.Orientation.ToVector(),
+                        StartPos = trackStartPos,
+                        EndPos = centerPos + positionStep * endVector,
+                        CircleCenter = trackStartPos + positionStep * conveyor.Structure.Orientation.ToVector(),
                     };
                     break;
                 }
@@ -99,8 +99,8 @@ namespace Game
                 {
                     conveyor.TransportationTrack = new LinearTransportationTrack
                     {
-                        StartPos = endPos,
-                        EndPos = startPos + positionStep * conveyor.Structure.Orientation.ToVector(),
+                        StartPos = trackStartPos,
+                        EndPos = centerPos + positionStep * conveyor.Structure.Orientation.ToVector(),
                     };
                     break;
                 }
