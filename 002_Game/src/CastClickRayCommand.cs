@@ -39,9 +39,9 @@ namespace Game
             Ray ray = Camera.main.ScreenPointToRay(screenPos);
             // Raycast returns false when the ray is parallel to the plane or points away from it.
             // In that case gridPos is default (0,0) and the caller must check the result.
-            if (_groundPlane.Raycast(ray, out var hit))
+            if (_groundPlane.Raycast(ray, out var distance))
             {
-                Vector3 worldPosition = ray.GetPoint(hit);
+                Vector3 worldPosition = ray.GetPoint(distance);
                 gridPos = defineGridCommand.WorldToGridPosition(in sceneEntity, worldPosition);
                 return true;
             }

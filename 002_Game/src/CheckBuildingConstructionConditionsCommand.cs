@@ -28,8 +28,8 @@ namespace Game
         //проверит, можно ли строить по всем ограничениям в текущий момент
         public bool IsConstructionAvailable(string buildingId, SceneLocationEntity scene, Vector2Int pos, CellSide orientation)
         {
-            var checkLockMap = _entityStorage.GetSingleByType<StructuresLockMapEntity>();
-            return checkLockMap.IsStructureCellPositionAllowed(buildingId, orientation, pos) &&
+            var lockMap = _entityStorage.GetSingleByType<StructuresLockMapEntity>();
+            return lockMap.IsStructureCellPositionAllowed(buildingId, orientation, pos) &&
                    scene.IsCellAvailableForBuilding(pos);
         }
         

@@ -117,8 +117,8 @@ namespace Game
             }
             else
             {
-                Vector3 gridPosition = _commandStorage.Get<DefineGridCoordinatesCommand>().GridToWorldPosition(sceneEntity, initialCell, true);
-                createdSceneEntity.Transform.position = gridPosition;
+                Vector3 worldPosition = _commandStorage.Get<DefineGridCoordinatesCommand>().GridToWorldPosition(sceneEntity, initialCell, true);
+                createdSceneEntity.Transform.position = worldPosition;
             }
 
             return createdSceneEntity;
