@@ -4,11 +4,11 @@ namespace Game
 {
     public class ConstructionModuleBuilder
     {
-        private readonly IItemModelStorage<StructureModel> _structureModel;
+        private readonly IItemModelStorage<StructureModel> _structureModels;
 
         public ConstructionModuleBuilder(IModelStorage modelStorage)
         { 
-            _structureModel  = modelStorage.GetStorage<StructureModel>();
+            _structureModels  = modelStorage.GetStorage<StructureModel>();
         }
 
         /// <summary>
@@ -16,7 +16,7 @@ namespace Game
         /// </summary>
         public ConstructionModule Build(ModularStructure structure)
         {
-            StructureModel structureModel = _structureModel.Get(structure.ModelId); 
+            StructureModel structureModel = _structureModels.Get(structure.ModelId); 
             return new ConstructionModule(structureModel.ConstructionTime, structure);
         }
     }

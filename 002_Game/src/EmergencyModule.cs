@@ -9,10 +9,10 @@ namespace Game
         public float TotalTime { get; set; }
         public float TimeLeft { get; set; }
         public bool IsBroken { get; set; }
-        public EmergencyModule(float repairTimeLeft, ModularStructure structure) : base(structure)
+        public EmergencyModule(float repairTime, ModularStructure structure) : base(structure)
         {
             TimeLeft = 0;
-            TotalTime = repairTimeLeft;
+            TotalTime = repairTime;
         }
 
         /// <summary>

@@ -4,11 +4,11 @@ namespace Game
 {
     public class EmergencyModuleBuilder
     {
-        private readonly IItemModelStorage<StructureModel> _structureModel;
+        private readonly IItemModelStorage<StructureModel> _structureModels;
 
         public EmergencyModuleBuilder(IModelStorage modelStorage)
         { 
-            _structureModel  = modelStorage.GetStorage<StructureModel>();
+            _structureModels  = modelStorage.GetStorage<StructureModel>();
         }
 
         /// <summary>
@@ -16,7 +16,7 @@ namespace Game
         /// </summary>
         public EmergencyModule Build(ModularStructure structure)
         {
-            StructureModel structureModel = _structureModel.Get(structure.ModelId);
+            StructureModel structureModel = _structureModels.Get(structure.ModelId);
             return new EmergencyModule(structureModel.RepairTime, structure);
         }
     }
