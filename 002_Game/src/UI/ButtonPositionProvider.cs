@@ -6,11 +6,11 @@ namespace Game.UI
 {
     /// <summary>
     /// Entity that computes its position on every call. It is registered under the raw guid plus
-    /// PositionProviderPrefix.
+    /// PositionProviderSuffix.
     /// </summary>
     public class ButtonPositionProvider : IButtonPositionProvider
     {
-        public const string PositionProviderPrefix = "_position_provider";
+        public const string PositionProviderSuffix = "_position_provider";
 
         private readonly Func<Vector3> GetPositionFunc;
       

@@ -10,6 +10,6 @@ namespace Game.UI
         /// <summary>
         /// Registration and lookup must both build the guid through this method to match.
         /// </summary>
-        public static string FormProviderGuid(string rawGuid) => rawGuid + ButtonPositionProvider.PositionProviderPrefix;
+        public static string FormProviderGuid(string rawGuid) => rawGuid + ButtonPositionProvider.PositionProviderSuffix;
     }
 }
