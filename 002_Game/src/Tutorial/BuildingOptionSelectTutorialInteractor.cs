@@ -151,10 +151,10 @@ namespace Game.Tutorial
 
             do
             {
-                var buttonProviderPresented = _entityStorage.HasByGuid(fullKeyId);
+                var buttonProviderPresent = _entityStorage.HasByGuid(fullKeyId);
                 await UniTask.Yield();
                 
-                if (buttonProviderPresented)
+                if (buttonProviderPresent)
                     break;
             } while (!token.IsCancellationRequested);
             
