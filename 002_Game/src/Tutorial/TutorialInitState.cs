@@ -28,7 +28,7 @@ namespace Game.Tutorial
 			var disableInstallationBreaksFlag = Flags.AddFlag<DisableInstallationBreaks>();
 			Stats.Set("disable_breaks_flag", disableInstallationBreaksFlag);
 			
-			var tutorialBuildingParam = StateMachine.Stats.Get<string>("construct_tutorial_building")
+			var tutorialBuildingId = StateMachine.Stats.Get<string>("construct_tutorial_building")
 				.Value;
 
 			_characterInfo = GetTutorialCharacterInfo();
@@ -36,11 +36,11 @@ namespace Game.Tutorial
 			var camera = EntityStorage.GetSingleByType<CameraEntity>();
 			// Uses the first fixed position of the lock map, so the map must have at least one
 			// entry.
-			var fixedStructureDefinition = _modelStorage.GetItem<StructureLockMapModel>(tutorialBuildingParam).FixedPositions[0];
+			var fixedStructureDefinition = _modelStorage.GetItem<StructureLockMapModel>(tutorialBuildingId).FixedPositions[0];
 			
 			var sceneLocationEntity = EntityStorage.GetSingleByType<SceneLocationEntity>();
 			var lookPosition = _commandStorage.Get<DefineGridCoordinatesCommand>().CalculateStructureViewCenter(
-				tutorialBuildingParam, 
+				tutorialBuildingId, 
 				fixedStructureDefinition.Orientation,
 				sceneLocationEntity, 
 				fixedStructureDefinition.GridPos

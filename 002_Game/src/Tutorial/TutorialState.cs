@@ -31,9 +31,9 @@ namespace Game.Tutorial
             public readonly IFlagsManager Flags;
             public readonly EntityStorage EntityStorage;
 
-            public InjectProtocol(IUIService uiservice, ILocalization localization, ISpriteAssetManager spriteAssetManager, IFlagsManager flagsManager, EntityStorage entityStorage)
+            public InjectProtocol(IUIService uiService, ILocalization localization, ISpriteAssetManager spriteAssetManager, IFlagsManager flagsManager, EntityStorage entityStorage)
             {
-                UiService = uiservice;
+                UiService = uiService;
                 Localization = localization;
                 SpriteManager = spriteAssetManager;
                 Flags = flagsManager;
