@@ -169,7 +169,7 @@ namespace Game.Structures.UI
                 var units = workShiftEntity.GetCurrentUnits();
                 foreach (var unit in units)
                 {
-                    var button = new UIUnitButtonProtocol()
+                    var buttonProtocol = new UIUnitButtonProtocol()
                     {
                         ClickCommand = new ReactiveCommand(),
                         DisposeCommand = new ReactiveCommand(),
@@ -185,17 +185,17 @@ namespace Game.Structures.UI
 
                     // Per-list subscriptions go to _disposables, which ClearUnitButtons empties
                     // every time the list closes.
-                    button.ClickCommand.Subscribe(_ => SelectedUnit(unit)).AddTo(_disposables);
+                    buttonProtocol.ClickCommand.Subscribe(_ => SelectedUnit(unit)).AddTo(_disposables);
 
-                    var unitButton = _unitButtonFactory.Create(protocol: button);
-                    _buttonsProtocols.Add(button);
+                    var unitButton = _unitButtonFactory.Create(protocol: buttonProtocol);
+                    _buttonsProtocols.Add(buttonProtocol);
 
                     var providerKey = UIProviderKeys.ToConstructionWorkerButtonProviderKey(unit.Guid);
                     var provider = registerRectProviderCommand.RegisterRectProvider(
                         providerKey,
                         unitButton.GetComponent<RectTransform>());
 
-                    button.DisposeCommand.Subscribe(_ => provider.Dispose()).AddTo(_disposables);
+                    buttonProtocol.DisposeCommand.Subscribe(_ => provider.Dispose()).AddTo(_disposables);
 
 
                     // Any later close-all message, including one sent by another button opening,
@@ -231,11 +231,11 @@ namespace Game.Structures.UI
         private void ClearUnitButtons()
         {
             _isOpen = false;
-            foreach (var button in _buttonsProtocols)
+            foreach (var buttonProtocol in _buttonsProtocols)
             {
                 // DisposeCommand must run before _disposables is cleared, because the
                 // provider-release handlers are held in _disposables and would be dropped unrun.
-                button.DisposeCommand.Execute();
+                buttonProtocol.DisposeCommand.Execute();
             }
 
             _buttonsProtocols.Clear();
