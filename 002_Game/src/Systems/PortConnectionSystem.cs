@@ -128,13 +128,12 @@ namespace Game.Systems
         {
             AddPorts(structure);
             
-            // The structure is captured in a local for the reposition callback, which clears and
-            // re-adds its ports at the new positions.
-            var cachedLink = structure;
-            var dispose = cachedLink.OnStructureRepositionedCommand.Subscribe(_ =>
+            // The reposition callback clears and re-adds the structure's ports at the new
+            // positions.
+            var dispose = structure.OnStructureRepositionedCommand.Subscribe(_ =>
             {
-                ClearPorts(cachedLink);
-                AddPorts(cachedLink);
+                ClearPorts(structure);
+                AddPorts(structure);
             });
             _repositionSubscriptions[structure] = dispose;
         }
@@ -147,14 +146,12 @@ namespace Game.Systems
         {
             foreach (var receivingPort in structure.InputPorts)
             {
-                var port = receivingPort;
-                _receivingPorts[port.PortPosition] = port;
+                _receivingPorts[receivingPort.PortPosition] = receivingPort;
             }
 
             foreach (var sendingPort in structure.OutputPorts)
             {
-                var port = sendingPort;
-                _sendingPorts[port.PortPosition] = port;
+                _sendingPorts[sendingPort.PortPosition] = sendingPort;
             }
 
             _recalculateConnections = true;
