@@ -48,13 +48,13 @@ namespace Game.Systems
 
             // Begins with every connection whose sending port is a start point; those already
             // heading a valid chain are removed from the set below.
-            var cachedConnections = new HashSet<int>();
+            var startConnectionIds = new HashSet<int>();
 
             foreach (var connectionPair in _connectionsList)
             {
                 if (connectionPair.Value.SendingPort.IsStartPoint)
                 {
-                    cachedConnections.Add(connectionPair.Key);
+                    startConnectionIds.Add(connectionPair.Key);
                 }
             }
             
@@ -70,7 +70,7 @@ namespace Game.Systems
                 {
                     if (IsChainValid(chain))
                     {
-                        cachedConnections.Remove(chain.StartConnectionId);
+                        startConnectionIds.Remove(chain.StartConnectionId);
                         continue;
                     }
 
@@ -88,9 +88,9 @@ namespace Game.Systems
                 }
             }
 
-            if (cachedConnections.Count > 0)
+            if (startConnectionIds.Count > 0)
             {
-                foreach (var connectionId in cachedConnections)
+                foreach (var connectionId in startConnectionIds)
                 {
                     var chain = new TransportationChain();
                     var chainConnectionsSet = new HashSet<int>();
