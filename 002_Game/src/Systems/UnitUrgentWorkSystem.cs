@@ -94,7 +94,7 @@ namespace Game.Systems
                         continue;
                     }
 
-                    bool addToPool = false;
+                    bool isWorkFound = false;
 
                     if (controllerModule is StatesModule statesModule)
                     {
@@ -108,7 +108,7 @@ namespace Game.Systems
                                     // structure without a Busy module throws here.
                                     _busyModule = modular.Modules[StructureModuleType.Busy] as BusyModule;
                                     _unitEntity.Stats.Set(UnitStatProperties.UnitActionType, UnitActionType.Construction);
-                                    addToPool = true;
+                                    isWorkFound = true;
                                 }
                                 break;
 
@@ -118,13 +118,13 @@ namespace Game.Systems
                                     _unitInteractionModule = repairModule as EmergencyModule;
                                     _busyModule = modular.Modules[StructureModuleType.Busy] as BusyModule;
                                     _unitEntity.Stats.Set(UnitStatProperties.UnitActionType, UnitActionType.Repair);
-                                    addToPool = true;
+                                    isWorkFound = true;
                                 }
                                 break;
                         }
                     }
 
-                    if (addToPool)
+                    if (isWorkFound)
                     {
                         // Leaves _index on the found structure, so the caller knows which one to
                         // walk to.
