@@ -66,11 +66,11 @@ namespace Game.Systems
         {
 
             var gameTime = _entityStorage.GetSingleByType<GameTimeEntity>();
-            var time = gameTime.Stats.Get("game_time_hour", 0).Value;
+            var hour = gameTime.Stats.Get("game_time_hour", 0).Value;
 
             // The current hour is checked immediately so the unit does not wait for the next hour
             // change.
-            TryStartWork(time);
+            TryStartWork(hour);
             SubscribeToTime();
         }
 
