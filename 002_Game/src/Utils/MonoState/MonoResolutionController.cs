@@ -58,9 +58,9 @@ namespace Game.Utils.MonoState
         /// against the table. Example: 1080 x 1920 gives 0.5625, "0.56", then "9:16". Unlisted
         /// ratios, including landscape ones above 1, return an empty string.
         /// </summary>
-        private string GetAspectRatio(int aScreenWidth, int aScreenHeight)
+        private string GetAspectRatio(int screenWidth, int screenHeight)
         {
-            var ratio = (float)aScreenWidth / (float)aScreenHeight;
+            var ratio = (float)screenWidth / screenHeight;
             // Substring(0, 4) assumes a single integer digit; a ratio of 10 or more would drop its
             // second decimal.
             var ratioText = ratio.ToString("F2").Substring(0, 4);
