@@ -80,7 +80,7 @@ namespace Game.SaveLoadModule
         {
             var scheduleDataList = _progressService.Progress.SchedulesData;
             var gameplayEntity = _entityStorage.GetSingleByType<GameplayEntity>();
-            var scheduleSystem = _entityStorage.GetSingleByType<UnitsSchedulesEntity>();
+            var schedulesEntity = _entityStorage.GetSingleByType<UnitsSchedulesEntity>();
             var units = gameplayEntity.Stats.Get<HashSet<UnitEntity>>("gameplay_units", null).Value;
             // Structures are looked up in the scene by Guid, so they must already exist there.
             var structures = Object.FindObjectsOfType<TestStructure>();
@@ -108,7 +108,7 @@ namespace Game.SaveLoadModule
                     }
                 }
 
-                scheduleSystem.SetSchedule(unit, schedule);
+                schedulesEntity.SetSchedule(unit, schedule);
             }
         }
     }
