@@ -37,14 +37,14 @@ namespace Game.Units
         {
             _compositeDisposable.Clear();
 
-            var model = entity.Stats.Get<string>(UnitEntity.ModelKey).Value;
-            var unitModel = _modelStorage.GetItem<UnitModel>(model);
+            var modelId = entity.Stats.Get<string>(UnitEntity.ModelKey).Value;
+            var unitModel = _modelStorage.GetItem<UnitModel>(modelId);
             var position = entity.Stats.Get<Vector3>(UnitEntity.PositionKey).Value;
-            var viewProt = new UnitViewProtocol();
+            var viewProtocol = new UnitViewProtocol();
             // The implicit Vector3-to-Vector2 conversion drops z, so (3, 1, 5) becomes (3, 1).
-            viewProt.Position = new ReactiveProperty<Vector2>(position);
-            viewProt.Dispose = new ReactiveCommand();
-            entity.Stats.Set(UnitEntity.ViewKey, viewProt);
+            viewProtocol.Position = new ReactiveProperty<Vector2>(position);
+            viewProtocol.Dispose = new ReactiveCommand();
+            entity.Stats.Set(UnitEntity.ViewKey, viewProtocol);
         }
 
         public override void Exit()
