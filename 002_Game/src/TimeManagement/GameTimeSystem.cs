@@ -62,10 +62,10 @@ namespace Game.TimeManagement
             if (_totalGameTime.Minutes != _lastGameMinute)
             {
                 _lastGameMinute = _totalGameTime.Minutes;
-                var val = _gameTimeEntity.Stats.Get<TimeSpan>(GameTimeEntity.GameTimeValue, _totalGameTime).Value;
+                var storedTime = _gameTimeEntity.Stats.Get<TimeSpan>(GameTimeEntity.GameTimeValue, _totalGameTime).Value;
                 // Stored time grows by exactly one minute per detected change, apart from the
                 // float total; subscribers see whole minutes.
-                _gameTimeEntity.Stats.Set(GameTimeEntity.GameTimeValue, val.Add(new TimeSpan(0, 0, 1, 0)));
+                _gameTimeEntity.Stats.Set(GameTimeEntity.GameTimeValue, storedTime.Add(new TimeSpan(0, 0, 1, 0)));
                 int hour = _totalGameTime.Hours;
                 _gameTimeEntity.Stats.Set(GameTimeEntity.GameTimeHour, hour);
             }

@@ -77,8 +77,8 @@ namespace Game.TimeManagement
         {
             TimeSpan time = obj.NewValue;
             // Shown as, for example, "День 1 09:05", with hours and minutes padded to two digits.
-            string str = $"День {time.Days} {time.Hours:D2}:{time.Minutes:D2}";
-            _window.SetTimeText(str);
+            string timeText = $"День {time.Days} {time.Hours:D2}:{time.Minutes:D2}";
+            _window.SetTimeText(timeText);
         }
         
         private void SetTimeScale(int timeScale)
