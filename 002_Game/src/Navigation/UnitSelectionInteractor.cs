@@ -58,7 +58,7 @@ namespace Game.Navigation
                     // stays null.
                     _selectedUnit = hit.collider.GetComponent<UnitView>();
                 }
-                //If selected unit run selection moving at the poner
+                //If selected unit run selection moving at the pointer
                 else if (_selectedUnit != null)
                 {
                     // While a unit is selected, clicking another unit moves the selected one there
