@@ -255,7 +255,7 @@ namespace Game.Tutorial
             ShowStep(protocol);
 
             // The guide line is pulled in by two world units at each end, so it starts and ends
-            // beyond the port cells themselves.
+            // one cell in from the port cells themselves.
             var delta = 2f * (_pointsData.EndWorldPos - _pointsData.StartWorldPos).normalized;
             var constructionLineProtocol = new ConstructionLineTutorialInteractor.DirectInjectProtocol
             {

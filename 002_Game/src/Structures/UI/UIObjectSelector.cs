@@ -45,7 +45,7 @@ namespace Game.Structures.UI
         /// </summary>
         public static async UniTask InitPool(DiContainer container, IAssetProvider assetProvider)
         {
-            var prefab   = await assetProvider.Load<GameObject>("UIObjectSelector");
+            var prefab = await assetProvider.Load<GameObject>("UIObjectSelector");
             container.BindFactory<UIObjectSelector, Factory>()
                 .FromPoolableMemoryPool<UIObjectSelector, Pool>(poolBinder => poolBinder
                     .WithInitialSize(4)

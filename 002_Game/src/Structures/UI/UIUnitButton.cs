@@ -82,7 +82,7 @@ namespace Game.Structures.UI
 
         public static async UniTask InitPool(DiContainer container, IAssetProvider assetProvider)
         {
-            var prefab   = await assetProvider.Load<GameObject>("UIUnitButton");
+            var prefab = await assetProvider.Load<GameObject>("UIUnitButton");
             container.BindFactory<UIUnitButtonProtocol, UIUnitButton, Factory>()
                 .FromPoolableMemoryPool<UIUnitButtonProtocol, UIUnitButton, Pool>(poolBinder => poolBinder
                     .WithInitialSize(4)

@@ -102,7 +102,7 @@ namespace Game.Structures.UI
         public static async UniTask InitPool(DiContainer container, IAssetProvider assetProvider)
         {
             // Pool starts with 4 markers loaded from the "UIUrgentView" prefab.
-            var prefab   = await assetProvider.Load<GameObject>("UIUrgentView");
+            var prefab = await assetProvider.Load<GameObject>("UIUrgentView");
             container.BindFactory<UrgentButtonProtocol, UIUrgentView, Factory>()
                 .FromPoolableMemoryPool<UrgentButtonProtocol, UIUrgentView, Pool>(poolBinder => poolBinder
                     .WithInitialSize(4)
